@@ -87,7 +87,7 @@ namespace BelraBex
             }
             catch (Exception e)
             {
-                throw new Exception("Could not add user reservations", e);
+                throw new Exception("Could not add recipe", e);
             }
             return _saved;
         }

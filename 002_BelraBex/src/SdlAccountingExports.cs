@@ -256,7 +256,6 @@ namespace BelraBex
                 }
 
 
-                Utils.WriteLog("BackEnd BEGIN TRANSACTION Close - (" + vAccountingExportID.ToString() + ") " + pDateCreated.ToString(), Utils.LogType.Error, false);
                 vTrans = vDatabase.BeginTransaction();
 
                 // Get new accounting id
@@ -269,6 +268,7 @@ namespace BelraBex
                         vAccountingExportID = vDatabase.SQLGetId(vReader, 0);
                 }
                 vAccountingExportID++;
+                Utils.WriteLog("BackEnd BEGIN TRANSACTION Close - (" + vAccountingExportID.ToString() + ") " + pDateCreated.ToString(), Utils.LogType.Error, false);
 
                 // This call takes no vTrans, so its work is outside this transaction. Returning
                 // here also leaves vTrans open and not rolled back; it is only disposed with

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using BelraBex;
+
+namespace Examples
+{
+    /// <summary>One short command per library, each calling its real classes on a little input.</summary>
+    class Program
+    {
+        static readonly Dictionary<string, Action> mCommands = new Dictionary<string, Action>
+        {
+            { "belrabex", BelraBexExample },
+        };
+
+        static int Main(string[] args)
+        {
+            if (args.Length != 1 || !mCommands.ContainsKey(args[0]))
+            {
+                Console.WriteLine("usage: Examples.exe " + string.Join("|", mCommands.Keys));
+                return 1;
+            }
+            mCommands[args[0]]();
+            return 0;
+        }
+
+        /// <summary>A recipe lock taken by one user and seen by another; a selling option saved.</summary>
+        static void BelraBexExample()
+        {
+            GarletorOpenRecipes.RemoveAllRecipes();
+            GarletorOpenRecipes.RecipeExist(42, -1, false, 1);
+            int vHolder = GarletorOpenRecipes.GetUserID(42, 2);
+            Console.WriteLine("Recipe 42 is open by user " + vHolder + "; locked for user 2: " + GarletorOpenRecipes.RecipeExist(42, vHolder, false, 2));
+
+            SellingOptions vOption = new SellingOptions { Comment = "No ice", IsActive = true, Price = 1.5m, Quantity = 1 };
+            vOption.Save();
+            Console.WriteLine("Selling option " + vOption.CommentID + " saved; options in the cache: " + GarletorCache.SellingOptions.Count);
+        }
+    }
+}
