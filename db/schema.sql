@@ -47,3 +47,14 @@ CREATE TABLE SdlGoodsReceivedHeader (
 CREATE TABLE SdlAccountingExports (
     AccountingExportID INT NOT NULL PRIMARY KEY, DateClosed DATETIME, UserID INT, OpenBalance DECIMAL(18,2),
     Sales DECIMAL(18,2), Payments DECIMAL(18,2), Expenses DECIMAL(18,2), CloseBalance DECIMAL(18,2));
+
+-- 001_DorraVan: the titles the contact import adds, and the revenue projections it imports.
+CREATE TABLE SdlTitles (TitleID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlRevenue (
+    RevenueID INT NOT NULL PRIMARY KEY, RevenueDate DATETIME,
+    ConfirmedAmount1 DECIMAL(18,2), ConfirmedAmount2 DECIMAL(18,2), ConfirmedAmount3 DECIMAL(18,2), ConfirmedAmount4 DECIMAL(18,2),
+    ConfirmedAmount5 DECIMAL(18,2), ConfirmedAmount6 DECIMAL(18,2), ConfirmedAmount7 DECIMAL(18,2), ConfirmedAmount8 DECIMAL(18,2),
+    ConfirmedAmount9 DECIMAL(18,2), ConfirmedAmount10 DECIMAL(18,2), ConfirmedAmount11 DECIMAL(18,2), ConfirmedAmount12 DECIMAL(18,2),
+    ProvisionalAmount1 DECIMAL(18,2), ProvisionalAmount2 DECIMAL(18,2), ProvisionalAmount3 DECIMAL(18,2), ProvisionalAmount4 DECIMAL(18,2),
+    ProvisionalAmount5 DECIMAL(18,2), ProvisionalAmount6 DECIMAL(18,2), ProvisionalAmount7 DECIMAL(18,2), ProvisionalAmount8 DECIMAL(18,2),
+    ProvisionalAmount9 DECIMAL(18,2), ProvisionalAmount10 DECIMAL(18,2), ProvisionalAmount11 DECIMAL(18,2), ProvisionalAmount12 DECIMAL(18,2));

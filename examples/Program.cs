@@ -10,6 +10,7 @@ namespace Examples
         static readonly Dictionary<string, Action> mCommands = new Dictionary<string, Action>
         {
             { "belrabex", BelraBexExample },
+            { "dorravan", DorraVanExample },
         };
 
         static int Main(string[] args)
@@ -34,6 +35,20 @@ namespace Examples
             SellingOptions vOption = new SellingOptions { Comment = "No ice", IsActive = true, Price = 1.5m, Quantity = 1 };
             vOption.Save();
             Console.WriteLine("Selling option " + vOption.CommentID + " saved; options in the cache: " + GarletorCache.SellingOptions.Count);
+        }
+
+        /// <summary>A small report built with DorraVan's Excel wrapper, saved, and a cell read back.</summary>
+        static void DorraVanExample()
+        {
+            DorraVan.ClosedXML vReport = new DorraVan.ClosedXML("Bar sales");
+            int vRow = vReport.setHeader("Bar sales", DateTime.Today.ToString("dd/MM/yyyy"));
+            vReport.setCellValue(vRow, 1, "Beer");
+            vReport.setCellValue(vRow, 2, 12);
+            vReport.setCellValue(vRow + 1, 1, "Wine");
+            vReport.setCellValue(vRow + 1, 2, 30);
+            vReport.setCellSumFormula(vRow + 2, 2, vRow, 2, vRow + 1, 2);
+            vReport.setRowFontBold(vRow + 2);
+            Console.WriteLine("Report saved as " + vReport.SaveExcel() + "; cell B" + vRow + " holds " + vReport.getCellText(vRow, 2));
         }
     }
 }

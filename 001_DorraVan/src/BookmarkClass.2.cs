@@ -6,7 +6,7 @@ using SdlBase;
 
 namespace DorraVan
 {
-    public class BookmarkClass
+    public partial class BookmarkClass
     {
         /// <summary>
         /// Fills every bookmark in the active document whose name matches a case below and returns

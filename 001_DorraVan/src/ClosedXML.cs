@@ -706,7 +706,7 @@ namespace DorraVan
                     }
 
                     //START FROM ROW NUMBER 2 AS THE FIRST ROW IS THE HEADER ROW
-                    for (int i = 2; i < dt.Rows.Count; i++)
+                    for (int i = 1; i < dt.Rows.Count; i++)
                     {
                         SdhProduct lProduct = null;
                         // The total is counted once, on the first pass, so the wait label can show
@@ -715,7 +715,7 @@ namespace DorraVan
                         if (lNumOfRows == 0)
                         {
                             //START FROM ROW NUMBER 2 AS THE FIRST ROW IS THE HEADER ROW
-                            for (int k = 2; k < dt.Rows.Count; k++)
+                            for (int k = 1; k < dt.Rows.Count; k++)
                             {
                                 //cHECK IF THE PRODUCT NAME IS NOT EMPTY
                                 if (!string.IsNullOrEmpty(getValue(dt.Rows[k].ItemArray[0])))
@@ -1620,8 +1620,7 @@ namespace DorraVan
             string mTemp = "";
             if (pRow > 0 && pCol > 0)
             {
-                // The cell's ToString is used here, while getCellText reads the value.
-                mTemp = mWorkSheet.Cell(pRow, pCol).ToString();
+                mTemp = mWorkSheet.Cell(pRow, pCol).Value.ToString();
             }
             return mTemp;
         }

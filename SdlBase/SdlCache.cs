@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using SdlBase.SemperWCF;
+
+namespace SdlBase
+{
+    /// <summary>
+    /// What the desktop side keeps of the service's look-ups: each list is loaded from
+    /// SdlDB.DBServer when first asked for and kept until it is set again (null reloads it). The
+    /// active venue's settings are read from the service each time.
+    /// </summary>
+    public static class SdlCache
+    {
+        private static List<SdhProduct> mProducts;
+        private static List<SdhProductType> mProductTypes;
+        private static List<SubCategory> mSubCategories;
+        private static List<ProductVolume> mProductVolumes;
+        private static List<ProductWeight> mProductWeights;
+        private static List<SdhRateName> mRateNames;
+        private static List<SdlCountry> mCountries;
+        private static List<SdlAccount> mAccounts;
+        private static SdlLookup mLuLookupTitlesActive;
+
+        /// <summary>The user signed in on this terminal.</summary>
+        public static int ActiveUserID { get; set; }
+
+        public static int ActiveVenueID { get { return SdlDB.DBServer.GetActiveVenue().VenueID; } }
+        public static string ActiveVenueName { get { return SdlDB.DBServer.GetActiveVenue().Name; } }
+        public static string ActiveVenueCurrencySymbol { get { return SdlDB.DBServer.GetActiveVenue().CurrencySymbol; } }
+        public static int ActiveVenueDefaultRateNameID { get { return SdlDB.DBServer.GetActiveVenue().DefaultRateNameID; } }
+
+        public static List<SdhProduct> Products
+        {
+            get { return mProducts ?? (mProducts = SdlDB.DBServer.LoadAllProducts()); }
+            set { mProducts = value; }
+        }
+
+        public static List<SdhProductType> ProductTypes
+        {
+            get { return mProductTypes ?? (mProductTypes = SdlDB.DBServer.LoadAllProductTypes1()); }
+            set { mProductTypes = value; }
+        }
+
+        public static List<SubCategory> SubCategories
+        {
+            get { return mSubCategories ?? (mSubCategories = SdlDB.DBServer.LoadAllSubCategories()); }
+            set { mSubCategories = value; }
+        }
+
+        public static List<ProductVolume> ProductVolumes
+        {
+            get { return mProductVolumes ?? (mProductVolumes = SdlDB.DBServer.LoadAllProductVolumes()); }
+            set { mProductVolumes = value; }
+        }
+
+        public static List<ProductWeight> ProductWeights
+        {
+            get { return mProductWeights ?? (mProductWeights = SdlDB.DBServer.LoadAllProductWeights()); }
+            set { mProductWeights = value; }
+        }
+
+        public static List<SdhRateName> RateNames
+        {
+            get { return mRateNames ?? (mRateNames = SdlDB.DBServer.LoadAllRateNames()); }
+            set { mRateNames = value; }
+        }
+
+        public static List<SdlCountry> Countries
+        {
+            get { return mCountries ?? (mCountries = SdlDB.DBServer.LoadAllCountries()); }
+            set { mCountries = value; }
+        }
+
+        public static List<SdlAccount> Accounts
+        {
+            get { return mAccounts ?? (mAccounts = SdlDB.DBServer.LoadAllAccounts()); }
+            set { mAccounts = value; }
+        }
+
+        /// <summary>The active titles, as a look-up.</summary>
+        public static SdlLookup LuLookupTitlesActive
+        {
+            get { return mLuLookupTitlesActive ?? (mLuLookupTitlesActive = SdlDB.DBServer.LoadTitles(true)); }
+            set { mLuLookupTitlesActive = value; }
+        }
+
+        /// <summary>The ID of the product with this name, or -1 when there is none.</summary>
+        public static int GetProductID(string pProductName)
+        {
+            SdhProduct lProduct = Products.Find(p => p.Name == pProductName);
+            return lProduct == null ? -1 : lProduct.ProductID;
+        }
+
+        /// <summary>Drops every list, so that each is loaded again from the service.</summary>
+        internal static void Reset()
+        {
+            mProducts = null;
+            mProductTypes = null;
+            mSubCategories = null;
+            mProductVolumes = null;
+            mProductWeights = null;
+            mRateNames = null;
+            mCountries = null;
+            mAccounts = null;
+            mLuLookupTitlesActive = null;
+        }
+    }
+}

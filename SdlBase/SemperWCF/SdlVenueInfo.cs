@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace SdlBase.SemperWCF
+{
+    /// <summary>The active venue's settings.</summary>
+    public class SdlVenueInfo
+    {
+        public int VenueID { get; set; }
+        public string Name { get; set; }
+        public string CurrencySymbol { get; set; }
+        public int DefaultTitleID { get; set; }
+        public int DefaultRateNameID { get; set; }
+        /// <summary>Reports are saved with their sheets protected by SuperPassword.</summary>
+        public bool ProtectReports { get; set; }
+        public string SuperPassword { get; set; }
+    }
+}
