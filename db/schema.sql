@@ -14,10 +14,13 @@ CREATE TABLE SsSequences (TableName VARCHAR(100) NOT NULL PRIMARY KEY, NextValue
 CREATE TABLE SdlVenues (
     VenueID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), AccountID INT, ContactDatabaseName VARCHAR(100),
     VoucherHeader INT, VoucherHeaderNonTax INT, VoucherHeaderZeroTax INT, GiftVoucherExpenseTypeID INT,
-    MiscellaneousFees INT, BirdFeeExpenseTypeID INT);
+    MiscellaneousFees INT, BirdFeeExpenseTypeID INT,
+    AllocateSupervisorPaymentsToWaiter BOOL NOT NULL DEFAULT 0, DefaultRateNameID INT, ESDDeviceID INT);
 CREATE TABLE SdlCountries (CountryID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), Code VARCHAR(10));
-CREATE TABLE SdlExpenseTypes (ExpenseTypeID INT NOT NULL PRIMARY KEY, Description VARCHAR(200), ShowRefund BOOL NOT NULL DEFAULT 0);
-CREATE TABLE SdlTaxes (TaxID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), Percentage DECIMAL(18,4), TaxTypeID INT, LongTaxTypeID INT);
+CREATE TABLE SdlExpenseTypes (ExpenseTypeID INT NOT NULL PRIMARY KEY, Description VARCHAR(200), ShowRefund BOOL NOT NULL DEFAULT 0,
+    IsTaxable BOOL NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlTaxes (TaxID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), Percentage DECIMAL(18,4), TaxTypeID INT, LongTaxTypeID INT,
+    IsActive BOOL NOT NULL DEFAULT 1);
 
 -- Recipe locks, payout reasons and POS selling options.
 CREATE TABLE SsOpenRecipes (OpenRecipeID INT NOT NULL PRIMARY KEY, RecipeID INT, UserID INT);
@@ -27,13 +30,27 @@ CREATE TABLE GarletorPOSComments (
     Price DECIMAL(18,2), Quantity INT NOT NULL DEFAULT 0, GroupID INT, ProductID INT, OnlineModifierDescription VARCHAR(200));
 
 -- The ledger: reservations, transactions, invoices and their links, goods received, closes.
-CREATE TABLE SdReservations (ReservationID INT NOT NULL PRIMARY KEY, IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdReservations (ReservationID INT NOT NULL PRIMARY KEY, IsActive BOOL NOT NULL DEFAULT 1, ProductID INT, ContactID INT,
+    ReservationStatusID INT);
 CREATE TABLE SdTransactions (
     TransactionID INT NOT NULL PRIMARY KEY, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, Pastel_ExportID INT,
     Cancel_TransactionID INT, PaymentTypeID INT, ExpenseTypeID INT, DateEffective DATETIME, BankDate DATETIME,
     DateCreated DATETIME, AccountID INT, ReservationID INT, ContactID INT, CreditNote_InvoiceID INT, PosTabID INT,
     Tax1ID INT, Tax1 DECIMAL(18,2) NOT NULL DEFAULT 0, Tax1Perc DECIMAL(18,4) NOT NULL DEFAULT 0,
-    IsLongStay BOOL NOT NULL DEFAULT 0, TaxTypeID INT);
+    IsLongStay BOOL NOT NULL DEFAULT 0, TaxTypeID INT,
+    TransactionType TINYINT UNSIGNED NOT NULL DEFAULT 0, UserID INT, Comments VARCHAR(500), POSComment VARCHAR(2000),
+    Quantity SMALLINT NOT NULL DEFAULT 1, UnitPrice DECIMAL(18,2) NOT NULL DEFAULT 0, AmountInclLevies DECIMAL(18,2) NOT NULL DEFAULT 0,
+    CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0, CashChangeAmount DECIMAL(18,2) NOT NULL DEFAULT 0, PromotionalValue DECIMAL(18,2) NOT NULL DEFAULT 0,
+    TaxLabel VARCHAR(50), PaymentDeviceID INT, CreditCardReference VARCHAR(100), IsExpense BOOL NOT NULL DEFAULT 0, IsCashSale BOOL NOT NULL DEFAULT 0,
+    LevyID INT, LevySource_TransactionID INT, ProductID INT, CategoryID INT, SubCategoryID INT, Barcode VARCHAR(50),
+    POSTerminalID VARCHAR(50), TerminalID VARCHAR(50), IsPOSPrinted BOOL NOT NULL DEFAULT 0, IsPOSDouble BOOL NOT NULL DEFAULT 0,
+    Tip_UserID INT, Tip_AccountID INT, ChargedByUserID INT, RateNameID INT, PackageID INT,
+    ReturnedType TINYINT UNSIGNED NOT NULL DEFAULT 0, ReturnedDate DATETIME, ReturnedReason VARCHAR(200),
+    StorageAreaID INT, SalesDepartmentID INT, Room_ProductID INT, Modifier_TransactionID INT, ModifierExpenseTranID INT,
+    ModifierRuleID INT, PosRateRuleID INT, POSRateRuleLinkID INT, PosRateRuleApplied BOOL NOT NULL DEFAULT 0,
+    HasBeenPlated BOOL NOT NULL DEFAULT 0, ProcessMessage VARCHAR(500), StockUpdated BOOL NOT NULL DEFAULT 0,
+    StockExcluded BOOL NOT NULL DEFAULT 0, IsStockProcessed BOOL NOT NULL DEFAULT 0, IsTransferred BOOL NOT NULL DEFAULT 0,
+    IsPrePaid BOOL NOT NULL DEFAULT 0, FolioTag VARCHAR(10), OriginalReservationID INT, RecipeCredit_TransactionID INT);
 CREATE TABLE SdInvoices (
     InvoiceID INT NOT NULL PRIMARY KEY, Pastel_ExportID INT, IssueDate DATETIME, ReservationID INT, AccountID INT,
     ContactID INT, IsCancelled BOOL NOT NULL DEFAULT 0, UserID INT);
@@ -47,3 +64,45 @@ CREATE TABLE SdlGoodsReceivedHeader (
 CREATE TABLE SdlAccountingExports (
     AccountingExportID INT NOT NULL PRIMARY KEY, DateClosed DATETIME, UserID INT, OpenBalance DECIMAL(18,2),
     Sales DECIMAL(18,2), Payments DECIMAL(18,2), Expenses DECIMAL(18,2), CloseBalance DECIMAL(18,2));
+
+-- 007 StandalonePOS: tabs, products and their types, rates, taxes of product and expense types,
+-- payment types and devices, users, stock, recipes, terminals and the POS logs.
+CREATE TABLE SdPosTabs (
+    PosTabID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), UserID INT, ExternalAccountID INT, ExternalReservationID INT,
+    CNOrigPosTabID INT, IsClosed BOOL NOT NULL DEFAULT 0, DateClosed DATETIME, SeparatorIndexes VARCHAR(500));
+CREATE TABLE SdPosActivityLog (PosTabID INT, UserID INT, DateCreated DATETIME, Activity VARCHAR(2000));
+CREATE TABLE SdTransactionLog (TransactionID INT, UserID INT, SupervisorUserID INT, DateCreated DATETIME, Reason VARCHAR(500));
+CREATE TABLE SdlUsers (UserID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(100), Lastname VARCHAR(100));
+CREATE TABLE SdlProductTypes (ProductTypeID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), PlateControl BOOL NOT NULL DEFAULT 0,
+    IsNonAccommodation BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlProducts (
+    ProductID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), Description VARCHAR(500), ProductTypeID INT, SellingOptions VARCHAR(500),
+    IsRecipe BOOL NOT NULL DEFAULT 0, IsStockItem BOOL NOT NULL DEFAULT 0, IsSmallProduct BOOL NOT NULL DEFAULT 0,
+    IsBulkProduct BOOL NOT NULL DEFAULT 0, SalesQuantity DECIMAL(18,4) NOT NULL DEFAULT 0, MeasurementTypeID INT,
+    CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SxProductTypeTax (ProductTypeID INT NOT NULL, TaxID INT NOT NULL);
+CREATE TABLE SxExpenseTypeTax (ExpenseTypeID INT NOT NULL, TaxID INT NOT NULL);
+CREATE TABLE SdlPaymentTypes (PaymentTypeID INT NOT NULL PRIMARY KEY, Description VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlPaymentDevices (DeviceID INT NOT NULL PRIMARY KEY, DeviceTypeID INT, IPAddress VARCHAR(100), Port INT);
+CREATE TABLE SdlRateNames (RateNameID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), IsPackage BOOL NOT NULL DEFAULT 0);
+-- A month's daily rates: Unit and the per-person columns are comma lists of the day prices.
+CREATE TABLE SdMonthRates (
+    RateNameID INT, ProductID INT, ProductTypeID INT, MonthVal INT, YearVal INT, RateType INT, IsActive BOOL NOT NULL DEFAULT 1,
+    Unit VARCHAR(1000), Adultpp VARCHAR(1000), Child1pp VARCHAR(1000), Child2pp VARCHAR(1000), Child3pp VARCHAR(1000));
+CREATE TABLE SdStockOnHand (ProductID INT NOT NULL, StorageAreaID INT NOT NULL, Quantity DECIMAL(18,4) NOT NULL DEFAULT 0,
+    PRIMARY KEY (ProductID, StorageAreaID));
+CREATE TABLE SdStockMovements (
+    ProductID INT, StorageAreaID INT, Quantity DECIMAL(18,4), CostPrice DECIMAL(18,4), UserID INT, TransactionID INT,
+    Reference VARCHAR(200), Comment VARCHAR(500), DateCreated DATETIME);
+CREATE TABLE SdStockLoss (
+    StockLossID INT NOT NULL PRIMARY KEY, TransactionID INT, ProductID INT, StorageAreaID INT, SalesDepartmentID INT, PosTabID INT,
+    Quantity DECIMAL(18,4), Reason VARCHAR(500), DateCreated DATETIME);
+-- A recipe's ingredients (RecipeID is the recipe's ProductID) and the cost of each when a recipe line was charged.
+CREATE TABLE SdlRecipeProducts (RecipeID INT NOT NULL, ProductID INT NOT NULL, Quantity DECIMAL(18,4) NOT NULL DEFAULT 0,
+    DateFrom DATETIME, DateTo DATETIME);
+CREATE TABLE SxRecipeTransactionCost (TransactionID INT NOT NULL, ProductID INT NOT NULL, CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0);
+CREATE TABLE SxTerminalCategories (TerminalID INT NOT NULL, CategoryID INT NOT NULL, StorageAreaID INT, PrinterID INT);
+
+USE suite_contacts;
+CREATE TABLE SdAccounts (AccountID INT NOT NULL PRIMARY KEY, Name VARCHAR(200));
+CREATE TABLE SdContacts (ContactID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(100), Lastname VARCHAR(100));

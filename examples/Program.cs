@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using BelraBex;
+using BelraBex.Structs;
+using StandalonePOS;
 
 namespace Examples
 {
@@ -10,6 +12,7 @@ namespace Examples
         static readonly Dictionary<string, Action> mCommands = new Dictionary<string, Action>
         {
             { "belrabex", BelraBexExample },
+            { "standalonepos", StandalonePOSExample },
         };
 
         static int Main(string[] args)
@@ -34,6 +37,16 @@ namespace Examples
             SellingOptions vOption = new SellingOptions { Comment = "No ice", IsActive = true, Price = 1.5m, Quantity = 1 };
             vOption.Save();
             Console.WriteLine("Selling option " + vOption.CommentID + " saved; options in the cache: " + GarletorCache.SellingOptions.Count);
+        }
+
+        /// <summary>Two coffees charged to POS tab 1, paid in cash with change, and the tab listed.</summary>
+        static void StandalonePOSExample()
+        {
+            Transactions.ChargePOSTransactionProduct(new Transactions.POSProductChargeStruct { ProductID = 10, Qty = 2, Price = 7, PosTabID = 1, Product = new SdhProduct { Description = "Coffee" },
+                TranComment = "*Oat milk\n", ModifierList = new List<Transactions.ModifierDetailsStruct>(), Terminal = new Terminal.POSTerminal { TerminalNo = "T1" }, ActiveUserID = 1 });
+            Transactions.AddPOSPayment(new POSPaymentStruct { Tendered = 10, Change = 3, PaymentTypeID = 1, PosTabID = 1, PosTerminalID = "T1" }, 1);
+            foreach (Transactions.Transaction vLine in Transactions.GetTransactions(1, false, null))
+                Console.WriteLine(vLine.Description.PadRight(12) + (vLine.TransactionID > 0 ? vLine.Quantity + " x " + vLine.UnitPrice.ToString("0.00") + " = " + vLine.Total.ToString("0.00") : ""));
         }
     }
 }

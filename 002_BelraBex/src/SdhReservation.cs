@@ -66,6 +66,20 @@ namespace BelraBex
             }
         }
 
+        /// <summary>The name of the reservation's guest (its contact in the shared contact database), "" when none.</summary>
+        public static string GetGuestName(int pReservationID)
+        {
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand("SELECT C.Firstname,C.Lastname FROM SdReservations R JOIN " + SdlCache.GetSharedTableName("SdContacts") + " C ON C.ContactID=R.ContactID WHERE R.ReservationID=@ReservationID", null);
+                database.AddParameter("@ReservationID", DbType.Int32, pReservationID, ParameterDirection.Input);
+                using (DbDataReader _reader = database.ExecuteReader())
+                {
+                    return _reader.Read() ? (database.SQLGetString(_reader, 0) + " " + database.SQLGetString(_reader, 1)).Trim() : "";
+                }
+            }
+        }
+
         private static object idParameter(int pID)
         {
             return pID > 0 ? (object)pID : DBNull.Value;

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using System.Linq;
+using BelraBex.Enums;
+using BelraBex.Structs;
 using DatabaseHandlers.DatabaseInterface;
 using SPMS2CRS;
 
@@ -16,6 +19,11 @@ namespace BelraBex
         private static SdlVenue mActiveVenue;
         private static List<SellingOptions> mSellingOptions;
         private static List<SdlCountry> mCountries;
+        private static List<SdlExpenseType> mExpenseTypes;
+        private static List<SdlPaymentType> mPaymentTypes;
+        private static List<SdhProduct> mProducts;
+        private static List<PaymentDevice> mPaymentDevices;
+        private static List<SocketConnection> mSocketConnections;
 
         public static SdlVenue ActiveVenue
         {
@@ -40,6 +48,160 @@ namespace BelraBex
         {
             get { return mCountries ?? (mCountries = loadCountries()); }
             set { mCountries = value; }
+        }
+
+        public static List<SdlExpenseType> ExpenseTypes
+        {
+            get { return mExpenseTypes ?? (mExpenseTypes = SdlExpenseTypes.LoadAll(true)); }
+            set { mExpenseTypes = value; }
+        }
+
+        public static List<SdlPaymentType> PaymentTypes
+        {
+            get { return mPaymentTypes ?? (mPaymentTypes = SdlPaymentTypes.LoadAll(true)); }
+            set { mPaymentTypes = value; }
+        }
+
+        public static List<SdhProduct> Products
+        {
+            get { return mProducts ?? (mProducts = SdhProducts.LoadAll(true)); }
+            set { mProducts = value; }
+        }
+
+        /// <summary>The card payment terminals (SdlPaymentDevices).</summary>
+        public static List<PaymentDevice> PaymentDevices
+        {
+            get { return mPaymentDevices ?? (mPaymentDevices = loadPaymentDevices()); }
+            set { mPaymentDevices = value; }
+        }
+
+        /// <summary>The connections to the terminals that work over a socket, opened when first asked for.</summary>
+        public static List<SocketConnection> SocketConnections
+        {
+            get { return mSocketConnections ?? (mSocketConnections = PaymentDevices.Where(d => d.DeviceTypeID == (int)PaymentDeviceTypes.SOCKET).Select(d => new SocketConnection(d)).ToList()); }
+            set { mSocketConnections = value; }
+        }
+
+        /// <summary>The venue's interface settings (the ESD device is a venue setting).</summary>
+        public static SdlVenue Interfaces { get { return ActiveVenue; } }
+
+        /// <summary>The name of a table of the shared contact database, as a query can name it.</summary>
+        public static string GetSharedTableName(string pTableName)
+        {
+            return ActiveVenue.ContactDatabaseName + "." + pTableName;
+        }
+
+        public static string GetPaymentTypeDescription(int pPaymentTypeID)
+        {
+            SdlPaymentType _type = PaymentTypes.FirstOrDefault(t => t.PaymentTypeID == pPaymentTypeID);
+            return _type != null ? _type.Description : "";
+        }
+
+        public static string GetExpenseTypeDescription(int pExpenseTypeID)
+        {
+            SdlExpenseType _type = ExpenseTypes.FirstOrDefault(t => t.ExpenseTypeID == pExpenseTypeID);
+            return _type != null ? _type.Description : "";
+        }
+
+        /// <summary>The taxes of an expense type, in tax order.</summary>
+        public static List<TaxInfo> GetExpenseTaxInfos(int pExpenseTypeID)
+        {
+            return SdhTaxes.LoadTaxInfos("SxExpenseTypeTax", "ExpenseTypeID", pExpenseTypeID);
+        }
+
+        /// <summary>
+        /// The tax contained in a tax-inclusive amount, to the cent: 115.00 at 15 % holds 15.00.
+        /// An unknown tax gives 0.
+        /// </summary>
+        public static decimal CalculateTax(decimal pAmount, int pTaxID)
+        {
+            decimal _percentage;
+            string _name;
+            if (!SdhTaxes.GetTax(pTaxID, out _percentage, out _name))
+                return 0;
+            return Math.Round(pAmount * _percentage / (100 + _percentage), 2, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>
+        /// The tax contained in a tax-inclusive amount, with the tax's name as the label (kept when
+        /// the tax is unknown); the line is taxed as a long stay when pLongStay says so.
+        /// </summary>
+        public static decimal CalculateTax(out bool pIsLongStay, decimal pAmount, int pTaxID, int pProductID, DateTime pDate, ref string pTaxLabel, int pQuantity, bool pLongStay, int pRateNameID)
+        {
+            decimal _percentage;
+            string _name;
+            pIsLongStay = pLongStay;
+            if (SdhTaxes.GetTax(pTaxID, out _percentage, out _name))
+                pTaxLabel = _name;
+            return CalculateTax(pAmount, pTaxID);
+        }
+
+        public static string GetUserFirstLastName(int pUserID)
+        {
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand("SELECT Firstname,Lastname FROM SdlUsers WHERE UserID=@UserID", null);
+                database.AddParameter("@UserID", DbType.Int32, pUserID, ParameterDirection.Input);
+                using (DbDataReader _reader = database.ExecuteReader())
+                {
+                    return _reader.Read() ? (database.SQLGetString(_reader, 0) + " " + database.SQLGetString(_reader, 1)).Trim() : "";
+                }
+            }
+        }
+
+        /// <summary>The product, or null when there is none with the ID.</summary>
+        public static SdhProduct GetProduct(int pProductID)
+        {
+            return Products.FirstOrDefault(p => p.ProductID == pProductID);
+        }
+
+        public static int GetProductTypeID(int pProductID)
+        {
+            SdhProduct _product = GetProduct(pProductID);
+            return _product != null ? _product.ProductTypeID : -1;
+        }
+
+        /// <summary>False only for a product whose type is accommodation.</summary>
+        public static bool IsNonAccommodation(int pProductID)
+        {
+            return SBase.Utils.CountRows("SdlProducts P JOIN SdlProductTypes T ON T.ProductTypeID=P.ProductTypeID", pProductID, "WHERE P.ProductID=@ProductID AND T.IsNonAccommodation=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false), "@ProductID") == 0;
+        }
+
+        /// <summary>The device type (PaymentDeviceTypes) of a card terminal, 0 for no such terminal.</summary>
+        public static int GetPaymentDeviceType(int pDeviceID)
+        {
+            return PaymentDevices.FirstOrDefault(d => d.DeviceID == pDeviceID).DeviceTypeID;
+        }
+
+        public static void RestartSocketConection(SocketConnection pConnection)
+        {
+            pConnection.Connect();
+        }
+
+        /// <summary>Runs the SQL and gives each result set as a table (none for a statement that returns no rows).</summary>
+        public static DataSet GetDataSet(string pSQL)
+        {
+            DataSet _set = new DataSet();
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand(pSQL, null);
+                using (DbDataReader _reader = database.ExecuteReader())
+                {
+                    while (!_reader.IsClosed)
+                    {
+                        if (_reader.FieldCount == 0)
+                        {
+                            if (!_reader.NextResult())
+                                break;
+                            continue;
+                        }
+                        DataTable _table = new DataTable();
+                        _table.Load(_reader);
+                        _set.Tables.Add(_table);
+                    }
+                }
+            }
+            return _set;
         }
 
         /// <summary>The client of the undesirables register's web service.</summary>
@@ -67,6 +229,21 @@ namespace BelraBex
                 }
             }
             return _countries;
+        }
+
+        private static List<PaymentDevice> loadPaymentDevices()
+        {
+            List<PaymentDevice> _devices = new List<PaymentDevice>();
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand("SELECT DeviceID,DeviceTypeID,IPAddress,Port FROM SdlPaymentDevices", null);
+                using (DbDataReader _reader = database.ExecuteReader())
+                {
+                    while (_reader.Read())
+                        _devices.Add(new PaymentDevice { DeviceID = database.SQLGetId(_reader, 0), DeviceTypeID = database.SQLGetId(_reader, 1), IPAddress = database.SQLGetString(_reader, 2), Port = database.SQLGetId(_reader, 3) });
+                }
+            }
+            return _devices;
         }
     }
 

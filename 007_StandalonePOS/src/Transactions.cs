@@ -103,7 +103,7 @@ namespace StandalonePOS
                     ",SUM(UnitPrice) " +
                     ",SUM(Amount) " +
                     ",(CASE WHEN SdTransactions.AccountID IS NOT NULL OR (((SELECT SdPosTabs.ExternalAccountID FROM SdPosTabs WHERE SdPosTabs.PosTabID=@PosTabID) IS NOT NULL)) "+
-                    " THEN (SELECT A.Name FROM " +shrAccountTableName+ " A (NOLOCK) WHERE A.AccountID=SdTransactions.AccountID OR ((SELECT SdPosTabs.ExternalAccountID FROM SdPosTabs WHERE SdPosTabs.PosTabID=@PosTabID) IS NOT NULL)) END) AS AccountName " +
+                    " THEN (SELECT A.Name FROM " +shrAccountTableName+ " A (NOLOCK) WHERE A.AccountID=SdTransactions.AccountID) END) AS AccountName " +
                     ",(SELECT Name FROM SdPosTabs WHERE SdPosTabs.PosTabID=@PosTabID)  AS PosTabName "+  
                     ",PosRateRuleApplied " +
                     "FROM SdTransactions (NOLOCK) WHERE (ReservationID IS NOT NULL OR ((SELECT SdPosTabs.ExternalReservationID FROM SdPosTabs WHERE SdPosTabs.PosTabID=@PosTabID) IS NOT NULL)) AND PosTabID=@PosTabID "+
@@ -139,7 +139,7 @@ namespace StandalonePOS
             using (IDatabase idb = DatabaseHandler.GetDatabaseHandler(""))
             {
                 idb.CreateCommand(sql);
-                idb.AddParameter("@PosTabID", DbType.Int16, pPosTabID, ParameterDirection.Input);
+                idb.AddParameter("@PosTabID", DbType.Int32, pPosTabID, ParameterDirection.Input);
 
                 using (DbDataReader dr = idb.ExecuteReader())
                 {           
@@ -855,7 +855,7 @@ namespace StandalonePOS
                                             if (pUpdateStock)
                                                 SdhProduct.UpdateStockOnHand(tran.ProductID, tran.StorageAreaID, tran_qty - tran.Quantity, tran_qty - tran.Quantity, false, pActiveUserID, 0, "", "", -1);
                                             else
-                                                BelraBex.StockLoss.Save(tran.TransactionID, tran.ProductID, tran.StorageAreaID, tran.SalesDepartmentID, tran.PosTabID, tran.Quantity, reason);
+                                                BelraBex.StockLoss.Save(tran.TransactionID, tran.ProductID, tran.StorageAreaID, tran.SalesDepartmentID, tran.PosTabID, tran_qty - tran.Quantity, reason);
                                         }
                                     }
                                 }
@@ -2164,7 +2164,7 @@ namespace StandalonePOS
                         string error = string.Empty;
                         if (SdlCache.SocketConnections != null && SdlCache.SocketConnections.Count > 0)
                         {
-                            for (int s = 0; s < SdlCache.SocketConnections.Count; s++)
+                            for (int s = 0; s < SdlCache.SocketConnections.Count && !res; s++)
                             {
                                 if (SdlCache.SocketConnections[s].DeviceID == pTran.PaymentDeviceID)
                                 {
@@ -2233,7 +2233,7 @@ namespace StandalonePOS
             }
             catch (Exception ex)
             {
-                throw new Exception("Could not update POS Table Name", ex);
+                throw new Exception("Could not update POS printed flags", ex);
             }
 
             return res;

@@ -1,0 +1,9 @@
+namespace BelraBex
+{
+    /// <summary>A payment type (SdlPaymentTypes): cash, card, voucher ...</summary>
+    public class SdlPaymentType
+    {
+        public int PaymentTypeID { get; set; }
+        public string Description { get; set; }
+    }
+}
