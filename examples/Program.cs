@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using BelraBex;
+using BelraBex.Structs;
+using StandalonePOS;
 
 namespace Examples
 {
@@ -11,6 +13,7 @@ namespace Examples
         {
             { "belrabex", BelraBexExample },
             { "dorravan", DorraVanExample },
+            { "standalonepos", StandalonePOSExample },
         };
 
         static int Main(string[] args)
@@ -49,6 +52,16 @@ namespace Examples
             vReport.setCellSumFormula(vRow + 2, 2, vRow, 2, vRow + 1, 2);
             vReport.setRowFontBold(vRow + 2);
             Console.WriteLine("Report saved as " + vReport.SaveExcel() + "; cell B" + vRow + " holds " + vReport.getCellText(vRow, 2));
+        }
+
+        /// <summary>Two coffees charged to POS tab 1, paid in cash with change, and the tab listed.</summary>
+        static void StandalonePOSExample()
+        {
+            Transactions.ChargePOSTransactionProduct(new Transactions.POSProductChargeStruct { ProductID = 10, Qty = 2, Price = 7, PosTabID = 1, Product = new SdhProduct { Description = "Coffee" },
+                TranComment = "*Oat milk\n", ModifierList = new List<Transactions.ModifierDetailsStruct>(), Terminal = new Terminal.POSTerminal { TerminalNo = "T1" }, ActiveUserID = 1 });
+            Transactions.AddPOSPayment(new POSPaymentStruct { Tendered = 10, Change = 3, PaymentTypeID = 1, PosTabID = 1, PosTerminalID = "T1" }, 1);
+            foreach (Transactions.Transaction vLine in Transactions.GetTransactions(1, false, null))
+                Console.WriteLine(vLine.Description.PadRight(12) + (vLine.TransactionID > 0 ? vLine.Quantity + " x " + vLine.UnitPrice.ToString("0.00") + " = " + vLine.Total.ToString("0.00") : ""));
         }
     }
 }
