@@ -20,7 +20,7 @@ namespace BelraBex
             List<int> _productIDs = new List<int>();
             using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
             {
-                database.CreateCommand("SELECT ProductID FROM SdlRecipeProducts WHERE RecipeID=@RecipeID" + cValidAt + " ORDER BY ProductID", null);
+                database.CreateCommand("SELECT DISTINCT ProductID FROM SdlRecipeProducts WHERE RecipeID=@RecipeID" + cValidAt + " ORDER BY ProductID", null);
                 database.AddParameter("@RecipeID", DbType.Int32, pRecipeProductID, ParameterDirection.Input);
                 database.AddParameter("@Date", DbType.DateTime, pDate, ParameterDirection.Input);
                 using (DbDataReader _reader = database.ExecuteReader())

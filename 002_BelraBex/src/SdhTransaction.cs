@@ -269,8 +269,8 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Allocates the lines to a reservation (folio "Conf" or "Acc") with its contact or an
-        /// account; the contact defaults to the reservation's. The lines stay on their tab, or move
+        /// Allocates the lines to a reservation (folio "Conf" or "Acc") with a contact or an
+        /// account. The lines stay on their tab, or move
         /// to pPosTabID when it is above 0; pIsTransferred marks them as moved on.
         /// </summary>
         public static bool TransferPOSTrans(List<int> pTransactionIDs, int pContactID, int pAccountID, int pResID, int pActiveUserID, bool pIsTransferred, int pPosTabID, string pFolioTag)
@@ -284,7 +284,7 @@ namespace BelraBex
             return transfer(pTransactionIDs, -1, pAccountID, -1, pActiveUserID, pIsTransferred, pIsPrePaid, pPosTabID, pFolioTag);
         }
 
-        /// <summary>Allocates one line to a reservation and its contact.</summary>
+        /// <summary>Allocates one line to a reservation.</summary>
         public static bool TransferToReservation(int pTransactionID, int pResID, int pActiveUserID)
         {
             return transfer(new List<int> { pTransactionID }, -1, -1, pResID, pActiveUserID, false, false, -1, "");
@@ -365,8 +365,8 @@ namespace BelraBex
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID,AccountID=@AccountID,IsTransferred=@IsTransferred,IsPrePaid=@IsPrePaid,FolioTag=@FolioTag," +
-                        "ContactID=ISNULL(@ContactID,(SELECT R.ContactID FROM SdReservations R WHERE R.ReservationID=@ReservationID)),PosTabID=ISNULL(@PosTabID,PosTabID) " + _where, null);
+                    database.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID,AccountID=@AccountID,ContactID=@ContactID,IsTransferred=@IsTransferred," +
+                        "IsPrePaid=@IsPrePaid,FolioTag=@FolioTag,PosTabID=ISNULL(@PosTabID,PosTabID) " + _where, null);
                     database.AddParameter("@ReservationID", DbType.Int32, idParameter(pResID), ParameterDirection.Input);
                     database.AddParameter("@AccountID", DbType.Int32, idParameter(pAccountID), ParameterDirection.Input);
                     database.AddParameter("@IsTransferred", DbType.Boolean, pIsTransferred, ParameterDirection.Input);

@@ -1047,6 +1047,8 @@ namespace StandalonePOS
                     if (prod != null && prod.IsRecipe == false) //cannot do returns for recipes
                     {
                         tran.Amount = (-tran.Amount);
+                        tran.Tax1 = (-tran.Tax1);
+                        tran.UnitPrice = (-tran.UnitPrice);
                         tran.ReturnedType = ReturnedTypes.Returned;
                         tran.ReturnedDate = DateTime.Now;
                         tran.IsPOSPrinted = false;
@@ -1309,7 +1311,7 @@ namespace StandalonePOS
             }
             catch (Exception ex)
             {
-                throw new Exception("Could not do returns", ex);
+                throw new Exception("Could not add POS refund", ex);
             }
 
             return res;
@@ -1918,7 +1920,7 @@ namespace StandalonePOS
                     {
                         if (tran.Modifier_TransactionID > 0)
                         {
-                            List<SdhTransaction> mList = SdhTransaction.CancelModifierExpenseTransaction(tran.Modifier_TransactionID, "Cancelled (Unprocessed)", pActiveUserID);
+                            List<SdhTransaction> mList = SdhTransaction.CancelModifierExpenseTransaction(tran.Modifier_TransactionID, pReason, pSuperVisorUserID > 0 ? pSuperVisorUserID : pActiveUserID);
                             if (mList != null && mList.Count > 0)
                                 modTrans.AddRange(mList.ToArray());
                         }
@@ -2088,11 +2090,11 @@ namespace StandalonePOS
 
                     foreach (int recID in newProductIDList)
                     {
-                        moveUpList = moveUpList + 1;
                         // Ingredients are inserted after the sub-recipe's position only when not
                         // already in the list, and each is recorded with its parent recipe.
                         if (!productIDs.Contains(recID))
                         {
+                            moveUpList = moveUpList + 1;
                             RecipeProductStockStruct refStruct;
                             refStruct.RecipeID = recipeProduct.ProductID;
                             refStruct.ProductID = recID;
