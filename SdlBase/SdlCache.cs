@@ -84,6 +84,30 @@ namespace SdlBase
             set { mLuLookupTitlesActive = value; }
         }
 
+        public static string GetDefaultTaxName()
+        {
+            return SdlDB.DBServer.GetActiveVenue().DefaultTaxName;
+        }
+
+        /// <summary>Whether the product is a room; false for no product (an ID of 0 or less).</summary>
+        public static bool IsAccommodation(int pProductID)
+        {
+            SdhProduct lProduct = Products.Find(p => p.ProductID == pProductID);
+            return lProduct != null && lProduct.IsAccommodation;
+        }
+
+        public static string GetProductName(int pProductID)
+        {
+            SdhProduct lProduct = Products.Find(p => p.ProductID == pProductID);
+            return lProduct == null ? "" : lProduct.Name;
+        }
+
+        public static string GetProductDescription(int pProductID)
+        {
+            SdhProduct lProduct = Products.Find(p => p.ProductID == pProductID);
+            return lProduct == null ? "" : lProduct.Description;
+        }
+
         /// <summary>The ID of the product with this name, or -1 when there is none.</summary>
         public static int GetProductID(string pProductName)
         {

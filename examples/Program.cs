@@ -11,6 +11,7 @@ namespace Examples
         {
             { "belrabex", BelraBexExample },
             { "dorravan", DorraVanExample },
+            { "dorravan-word", DorraVanWordExample },
         };
 
         static int Main(string[] args)
@@ -49,6 +50,22 @@ namespace Examples
             vReport.setCellSumFormula(vRow + 2, 2, vRow, 2, vRow + 1, 2);
             vReport.setRowFontBold(vRow + 2);
             Console.WriteLine("Report saved as " + vReport.SaveExcel() + "; cell B" + vRow + " holds " + vReport.getCellText(vRow, 2));
+        }
+
+        /// <summary>An invoice template (in the Word stand-in) filled with two transactions, and its text printed.</summary>
+        static void DorraVanWordExample()
+        {
+            SdlBase.SdlDB.DBServer.GetActiveVenue().DefaultTaxName = "VAT";
+            Microsoft.Office.Interop.Word.Document vDocument = new Microsoft.Office.Interop.Word.Document("Invoice\r\r\r");
+            vDocument.Bookmarks.Add("TR_Hd", 8);
+            vDocument.Bookmarks.Add("TR_001", 9);
+            List<SdlBase.SemperWCF.SdhTransaction.sTransDispInfo> vTrans = new List<SdlBase.SemperWCF.SdhTransaction.sTransDispInfo>
+            {
+                new SdlBase.SemperWCF.SdhTransaction.sTransDispInfo { mProductID = 1, mDateEffectiveShort = "01/03/24", mDescription = "Room 1", mTax = 13.04m, mAmount = 100 },
+                new SdlBase.SemperWCF.SdhTransaction.sTransDispInfo { mLevyID = 2, mDateEffectiveShort = "01/03/24", mDescription = "Tourism levy", mAmount = 1 },
+            };
+            new DorraVan.BookmarkClass().LoadWordInvoiceBookMarks(new Microsoft.Office.Interop.Word.Application { ActiveDocument = vDocument }, vTrans, null);
+            Console.WriteLine(vDocument.Text.Replace("\r", Environment.NewLine));
         }
     }
 }

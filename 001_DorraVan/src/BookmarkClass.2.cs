@@ -224,6 +224,7 @@ namespace DorraVan
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
+                                    if (_bookMark.Name == "TR_001v5") { pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00") + Convert.ToChar(9)); }
                                     pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }

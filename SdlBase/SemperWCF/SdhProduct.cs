@@ -12,6 +12,8 @@ namespace SdlBase.SemperWCF
         public int ProductTypeID { get; set; }
         public int SubCategoryID { get; set; }
         public bool IsActive { get; set; }
+        /// <summary>A room, charged per night.</summary>
+        public bool IsAccommodation { get; set; }
         public bool IsStockItem { get; set; }
         public bool IsRecipe { get; set; }
         public bool IsBulkProduct { get; set; }

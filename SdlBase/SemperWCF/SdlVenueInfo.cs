@@ -9,6 +9,10 @@ namespace SdlBase.SemperWCF
         public int VenueID { get; set; }
         public string Name { get; set; }
         public string CurrencySymbol { get; set; }
+        /// <summary>The name of the venue's default tax, such as "VAT", heading tax columns.</summary>
+        public string DefaultTaxName { get; set; }
+        /// <summary>The address of the venue's online payment page that statements link to.</summary>
+        public string PaymentAddress { get; set; }
         public int DefaultTitleID { get; set; }
         public int DefaultRateNameID { get; set; }
         /// <summary>Reports are saved with their sheets protected by SuperPassword.</summary>

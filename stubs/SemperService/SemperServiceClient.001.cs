@@ -146,6 +146,23 @@ namespace SdlBase.SemperWCF
         public bool SaveSubCategory(ref SubCategory pSubCategory) { return save(SubCategories, pSubCategory, s => s.SubCategoryID, (s, id) => s.SubCategoryID = id); }
         public bool SaveRateName(ref SdhRateName pRateName) { return save(RateNames, pRateName, r => r.RateNameID, (r, id) => r.RateNameID = id); }
 
+        /// <summary>The first and last name of a reservation's main guest; "" for no such reservation.</summary>
+        public string GetGuestName(int pReservationID)
+        {
+            SdhReservation lRes = Reservations.Find(r => r.ReservationID == pReservationID);
+            SdlContact lContact = lRes == null ? null : Contacts.Find(c => c.ContactID == lRes.ContactID);
+            return lContact == null ? "" : (lContact.Firstname + " " + lContact.Lastname).Trim();
+        }
+
+        /// <summary>A contact's title (from SdlTitles) and surname, such as "Mrs Smith"; "" for no such contact.</summary>
+        public string GetContactTitleSurname(int pContactID)
+        {
+            SdlContact lContact = Contacts.Find(c => c.ContactID == pContactID);
+            if (lContact == null) { return ""; }
+            SdlLookupElement lTitle = LoadTitles(false).list.Find(t => t.ID == lContact.TitleID);
+            return ((lTitle == null ? "" : lTitle.name) + " " + lContact.Lastname).Trim();
+        }
+
         /// <summary>
         /// Links a saved contact to a reservation, which is saved later; the first contact becomes
         /// the main guest.
