@@ -14,6 +14,7 @@ namespace Examples
             { "belrabex", BelraBexExample },
             { "dorravan", DorraVanExample },
             { "standalonepos", StandalonePOSExample },
+            { "dorravan-word", DorraVanWordExample },
         };
 
         static int Main(string[] args)
@@ -62,6 +63,22 @@ namespace Examples
             Transactions.AddPOSPayment(new POSPaymentStruct { Tendered = 10, Change = 3, PaymentTypeID = 1, PosTabID = 1, PosTerminalID = "T1" }, 1);
             foreach (Transactions.Transaction vLine in Transactions.GetTransactions(1, false, null))
                 Console.WriteLine(vLine.Description.PadRight(12) + (vLine.TransactionID > 0 ? vLine.Quantity + " x " + vLine.UnitPrice.ToString("0.00") + " = " + vLine.Total.ToString("0.00") : ""));
+        }
+
+        /// <summary>An invoice template (in the Word stand-in) filled with two transactions, and its text printed.</summary>
+        static void DorraVanWordExample()
+        {
+            SdlBase.SdlDB.DBServer.GetActiveVenue().DefaultTaxName = "VAT";
+            Microsoft.Office.Interop.Word.Document vDocument = new Microsoft.Office.Interop.Word.Document("Invoice\r\r\r");
+            vDocument.Bookmarks.Add("TR_Hd", 8);
+            vDocument.Bookmarks.Add("TR_001", 9);
+            List<SdlBase.SemperWCF.SdhTransaction.sTransDispInfo> vTrans = new List<SdlBase.SemperWCF.SdhTransaction.sTransDispInfo>
+            {
+                new SdlBase.SemperWCF.SdhTransaction.sTransDispInfo { mProductID = 1, mDateEffectiveShort = "01/03/24", mDescription = "Room 1", mTax = 13.04m, mAmount = 100 },
+                new SdlBase.SemperWCF.SdhTransaction.sTransDispInfo { mLevyID = 2, mDateEffectiveShort = "01/03/24", mDescription = "Tourism levy", mAmount = 1 },
+            };
+            new DorraVan.BookmarkClass().LoadWordInvoiceBookMarks(new Microsoft.Office.Interop.Word.Application { ActiveDocument = vDocument }, vTrans, null);
+            Console.WriteLine(vDocument.Text.Replace("\r", Environment.NewLine));
         }
     }
 }
