@@ -103,6 +103,45 @@ namespace SdlBase
             mCountries = null;
             mAccounts = null;
             mLuLookupTitlesActive = null;
+            mReservationStatuses = null;
+        }
+
+        private static List<LordaliaWCF.SdlReservationStatus> mReservationStatuses;
+
+        public static List<LordaliaWCF.SdlReservationStatus> ReservationStatuses
+        {
+            get { return mReservationStatuses ?? (mReservationStatuses = SdlDB.DBServer.LoadAllReservationStatuses()); }
+            set { mReservationStatuses = value; }
+        }
+
+        /// <summary>The reports folder, ending in a separator; documents made on the fly go in its Temp folder.</summary>
+        public static string GetReportPath()
+        {
+            return SdlDB.DefaultReportsPath;
+        }
+
+        /// <summary>A contact's name as the desktop shows it: first name and surname.</summary>
+        public static string DisplayName(SdlContact pContact)
+        {
+            return (pContact.Firstname + " " + pContact.Lastname).Trim();
+        }
+
+        /// <summary>The name of the active venue's default tax, such as VAT.</summary>
+        public static string GetDefaultTaxName()
+        {
+            return SdlDB.DBServer.GetTaxName(SdlDB.DBServer.GetActiveVenue().DefaultTaxID);
+        }
+
+        /// <summary>The country with this ID, or null when there is none.</summary>
+        public static SdlCountry CountryGet(int pCountryID)
+        {
+            return Countries.Find(c => c.ID == pCountryID);
+        }
+
+        /// <summary>The reservation status with this ID, or null when there is none.</summary>
+        public static LordaliaWCF.SdlReservationStatus GetReservationStatus(int pReservationStatusID)
+        {
+            return ReservationStatuses.Find(s => s.ReservationStatusID == pReservationStatusID);
         }
     }
 }

@@ -77,5 +77,8 @@ namespace SdlBase
         {
             return DatabaseHandlers.DatabaseHandler.SQLBoolean(pValue);
         }
+
+        /// <summary>The application this desktop runs as, which the starting program sets.</summary>
+        public static LordaliaWCF.Enums.AppEnum CurrentApp { get; set; }
     }
 }

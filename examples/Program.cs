@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using BelraBex;
 
 namespace Examples
@@ -11,6 +13,7 @@ namespace Examples
         {
             { "belrabex", BelraBexExample },
             { "dorravan", DorraVanExample },
+            { "html", HtmlExample },
         };
 
         static int Main(string[] args)
@@ -49,6 +52,26 @@ namespace Examples
             vReport.setCellSumFormula(vRow + 2, 2, vRow, 2, vRow + 1, 2);
             vReport.setRowFontBold(vRow + 2);
             Console.WriteLine("Report saved as " + vReport.SaveExcel() + "; cell B" + vRow + " holds " + vReport.getCellText(vRow, 2));
+        }
+
+        /// <summary>A pro forma for a two-night stay, written as HTML and shown through iexplore.exe.</summary>
+        static void HtmlExample()
+        {
+            SdlBase.SemperWCF.SemperServiceClient vServer = SdlBase.SdlDB.DBServer;
+            vServer.Countries.Add(new SdlBase.SemperWCF.SdlCountry { ID = 1, Name = "South Africa" });
+            vServer.ActiveVenue.Name = "Harbour Lodge";
+            vServer.ActiveVenue.CurrencySymbol = "R";
+            vServer.ActiveVenue.AddressWorkAddress = "1 Quay Rd";
+            vServer.ActiveVenue.AddressWorkCntryID = 1;
+            vServer.ActiveVenue.ProFormaHeader = "Pro Forma Invoice";
+            SdlBase.LordaliaWCF.SdhReservation vRes = new SdlBase.LordaliaWCF.SdhReservation { ReservationID = 1, Adults = 2, DateArrival = DateTime.Today, DateDeparture = DateTime.Today.AddDays(2) };
+            List<SdlBase.LordaliaWCF.SdhTransaction> vTrans = new List<SdlBase.LordaliaWCF.SdhTransaction>
+            {
+                new SdlBase.LordaliaWCF.SdhTransaction { ProductID = 1, Description = "Sea room", Quantity = 2, Amount = 1800, DateEffective = DateTime.Today }
+            };
+            new DorraVan.SulHTMLDocumentClass(SdlBase.LordaliaWCF.Enums.HTMLDocType.ProForma, -1, vRes, null, vTrans, null, null, false, true);
+            string vFile = Directory.GetFiles(SdlBase.SdlCache.GetReportPath() + "Temp", "*.html").OrderBy(File.GetLastWriteTime).Last();
+            Console.WriteLine("Pro forma written to " + vFile + " (" + new FileInfo(vFile).Length + " bytes) and shown through iexplore.exe");
         }
     }
 }

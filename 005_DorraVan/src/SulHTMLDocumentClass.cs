@@ -728,7 +728,7 @@ namespace DorraVan
                             }
                             else
                             {
-                                lFileText += "<br /> <td " + lColumnWidth4 + " valign=middle><small>" + lRateDesc + "</small></td>";
+                                lFileText += "<td " + lColumnWidth2 + " valign=middle><small>" + htmlText(record.mDescription) + "</small></td>";
                             }
 
                         }

@@ -24,5 +24,9 @@ namespace SdlBase.SemperWCF
         public int ReservationText3ID { get; set; }
         public string UserText1 { get; set; }
         public string UserText3 { get; set; }
+        public int OtherAccID { get; set; }
+        public string Voucher { get; set; }
+        /// <summary>The group's master reservation, whose folio the group is billed on; 0 for a single booking.</summary>
+        public int GroupReservationFolio { get; set; }
     }
 }

@@ -24,6 +24,13 @@ namespace SdlBase.SemperWCF
             public decimal mTax;
             public decimal mLevies;
             public decimal mAmount;
+            /// <summary>0 or more for a row of a package; -1 otherwise.</summary>
+            public int mPackageID;
+            public int mRateNameID;
         }
+
+        public int ProductID { get; set; }
+        public DateTime DateEffective { get; set; }
+        public decimal Amount { get; set; }
     }
 }

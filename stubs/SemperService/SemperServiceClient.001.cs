@@ -50,7 +50,7 @@ namespace SdlBase.SemperWCF
             public decimal Unit { get; set; }
         }
 
-        public SdlVenueInfo ActiveVenue { get; set; } = new SdlVenueInfo();
+        public LordaliaWCF.SdlVenueInfo ActiveVenue { get; set; } = new LordaliaWCF.SdlVenueInfo();
         public List<SdlContact> Contacts { get; } = new List<SdlContact>();
         public List<SdhReservation> Reservations { get; } = new List<SdhReservation>();
         public List<SdlAccount> Accounts { get; } = new List<SdlAccount>();
@@ -68,7 +68,7 @@ namespace SdlBase.SemperWCF
         public List<StockTakeRecording> StockTakeRecordings { get; } = new List<StockTakeRecording>();
         public List<Activity> Activities { get; } = new List<Activity>();
 
-        public SdlVenueInfo GetActiveVenue()
+        public LordaliaWCF.SdlVenueInfo GetActiveVenue()
         {
             return ActiveVenue;
         }
@@ -126,11 +126,11 @@ namespace SdlBase.SemperWCF
         public List<SubCategory> LoadAllSubCategories() { return SubCategories.ToList(); }
         public List<ProductVolume> LoadAllProductVolumes() { return ProductVolumes.ToList(); }
         public List<ProductWeight> LoadAllProductWeights() { return ProductWeights.ToList(); }
-        public List<SdhRateName> LoadAllRateNames() { return RateNames.ToList(); }
+        public List<SdhRateName> LoadAllRateNames() { return RateNames.Select(fuller<LordaliaWCF.SdhRateName>).ToList<SdhRateName>(); }
 
         /// <summary>A new contact, not saved yet.</summary>
         public SdlContact LoadContact() { return new SdlContact { ContactID = -1 }; }
-        public SdhReservation LoadReservation() { return new SdhReservation { ReservationID = -1 }; }
+        public LordaliaWCF.SdhReservation LoadReservation() { return new LordaliaWCF.SdhReservation { ReservationID = -1 }; }
         public SdlAccount LoadAccount() { return new SdlAccount { accountID = -1 }; }
         public SdhProductType LoadProductType() { return new SdhProductType { ProductTypeID = -1 }; }
         public SubCategory LoadSubCategory() { return new SubCategory { SubCategoryID = -1 }; }

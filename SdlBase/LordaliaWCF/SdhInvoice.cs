@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace SdlBase.LordaliaWCF
+{
+    /// <summary>An issued invoice (SdInvoices).</summary>
+    public class SdhInvoice
+    {
+        public int InvoiceID { get; set; }
+        public DateTime IssueDate { get; set; }
+    }
+}
