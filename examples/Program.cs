@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using BelraBex;
 using BelraBex.Structs;
 using StandalonePOS;
@@ -15,6 +17,7 @@ namespace Examples
             { "dorravan", DorraVanExample },
             { "standalonepos", StandalonePOSExample },
             { "dorravan-word", DorraVanWordExample },
+            { "html", HtmlExample },
         };
 
         static int Main(string[] args)
@@ -79,6 +82,26 @@ namespace Examples
             };
             new DorraVan.BookmarkClass().LoadWordInvoiceBookMarks(new Microsoft.Office.Interop.Word.Application { ActiveDocument = vDocument }, vTrans, null);
             Console.WriteLine(vDocument.Text.Replace("\r", Environment.NewLine));
+        }
+
+        /// <summary>A pro forma for a two-night stay, written as HTML and shown through iexplore.exe.</summary>
+        static void HtmlExample()
+        {
+            SdlBase.SemperWCF.SemperServiceClient vServer = SdlBase.SdlDB.DBServer;
+            vServer.Countries.Add(new SdlBase.SemperWCF.SdlCountry { ID = 1, Name = "South Africa" });
+            vServer.ActiveVenue.Name = "Harbour Lodge";
+            vServer.ActiveVenue.CurrencySymbol = "R";
+            vServer.ActiveVenue.AddressWorkAddress = "1 Quay Rd";
+            vServer.ActiveVenue.AddressWorkCntryID = 1;
+            vServer.ActiveVenue.ProFormaHeader = "Pro Forma Invoice";
+            SdlBase.LordaliaWCF.SdhReservation vRes = new SdlBase.LordaliaWCF.SdhReservation { ReservationID = 1, Adults = 2, DateArrival = DateTime.Today, DateDeparture = DateTime.Today.AddDays(2) };
+            List<SdlBase.LordaliaWCF.SdhTransaction> vTrans = new List<SdlBase.LordaliaWCF.SdhTransaction>
+            {
+                new SdlBase.LordaliaWCF.SdhTransaction { ProductID = 1, Description = "Sea room", Quantity = 2, Amount = 1800, DateEffective = DateTime.Today }
+            };
+            new DorraVan.SulHTMLDocumentClass(SdlBase.LordaliaWCF.Enums.HTMLDocType.ProForma, -1, vRes, null, vTrans, null, null, false, true);
+            string vFile = Directory.GetFiles(SdlBase.SdlCache.GetReportPath() + "Temp", "*.html").OrderBy(File.GetLastWriteTime).Last();
+            Console.WriteLine("Pro forma written to " + vFile + " (" + new FileInfo(vFile).Length + " bytes) and shown through iexplore.exe");
         }
     }
 }
