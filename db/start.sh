@@ -1,10 +1,10 @@
 #!/bin/sh
-# Starts MariaDB, which stands in for SQL Server, on 127.0.0.1 (port $SUITE_DB_PORT, default 3306)
+# Starts MariaDB, which stands in for SQL Server, on 127.0.0.1 (port $SUITE_DB_PORT, default 3406)
 # with a data folder of its own (.db/ at the repository root) and lower-case table names, when it
 # is not running already; then loads db/schema.sql, which makes the databases anew.
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
-PORT=${SUITE_DB_PORT:-3306}
+PORT=${SUITE_DB_PORT:-3406}
 DATA="$ROOT/.db/$PORT"
 ping() { mariadb-admin --protocol=tcp -h127.0.0.1 -P"$PORT" -uroot ping >/dev/null 2>&1; }
 if ! ping; then
