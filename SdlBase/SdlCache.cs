@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using SdlBase.SemperWCF;
+using SdlBase.SemperWCF.Enums;
 
 namespace SdlBase
 {
@@ -103,6 +105,110 @@ namespace SdlBase
             mCountries = null;
             mAccounts = null;
             mLuLookupTitlesActive = null;
+            mLookups.Clear();
+        }
+
+        private static Dictionary<string, SdlLookup> mLookups = new Dictionary<string, SdlLookup>();
+        private static List<int> mRecentFolios = new List<int>();
+
+        /// <summary>An entry of a combo box: the record's ID and the text shown.</summary>
+        public struct ComboStruct
+        {
+            public int mID;
+            public string mName;
+
+            public ComboStruct(int pID, string pName)
+            {
+                mID = pID;
+                mName = pName;
+            }
+
+            public override string ToString()
+            {
+                return mName;
+            }
+        }
+
+        /// <summary>The terminal this program runs on.</summary>
+        public static SdlTerminal ActiveTerminal { get; set; } = new SdlTerminal { TerminalNo = 1 };
+
+        public static string ActiveVenueVenueType { get { return SdlDB.DBServer.GetActiveVenue().VenueType; } }
+
+        /// <summary>A look-up of the service by its name (Users, Taxes, ReservationTypes ...).</summary>
+        public static SdlLookup GetLookup(string pName)
+        {
+            if (!mLookups.ContainsKey(pName))
+            {
+                mLookups[pName] = SdlDB.DBServer.LoadLookup(pName);
+            }
+            return mLookups[pName];
+        }
+
+        /// <summary>The look-up's entries as combo box entries.</summary>
+        public static List<ComboStruct> GetComboItems(string pLookupName)
+        {
+            return GetLookup(pLookupName).list.ConvertAll(e => new ComboStruct(e.ID, e.name));
+        }
+
+        /// <summary>The reservations this user opened, the latest first.</summary>
+        public static List<int> RecentFolios
+        {
+            get { lock (mRecentFolios) { return new List<int>(mRecentFolios); } }
+        }
+
+        public static void AddRecentFolio(int pReservationID)
+        {
+            lock (mRecentFolios)
+            {
+                mRecentFolios.Remove(pReservationID);
+                mRecentFolios.Insert(0, pReservationID);
+            }
+        }
+
+        /// <summary>The name a contact is shown by: first name and surname.</summary>
+        public static string DisplayName(SdlContact pContact)
+        {
+            return ((pContact.Firstname ?? "") + " " + (pContact.Lastname ?? "")).Trim();
+        }
+
+        /// <summary>Takes the contact off the reservation; it stays so until the reservation is saved.</summary>
+        public static void RemoveContactFromReservation(ref SdhReservation pRes, int pContactID)
+        {
+            pRes.Contacts.RemoveAll(c => c.ContactID == pContactID);
+        }
+
+        public static bool IsLockedByCRS(SdhReservation pRes)
+        {
+            return pRes.CRSLocked;
+        }
+
+        /// <summary>Whether the active user has the right to the option; pShowMessage tells a user who has not.</summary>
+        public static bool MayExecuteOption(ReplicateOptions pOption, bool pShowMessage)
+        {
+            bool lMay = SdlDB.DBServer.MayExecuteOption(ActiveUserID, pOption);
+            if (!lMay && pShowMessage)
+            {
+                MessageBox.Show("You do not have the right to " + pOption + ".", "Semper", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+            }
+            return lMay;
+        }
+
+        public static string GetProductName(int pProductID)
+        {
+            SdhProduct lProduct = Products.Find(p => p.ProductID == pProductID);
+            return lProduct == null ? "" : lProduct.Name;
+        }
+
+        public static string GetProductDescription(int pProductID)
+        {
+            SdhProduct lProduct = Products.Find(p => p.ProductID == pProductID);
+            return lProduct == null ? "" : lProduct.Description;
+        }
+
+        public static string GetAccountName(int pAccountID)
+        {
+            SdlAccount lAccount = Accounts.Find(a => a.accountID == pAccountID);
+            return lAccount == null ? "" : lAccount.name;
         }
     }
 }

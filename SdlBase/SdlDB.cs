@@ -77,5 +77,8 @@ namespace SdlBase
         {
             return DatabaseHandlers.DatabaseHandler.SQLBoolean(pValue);
         }
+
+        /// <summary>Whether the reservation calendar may repaint; off while a form closes and its callers refresh.</summary>
+        public static bool RepaintCalendar { get; set; } = true;
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using BelraBex;
+using Semper = SdlBase.SemperWCF;
 
 namespace Examples
 {
@@ -11,6 +13,7 @@ namespace Examples
         {
             { "belrabex", BelraBexExample },
             { "dorravan", DorraVanExample },
+            { "shskins", ShSkinsExample },
         };
 
         static int Main(string[] args)
@@ -49,6 +52,29 @@ namespace Examples
             vReport.setCellSumFormula(vRow + 2, 2, vRow, 2, vRow + 1, 2);
             vReport.setRowFontBold(vRow + 2);
             Console.WriteLine("Report saved as " + vReport.SaveExcel() + "; cell B" + vRow + " holds " + vReport.getCellText(vRow, 2));
+        }
+
+        /// <summary>The reservation form opened on a reservation: a night is added and OK pressed, as a user would.</summary>
+        static void ShSkinsExample()
+        {
+            Semper.SemperServiceClient vServer = SdlBase.SdlDB.DBServer;
+            SdlBase.SdlCache.ActiveUserID = 1;
+            vServer.UserOptions[1] = new List<Semper.Enums.ReplicateOptions> { Semper.Enums.ReplicateOptions.ReservationsChange };
+            Semper.SdlContact vGuest = new Semper.SdlContact { Firstname = "Ann", Lastname = "Smith", Comment = "" };
+            vServer.SaveContact(ref vGuest, 1);
+            Semper.SdhReservation vRes = new Semper.SdhReservation { ProductID = 1, ContactID = vGuest.ContactID, DateArrival = DateTime.Today, DateDeparture = DateTime.Today.AddDays(2), Adults = 2, Remarks = "" };
+            vRes.Contacts.Add(vGuest);
+            vServer.SaveReservation(ref vRes, 1);
+
+            ShSkins.SuhReserSkin1 vForm = new ShSkins.SuhReserSkin1(vServer.LoadReservation(vRes.ReservationID), null, () => Console.WriteLine("Debtors refreshed"), "Calendar");
+            vForm.Shown += (s, e) =>
+            {
+                ((DateTimePicker)vForm.Controls.Find("DepartDatePicker", true)[0]).Value = DateTime.Today.AddDays(3);
+                ((Button)vForm.Controls.Find("OKButton", true)[0]).PerformClick();
+            };
+            Application.Run(vForm);
+            Semper.SdhReservation vSaved = vServer.LoadReservation(vRes.ReservationID);
+            Console.WriteLine("Reservation " + vSaved.ReservationID + " saved for " + (vSaved.DateDeparture.Date - vSaved.DateArrival.Date).Days + " nights; logged: " + vServer.Activities[0].Text);
         }
     }
 }

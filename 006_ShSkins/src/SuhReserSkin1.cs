@@ -100,7 +100,7 @@ namespace ShSkins
                     // in this file.
                     if (SdlDB.DBServer.TransactionInvoicedOnBillAccount(mRes.ReservationID, -1, pCont))
                     {
-                        MessageBox.Show(this, SdlResources.getValue("strTransactionP1") + "\n" + SdlResources.getValue("strTransactionP2"), SdlResources.getValue("Transactions Invoiced"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                        MessageBox.Show(this, SdlResources.getValue("strTransactionP1") + "\n" + SdlResources.getValue("strTransactionP2"), SdlResources.getValue("strTransInvoiced"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
                         return;
                     }
                     if (SdlDB.DBServer.CheckTransactionsExist(mRes.ReservationID, -1, pCont))
@@ -689,7 +689,7 @@ namespace ShSkins
                 // logged.
                 if (mRemarks != mRes.Remarks)
                 {
-                    string pRemarks = System.Text.RegularExpressions.Regex.Replace(mRes.Remarks, @"[\n\r\t]", " ");
+                    string pRemarks = System.Text.RegularExpressions.Regex.Replace(mRes.Remarks.Trim(), @"[\n\r\t]", " ");
                     string pOldRemarks = System.Text.RegularExpressions.Regex.Replace(mRemarks.Trim(), @"[\n\r\t]", " ");
                     if (String.Compare(pOldRemarks, pRemarks, true) != 0)
                     {

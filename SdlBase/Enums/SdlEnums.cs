@@ -12,6 +12,6 @@ namespace SdlBase.Enums
         public enum MeasurementTypes { Each = 0, Volumes = 1, Weights = 2 }
 
         /// <summary>The part of the suite an activity (AddActivity) belongs to.</summary>
-        public enum ActivityCategory { StockTake }
+        public enum ActivityCategory { StockTake, Reservations }
     }
 }

@@ -25,5 +25,27 @@ namespace SdlBase.SemperWCF
             public decimal mLevies;
             public decimal mAmount;
         }
+
+        public int TransactionID { get; set; }
+        public int ReservationID { get; set; }
+        /// <summary>The reservation it was on before it was transferred; 0 when never moved.</summary>
+        public int OriginalReservationID { get; set; }
+        public int ContactID { get; set; }
+        public int AccountID { get; set; }
+        public int ProductID { get; set; }
+        public DateTime DateEffective { get; set; }
+        public decimal Amount { get; set; }
+        /// <summary>A night's charge for the room.</summary>
+        public bool IsAccommodation { get; set; }
+        public bool IsLongStay { get; set; }
+        public int TerminalNo { get; set; }
+        public int InvoiceID { get; set; }
+        public bool IsClosed { get; set; }
+        /// <summary>Exported to the accounting package.</summary>
+        public bool IsPosted { get; set; }
+        /// <summary>For a charge kept on the same credit card: the transaction that holds the card.</summary>
+        public int RetainCreditTransactionID { get; set; }
+        public bool IsCancelled { get; set; }
+        public int CancelUserID { get; set; }
     }
 }

@@ -26,5 +26,7 @@ namespace SdlBase.SemperWCF
         public string AddressWorkCity { get; set; }
         public string AddressWorkAddress { get; set; }
         public string AddressWorkCode { get; set; }
+        /// <summary>The account's special instructions for its reservations.</summary>
+        public string SpecialText { get; set; }
     }
 }

@@ -14,5 +14,11 @@ namespace SdlBase.SemperWCF
         /// <summary>Reports are saved with their sheets protected by SuperPassword.</summary>
         public bool ProtectReports { get; set; }
         public string SuperPassword { get; set; }
+        /// <summary>A reservation is not kept without the taxes chosen for it.</summary>
+        public bool ForceTaxSelection { get; set; }
+        /// <summary>"Activities" for a venue that books activities by the day rather than rooms by the night.</summary>
+        public string VenueType { get; set; }
+        /// <summary>When the stay's charges are made.</summary>
+        public Enums.AutomateTransConsts AutomateTransactions { get; set; }
     }
 }

@@ -1,0 +1,48 @@
+using System;
+using System.Windows.Forms;
+using SdlBase;
+
+namespace SulUtils
+{
+    /// <summary>A reservation's status, chosen from the service's ReservationStatuses look-up.</summary>
+    public class SulReservationStatus : UserControl
+    {
+        private Label mStatusLabel = new Label { Dock = DockStyle.Left, Width = 50, Text = "Status :" };
+        private ComboBox mStatusComboBox = new ComboBox { Dock = DockStyle.Fill, DropDownStyle = ComboBoxStyle.DropDownList };
+
+        public SulReservationStatus()
+        {
+            Height = mStatusComboBox.Height;
+            Controls.Add(mStatusComboBox);
+            Controls.Add(mStatusLabel);
+        }
+
+        /// <summary>Whether the status can be changed; enabling it enables the control as well.</summary>
+        public bool ComboBoxEnabled
+        {
+            get { return mStatusComboBox.Enabled; }
+            set
+            {
+                mStatusComboBox.Enabled = value;
+                if (value)
+                {
+                    Enabled = true;
+                }
+            }
+        }
+
+        /// <summary>The status shown; -1 when none is.</summary>
+        public int StatusID
+        {
+            get { return mStatusComboBox.SelectedItem == null ? -1 : ((SdlCache.ComboStruct)mStatusComboBox.SelectedItem).mID; }
+            set
+            {
+                if (mStatusComboBox.Items.Count == 0)
+                {
+                    SdlCache.GetComboItems("ReservationStatuses").ForEach(s => mStatusComboBox.Items.Add(s));
+                }
+                mStatusComboBox.SelectedIndex = SdlCache.GetComboItems("ReservationStatuses").FindIndex(s => s.mID == value);
+            }
+        }
+    }
+}
