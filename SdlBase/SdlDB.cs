@@ -80,5 +80,8 @@ namespace SdlBase
 
         /// <summary>The application this desktop runs as, which the starting program sets.</summary>
         public static LordaliaWCF.Enums.AppEnum CurrentApp { get; set; }
+
+        /// <summary>Whether the reservation calendar may repaint; off while a form closes and its callers refresh.</summary>
+        public static bool RepaintCalendar { get; set; } = true;
     }
 }

@@ -23,7 +23,8 @@ namespace SdlBase.SemperWCF
         /// <summary>The contact with this id; another id (-1) gives a blank placeholder.</summary>
         public LordaliaWCF.SdlContact LoadContact(int pContactID)
         {
-            return fuller<LordaliaWCF.SdlContact>(Contacts.Find(c => c.ContactID == pContactID)) ?? new LordaliaWCF.SdlContact { ContactID = -1, AddressPostalAddress = "" };
+            SdlContact lContact = Contacts.Find(c => c.ContactID == pContactID);
+            return lContact == null ? new LordaliaWCF.SdlContact { ContactID = -1, AddressPostalAddress = "" } : fuller<LordaliaWCF.SdlContact>(wire(lContact));
         }
 
         /// <summary>The account with this id; another id (-1) gives a blank placeholder.</summary>
@@ -56,7 +57,7 @@ namespace SdlBase.SemperWCF
         public List<LordaliaWCF.SdhReservation> GetGroupReservations(int pGroupReservationFolio)
         {
             if (pGroupReservationFolio <= 0) { return null; }
-            return Reservations.Where(r => r.GroupReservationFolio == pGroupReservationFolio).Select(fuller<LordaliaWCF.SdhReservation>).ToList();
+            return Reservations.FindAll(r => r.ReservationID == pGroupReservationFolio || r.GroupReservationFolio == pGroupReservationFolio).ConvertAll(r => fuller<LordaliaWCF.SdhReservation>(wire(r)));
         }
 
         public LordaliaWCF.SdhTransactionLayout LoadTransactionLayout(LordaliaWCF.Enums.TransactionViewConsts pView, LordaliaWCF.SdhReservation pRes,
