@@ -31,7 +31,11 @@ CREATE TABLE GarletorPOSComments (
 
 -- The ledger: reservations, transactions, invoices and their links, goods received, closes.
 CREATE TABLE SdReservations (ReservationID INT NOT NULL PRIMARY KEY, IsActive BOOL NOT NULL DEFAULT 1, ProductID INT, ContactID INT,
-    ReservationStatusID INT);
+    ReservationStatusID INT,
+    NoShow BOOL NOT NULL DEFAULT 0, VenueID INT, DateArrival DATETIME, DateDepart DATETIME, DateCreated DATETIME, Remarks VARCHAR(2000),
+    Adults SMALLINT NOT NULL DEFAULT 0, Child1 SMALLINT NOT NULL DEFAULT 0, Child2 SMALLINT NOT NULL DEFAULT 0, Child3 SMALLINT NOT NULL DEFAULT 0,
+    OtherAccID INT, BookedByContactID INT, RateNameID INT, AccommodationTotal DECIMAL(18,2) NOT NULL DEFAULT 0, AgentID INT,
+    PaymentContactID INT, ReferalID INT, MarketCatID INT, UserText1 VARCHAR(200), ReservationText3ID INT, UserText3 VARCHAR(200));
 CREATE TABLE SdTransactions (
     TransactionID INT NOT NULL PRIMARY KEY, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, Pastel_ExportID INT,
     Cancel_TransactionID INT, PaymentTypeID INT, ExpenseTypeID INT, DateEffective DATETIME, BankDate DATETIME,
@@ -50,7 +54,8 @@ CREATE TABLE SdTransactions (
     ModifierRuleID INT, PosRateRuleID INT, POSRateRuleLinkID INT, PosRateRuleApplied BOOL NOT NULL DEFAULT 0,
     HasBeenPlated BOOL NOT NULL DEFAULT 0, ProcessMessage VARCHAR(500), StockUpdated BOOL NOT NULL DEFAULT 0,
     StockExcluded BOOL NOT NULL DEFAULT 0, IsStockProcessed BOOL NOT NULL DEFAULT 0, IsTransferred BOOL NOT NULL DEFAULT 0,
-    IsPrePaid BOOL NOT NULL DEFAULT 0, FolioTag VARCHAR(10), OriginalReservationID INT, RecipeCredit_TransactionID INT);
+    IsPrePaid BOOL NOT NULL DEFAULT 0, FolioTag VARCHAR(10), OriginalReservationID INT, RecipeCredit_TransactionID INT,
+    POSTerminalIDs VARCHAR(200), PosRuleCategoryID INT);
 CREATE TABLE SdInvoices (
     InvoiceID INT NOT NULL PRIMARY KEY, Pastel_ExportID INT, IssueDate DATETIME, ReservationID INT, AccountID INT,
     ContactID INT, IsCancelled BOOL NOT NULL DEFAULT 0, UserID INT);
@@ -89,7 +94,8 @@ CREATE TABLE SdlProducts (
     ProductID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), Description VARCHAR(500), ProductTypeID INT, SellingOptions VARCHAR(500),
     IsRecipe BOOL NOT NULL DEFAULT 0, IsStockItem BOOL NOT NULL DEFAULT 0, IsSmallProduct BOOL NOT NULL DEFAULT 0,
     IsBulkProduct BOOL NOT NULL DEFAULT 0, SalesQuantity DECIMAL(18,4) NOT NULL DEFAULT 0, MeasurementTypeID INT,
-    CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1);
+    CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1,
+    IsTaxable BOOL NOT NULL DEFAULT 0, MasterProductID INT);
 CREATE TABLE SxProductTypeTax (ProductTypeID INT NOT NULL, TaxID INT NOT NULL);
 CREATE TABLE SxExpenseTypeTax (ExpenseTypeID INT NOT NULL, TaxID INT NOT NULL);
 CREATE TABLE SdlPaymentTypes (PaymentTypeID INT NOT NULL PRIMARY KEY, Description VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
@@ -109,11 +115,39 @@ CREATE TABLE SdStockLoss (
     Quantity DECIMAL(18,4), Reason VARCHAR(500), DateCreated DATETIME);
 -- A recipe's ingredients (RecipeID is the recipe's ProductID) and the cost of each when a recipe line was charged.
 CREATE TABLE SdlRecipeProducts (RecipeID INT NOT NULL, ProductID INT NOT NULL, Quantity DECIMAL(18,4) NOT NULL DEFAULT 0,
-    DateFrom DATETIME, DateTo DATETIME);
+    DateFrom DATETIME, DateTo DATETIME, CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0);
 CREATE TABLE SxRecipeTransactionCost (TransactionID INT NOT NULL, ProductID INT NOT NULL, CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0);
 CREATE TABLE SxTerminalCategories (TerminalID INT NOT NULL, CategoryID INT NOT NULL, StorageAreaID INT, PrinterID INT);
 
 USE suite_contacts;
 CREATE TABLE SdAccounts (AccountID INT NOT NULL PRIMARY KEY, Name VARCHAR(200));
-CREATE TABLE SdContacts (ContactID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(100), Lastname VARCHAR(100));
+CREATE TABLE SdContacts (ContactID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(100), Lastname VARCHAR(100),
+    TitleID INT, AnniversaryDate DATETIME, Birthdate DATETIME, EmailAddress VARCHAR(200), TelNumberWork VARCHAR(50), FaxNumberWork VARCHAR(50),
+    TelNumberCell VARCHAR(50), TelNumberHome VARCHAR(50), Comment VARCHAR(2000), AccountID INT, ContactTypeID INT, CountryID INT,
+    DateCreated DATETIME, IDNo VARCHAR(50), PassportNo VARCHAR(50), GuestConsent BOOL NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1,
+    ContactText1ID INT, ContactText2ID INT, RedFlag BOOL NOT NULL DEFAULT 0, AddressWorkAddress VARCHAR(500),
+    AddressPostalCntryID INT, AddressPostalCntry VARCHAR(100), AddressPostalProv VARCHAR(100), AddressPostalCity VARCHAR(100),
+    AddressPostalAddress VARCHAR(500), AddressPostalCode VARCHAR(20), AddressHomeCntryID INT, AddressHomeCntry VARCHAR(100),
+    AddressHomeProv VARCHAR(100), AddressHomeCity VARCHAR(100), AddressHomeAddress VARCHAR(500), AddressHomeCode VARCHAR(20), VenueID INT);
+USE suite;
+
+-- 004 TorteBex: the contacts report, promotional loss, recipe products and the reservation export.
+-- A reservation's guests in the order they were added; the Garletor names are the Sdl tables
+-- under the names the reports use.
+CREATE TABLE SxReservationContacts (ReservationContactID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ReservationID INT, ContactID INT);
+CREATE TABLE SxPOSRateRules (LinkID INT NOT NULL PRIMARY KEY, ReplaceValue2 DECIMAL(18,4));
+CREATE TABLE SdlReferals (ReferalID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlMarketCategories (MarketCategoryID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlReservationTextThrees (ReservationText3ID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE VIEW GarletorProducts AS SELECT * FROM SdlProducts;
+CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
+CREATE VIEW GarletorTaxes AS SELECT * FROM SdlTaxes;
+USE suite_contacts;
+CREATE TABLE SdlTitles (TitleID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE VIEW GarletorTitles AS SELECT * FROM SdlTitles;
+CREATE TABLE GarletorContactTypes (ContactTypeID INT NOT NULL PRIMARY KEY, Name VARCHAR(100));
+CREATE VIEW SlCountries AS SELECT CountryID, Name FROM suite.SdlCountries;
+-- Contact profiles: the instances of each profile class, and the contacts that hold them.
+CREATE TABLE SdlProfileInstances (ProfileInstanceID INT NOT NULL PRIMARY KEY, ProfileClassID INT, Name VARCHAR(200));
+CREATE TABLE SxContactProfileInstance (ContactID INT NOT NULL, ProfileInstanceID INT NOT NULL);
 USE suite;

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BelraBex;
 using BelraBex.Structs;
 using StandalonePOS;
+using TorteBex;
+using TorteBex.POS_And_Stock;
 
 namespace Examples
 {
@@ -14,6 +17,7 @@ namespace Examples
             { "belrabex", BelraBexExample },
             { "dorravan", DorraVanExample },
             { "standalonepos", StandalonePOSExample },
+            { "tortebex", TorteBexExample },
         };
 
         static int Main(string[] args)
@@ -62,6 +66,21 @@ namespace Examples
             Transactions.AddPOSPayment(new POSPaymentStruct { Tendered = 10, Change = 3, PaymentTypeID = 1, PosTabID = 1, PosTerminalID = "T1" }, 1);
             foreach (Transactions.Transaction vLine in Transactions.GetTransactions(1, false, null))
                 Console.WriteLine(vLine.Description.PadRight(12) + (vLine.TransactionID > 0 ? vLine.Quantity + " x " + vLine.UnitPrice.ToString("0.00") + " = " + vLine.Total.ToString("0.00") : ""));
+        }
+
+        /// <summary>Three burgers sold today under a rate rule at 2.50 off each, and today's promotional loss report.</summary>
+        static void TorteBexExample()
+        {
+            using (DatabaseHandlers.DatabaseInterface.IDatabase vDatabase = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                vDatabase.CreateCommand("REPLACE INTO SdlProductTypes (ProductTypeID,Name) VALUES (901,'Food'); REPLACE INTO SdlProducts (ProductID,Name,Description,ProductTypeID) VALUES (901,'Burger','Beef burger',901);" +
+                    " REPLACE INTO SdTransactions (TransactionID,DateEffective,ProductID,CategoryID,POSRateRuleID,POSTerminalIDs,Quantity,PromotionalValue) VALUES (901,NOW(),901,901,1,'T1',3,2.5)");
+                vDatabase.ExecuteNonQuery();
+            }
+            Report vReport = new PromotionalLoss().PromotionalLossReport(DateTime.Today, DateTime.Today.AddDays(1), -1, -1);
+            Console.WriteLine(vReport.Name + ": " + string.Join(" | ", vReport.Sections[0].Columns.Select(c => c.Header)));
+            foreach (Report.Row vRow in vReport.Sections[0].Rows)
+                Console.WriteLine(string.Join(" | ", vRow.Cells.Select(c => c.Text.Trim())).Trim(' ', '|'));
         }
     }
 }

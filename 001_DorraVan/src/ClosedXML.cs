@@ -19,8 +19,8 @@ namespace DorraVan
         }
         private int mLastCol, mLastRow;
         private string mFileName;
-        private XLWorkbook mWorkBook;
-        private IXLWorksheet mWorkSheet;
+        protected XLWorkbook mWorkBook;
+        protected IXLWorksheet mWorkSheet;
 
         public int LastCol
         {

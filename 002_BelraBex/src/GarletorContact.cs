@@ -3,7 +3,7 @@ using System;
 namespace BelraBex
 {
     [Serializable]
-    public class GarletorContact
+    public partial class GarletorContact
     {
         public int ContactID { get; set; }
         public string FirstName { get; set; }

@@ -10,7 +10,7 @@ namespace BelraBex
     /// Recipes: a recipe is a product whose ingredients (SdlRecipeProducts, valid from DateFrom to
     /// DateTo) are products, recipes among them, in recipe units (e.g. ml).
     /// </summary>
-    public class Recipes
+    public partial class Recipes
     {
         private const string cValidAt = " AND (DateFrom IS NULL OR DateFrom<=@Date) AND (DateTo IS NULL OR DateTo>=@Date)";
 

@@ -6,7 +6,7 @@ using DatabaseHandlers.DatabaseInterface;
 namespace BelraBex
 {
     /// <summary>A product (SdlProducts) and its stock on hand per storage area (SdStockOnHand).</summary>
-    public class SdhProduct
+    public partial class SdhProduct
     {
         public int ProductID { get; set; }
         public string Name { get; set; }

@@ -5,7 +5,7 @@ using DatabaseHandlers.DatabaseInterface;
 
 namespace BelraBex
 {
-    public class SdhProducts
+    public partial class SdhProducts
     {
         public static List<SdhProduct> LoadAll(bool IncludeInActive)
         {
@@ -14,25 +14,12 @@ namespace BelraBex
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("SELECT ProductID,Name,Description,ProductTypeID,IsRecipe,IsStockItem,IsSmallProduct,IsBulkProduct,SalesQuantity,MeasurementTypeID FROM SdlProducts" +
-                        (IncludeInActive ? "" : " WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)) + " ORDER BY Name", null);
+                    database.CreateCommand(cSelect + (IncludeInActive ? "" : " WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)) + " ORDER BY Name", null);
                     using (DbDataReader _reader = database.ExecuteReader())
                     {
                         while (_reader.Read())
                         {
-                            _products.Add(new SdhProduct
-                            {
-                                ProductID = database.SQLGetId(_reader, 0),
-                                Name = database.SQLGetString(_reader, 1),
-                                Description = database.SQLGetString(_reader, 2),
-                                ProductTypeID = database.SQLGetId(_reader, 3),
-                                IsRecipe = database.SQLGetBoolean(_reader, 4),
-                                IsStockItem = database.SQLGetBoolean(_reader, 5),
-                                IsSmallProduct = database.SQLGetBoolean(_reader, 6),
-                                IsBulkProduct = database.SQLGetBoolean(_reader, 7),
-                                SalesQuantity = database.SQLGetDecimal(_reader, 8),
-                                MeasurementTypeID = database.SQLGetId(_reader, 9)
-                            });
+                            _products.Add(read(database, _reader));
                         }
                     }
                 }

@@ -1,6 +1,6 @@
 namespace BelraBex
 {
-    public class SdhRateNames
+    public partial class SdhRateNames
     {
         /// <summary>True when the rate name is a package (SdlRateNames.IsPackage).</summary>
         public static bool IsPackageFromDB(int pRateNameID)

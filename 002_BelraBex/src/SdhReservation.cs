@@ -6,7 +6,7 @@ using DatabaseHandlers.DatabaseInterface;
 
 namespace BelraBex
 {
-    public class SdhReservation
+    public partial class SdhReservation
     {
         /// <summary>
         /// Invoices the POS history created after pFrom and up to pTo: the live lines of each POS

@@ -18,7 +18,7 @@ namespace BelraBex
     /// round, so both drop out of the live lines; edits, cancels and transfers are written to
     /// SdTransactionLog with their reason.
     /// </summary>
-    public class SdhTransaction
+    public partial class SdhTransaction
     {
         public enum UpdateType { PaymentType }
 

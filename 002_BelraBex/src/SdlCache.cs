@@ -14,7 +14,7 @@ namespace BelraBex
     /// The venue's settings and look-ups, loaded from the database when first asked for and kept
     /// until they are set again (null reloads them).
     /// </summary>
-    public class SdlCache
+    public partial class SdlCache
     {
         private static SdlVenue mActiveVenue;
         private static List<SellingOptions> mSellingOptions;
@@ -178,13 +178,18 @@ namespace BelraBex
             pConnection.Connect();
         }
 
-        /// <summary>Runs the SQL and gives each result set as a table (none for a statement that returns no rows).</summary>
-        public static DataSet GetDataSet(string pSQL)
+        /// <summary>
+        /// Runs the SQL with its parameters on the named database ("" for the venue's) and gives
+        /// each result set as a table (none for a statement that returns no rows).
+        /// </summary>
+        public static DataSet GetDataSet(string pSQL, List<DBParam> pParams = null, string pDatabaseName = "")
         {
             DataSet _set = new DataSet();
-            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler(pDatabaseName))
             {
                 database.CreateCommand(pSQL, null);
+                foreach (DBParam _param in pParams ?? new List<DBParam>())
+                    database.AddParameter(_param.Name, _param.DBType, _param.Value, ParameterDirection.Input);
                 using (DbDataReader _reader = database.ExecuteReader())
                 {
                     while (!_reader.IsClosed)

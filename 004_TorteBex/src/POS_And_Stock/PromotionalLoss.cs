@@ -34,7 +34,7 @@ namespace TorteBex.POS_And_Stock
             List<String> reportParameters = new List<string>();
 
             reportName = "Promotional Loss";
-            reportDescriptions.Add("This report displays a list of each recipe with the Cost Price, Selling Price and GP%. \nAlong with any products linked to that recipe.");
+            reportDescriptions.Add("This report displays the promotional loss of each product sold under a POS rate rule, and the loss through general discounts, with their totals.");
             reportParameters.Add("Generated for " + pStartDate.ToString("dd/MM/yyyy HH:mm ") + "to " + pEndDate.ToString("dd/MM/yyyy HH:mm"));
 
             this.excelView = new ClosedXML(reportName);
@@ -191,7 +191,7 @@ namespace TorteBex.POS_And_Stock
                 this.mRow++;
             }
 
-            return ReportConverter.Converter.ConvertFromExcel(this.excelView, reportName, reportParameters, reportDescriptions, DateTime.Now, DateTime.Now, true);
+            return ReportConverter.Converter.ConvertFromExcel(this.excelView, reportName, reportParameters, reportDescriptions, pStartDate, pEndDate, true);
         }
     }
 }

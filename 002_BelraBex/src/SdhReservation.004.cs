@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using DatabaseHandlers.DatabaseInterface;
+
+namespace BelraBex
+{
+    /// <summary>
+    /// A reservation (SdReservations) of a room (ProductID) for its main contact, with the other
+    /// guests on it (SxReservationContacts, in the order they were added).
+    /// </summary>
+    public partial class SdhReservation
+    {
+        private static readonly SdlColumns mRow = new SdlColumns(typeof(SdhReservation), "SdReservations", false, "ReservationID", "IsActive", "VenueID",
+            "ContactID", "ProductID", "ReservationStatusID", "DateArrival", "DateDepart=DateDeparture", "DateCreated", "Remarks", "Adults", "Child1", "Child2",
+            "Child3", "OtherAccID", "BookedByContactID", "RateNameID", "AccommodationTotal", "AgentID", "PaymentContactID", "ReferalID", "MarketCatID",
+            "UserText1", "ReservationText3ID", "UserText3");
+
+        public int ReservationID { get; set; }
+        public bool IsActive { get; set; }
+        public int VenueID { get; set; }
+        /// <summary>The main contact.</summary>
+        public int ContactID { get; set; }
+        /// <summary>The room.</summary>
+        public int ProductID { get; set; }
+        public int ReservationStatusID { get; set; }
+        public DateTime DateArrival { get; set; }
+        public DateTime DateDeparture { get; set; }
+        public DateTime DateCreated { get; set; }
+        public string Remarks { get; set; }
+        public short Adults { get; set; }
+        public short Child1 { get; set; }
+        public short Child2 { get; set; }
+        public short Child3 { get; set; }
+        /// <summary>The account the reservation was booked by, and its person who booked it.</summary>
+        public int OtherAccID { get; set; }
+        public int BookedByContactID { get; set; }
+        public int RateNameID { get; set; }
+        public decimal AccommodationTotal { get; set; }
+        /// <summary>The account responsible for payment, and its person.</summary>
+        public int AgentID { get; set; }
+        public int PaymentContactID { get; set; }
+        public int ReferalID { get; set; }
+        public int MarketCatID { get; set; }
+        public string UserText1 { get; set; }
+        public int ReservationText3ID { get; set; }
+        public string UserText3 { get; set; }
+        /// <summary>The guests on the reservation, the main contact among them.</summary>
+        public List<GarletorContact> Contacts { get; set; } = new List<GarletorContact>();
+
+        /// <summary>The reservation with the ID and its guests, or a new one (ID -1) for an ID of zero or below.</summary>
+        public SdhReservation(int pReservationID)
+        {
+            ReservationID = -1;
+            IsActive = true;
+            if (pReservationID <= 0 || !mRow.Load(this, pReservationID))
+                return;
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand("SELECT ContactID FROM SxReservationContacts WHERE ReservationID=@ReservationID ORDER BY ReservationContactID", null);
+                database.AddParameter("@ReservationID", DbType.Int32, ReservationID, ParameterDirection.Input);
+                List<int> _contactIDs = new List<int>();
+                using (DbDataReader _reader = database.ExecuteReader())
+                {
+                    while (_reader.Read())
+                        _contactIDs.Add(database.SQLGetId(_reader, 0));
+                }
+                _contactIDs.ForEach(id => Contacts.Add(new GarletorContact(id)));
+            }
+        }
+    }
+}
