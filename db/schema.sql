@@ -15,7 +15,8 @@ CREATE TABLE SdlVenues (
     VenueID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), AccountID INT, ContactDatabaseName VARCHAR(100),
     VoucherHeader INT, VoucherHeaderNonTax INT, VoucherHeaderZeroTax INT, GiftVoucherExpenseTypeID INT,
     MiscellaneousFees INT, BirdFeeExpenseTypeID INT,
-    AllocateSupervisorPaymentsToWaiter BOOL NOT NULL DEFAULT 0, DefaultRateNameID INT, ESDDeviceID INT);
+    AllocateSupervisorPaymentsToWaiter BOOL NOT NULL DEFAULT 0, DefaultRateNameID INT, ESDDeviceID INT,
+    DefaultTitleID INT, InterfaceUserID INT, DepositDateType INT);
 CREATE TABLE SdlCountries (CountryID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), Code VARCHAR(10));
 CREATE TABLE SdlExpenseTypes (ExpenseTypeID INT NOT NULL PRIMARY KEY, Description VARCHAR(200), ShowRefund BOOL NOT NULL DEFAULT 0,
     IsTaxable BOOL NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1);
@@ -35,7 +36,8 @@ CREATE TABLE SdReservations (ReservationID INT NOT NULL PRIMARY KEY, IsActive BO
     NoShow BOOL NOT NULL DEFAULT 0, VenueID INT, DateArrival DATETIME, DateDepart DATETIME, DateCreated DATETIME, Remarks VARCHAR(2000),
     Adults SMALLINT NOT NULL DEFAULT 0, Child1 SMALLINT NOT NULL DEFAULT 0, Child2 SMALLINT NOT NULL DEFAULT 0, Child3 SMALLINT NOT NULL DEFAULT 0,
     OtherAccID INT, BookedByContactID INT, RateNameID INT, AccommodationTotal DECIMAL(18,2) NOT NULL DEFAULT 0, AgentID INT,
-    PaymentContactID INT, ReferalID INT, MarketCatID INT, UserText1 VARCHAR(200), ReservationText3ID INT, UserText3 VARCHAR(200));
+    PaymentContactID INT, ReferalID INT, MarketCatID INT, UserText1 VARCHAR(200), ReservationText3ID INT, UserText3 VARCHAR(200),
+    AgentAsked BOOL NOT NULL DEFAULT 0, IsTempStorage BOOL NOT NULL DEFAULT 0, CustomRateID INT, DepositDateType INT, UserID INT);
 CREATE TABLE SdTransactions (
     TransactionID INT NOT NULL PRIMARY KEY, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, Pastel_ExportID INT,
     Cancel_TransactionID INT, PaymentTypeID INT, ExpenseTypeID INT, DateEffective DATETIME, BankDate DATETIME,
@@ -89,13 +91,15 @@ CREATE TABLE SdPosActivityLog (PosTabID INT, UserID INT, DateCreated DATETIME, A
 CREATE TABLE SdTransactionLog (TransactionID INT, UserID INT, SupervisorUserID INT, DateCreated DATETIME, Reason VARCHAR(500));
 CREATE TABLE SdlUsers (UserID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(100), Lastname VARCHAR(100));
 CREATE TABLE SdlProductTypes (ProductTypeID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), PlateControl BOOL NOT NULL DEFAULT 0,
-    IsNonAccommodation BOOL NOT NULL DEFAULT 1);
+    IsNonAccommodation BOOL NOT NULL DEFAULT 1, Description VARCHAR(500), VenueID INT, IsActive BOOL NOT NULL DEFAULT 1);
 CREATE TABLE SdlProducts (
     ProductID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), Description VARCHAR(500), ProductTypeID INT, SellingOptions VARCHAR(500),
     IsRecipe BOOL NOT NULL DEFAULT 0, IsStockItem BOOL NOT NULL DEFAULT 0, IsSmallProduct BOOL NOT NULL DEFAULT 0,
     IsBulkProduct BOOL NOT NULL DEFAULT 0, SalesQuantity DECIMAL(18,4) NOT NULL DEFAULT 0, MeasurementTypeID INT,
     CostPrice DECIMAL(18,4) NOT NULL DEFAULT 0, IsActive BOOL NOT NULL DEFAULT 1,
-    IsTaxable BOOL NOT NULL DEFAULT 0, MasterProductID INT);
+    IsTaxable BOOL NOT NULL DEFAULT 0, MasterProductID INT, SubCategoryID INT, MeasurementID INT, Price DECIMAL(18,2) NOT NULL DEFAULT 0,
+    NeverSold BOOL NOT NULL DEFAULT 0, CanBePurchased BOOL NOT NULL DEFAULT 0, NeverIssued BOOL NOT NULL DEFAULT 1,
+    ReOrderLevel DECIMAL(18,4) NOT NULL DEFAULT 0, BarCode VARCHAR(50));
 CREATE TABLE SxProductTypeTax (ProductTypeID INT NOT NULL, TaxID INT NOT NULL);
 CREATE TABLE SxExpenseTypeTax (ExpenseTypeID INT NOT NULL, TaxID INT NOT NULL);
 CREATE TABLE SdlPaymentTypes (PaymentTypeID INT NOT NULL PRIMARY KEY, Description VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
@@ -120,7 +124,12 @@ CREATE TABLE SxRecipeTransactionCost (TransactionID INT NOT NULL, ProductID INT 
 CREATE TABLE SxTerminalCategories (TerminalID INT NOT NULL, CategoryID INT NOT NULL, StorageAreaID INT, PrinterID INT);
 
 USE suite_contacts;
-CREATE TABLE SdAccounts (AccountID INT NOT NULL PRIMARY KEY, Name VARCHAR(200));
+CREATE TABLE SdAccounts (AccountID INT NOT NULL PRIMARY KEY, Name VARCHAR(200),
+    AccountTypeID INT, CountryID INT, AccountNumber VARCHAR(50), VATRegNumber VARCHAR(50), Taxed BOOL NOT NULL DEFAULT 0, TelNo VARCHAR(50),
+    FaxNo VARCHAR(50), EmailAddress VARCHAR(200), AddressPostalCntryID INT, AddressPostalProv VARCHAR(100), AddressPostalCity VARCHAR(100),
+    AddressPostalAddress VARCHAR(500), AddressPostalCode VARCHAR(20), AddressWorkCntryID INT, AddressWorkProv VARCHAR(100),
+    AddressWorkCity VARCHAR(100), AddressWorkAddress VARCHAR(500), AddressWorkCode VARCHAR(20), VenueID INT, IsActive BOOL NOT NULL DEFAULT 1,
+    UserID INT);
 CREATE TABLE SdContacts (ContactID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(100), Lastname VARCHAR(100),
     TitleID INT, AnniversaryDate DATETIME, Birthdate DATETIME, EmailAddress VARCHAR(200), TelNumberWork VARCHAR(50), FaxNumberWork VARCHAR(50),
     TelNumberCell VARCHAR(50), TelNumberHome VARCHAR(50), Comment VARCHAR(2000), AccountID INT, ContactTypeID INT, CountryID INT,
@@ -128,7 +137,8 @@ CREATE TABLE SdContacts (ContactID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(1
     ContactText1ID INT, ContactText2ID INT, RedFlag BOOL NOT NULL DEFAULT 0, AddressWorkAddress VARCHAR(500),
     AddressPostalCntryID INT, AddressPostalCntry VARCHAR(100), AddressPostalProv VARCHAR(100), AddressPostalCity VARCHAR(100),
     AddressPostalAddress VARCHAR(500), AddressPostalCode VARCHAR(20), AddressHomeCntryID INT, AddressHomeCntry VARCHAR(100),
-    AddressHomeProv VARCHAR(100), AddressHomeCity VARCHAR(100), AddressHomeAddress VARCHAR(500), AddressHomeCode VARCHAR(20), VenueID INT);
+    AddressHomeProv VARCHAR(100), AddressHomeCity VARCHAR(100), AddressHomeAddress VARCHAR(500), AddressHomeCode VARCHAR(20), VenueID INT,
+    UserID INT);
 USE suite;
 
 -- 004 TorteBex: the contacts report, promotional loss, recipe products and the reservation export.
@@ -142,6 +152,20 @@ CREATE TABLE SdlReservationTextThrees (ReservationText3ID INT NOT NULL PRIMARY K
 CREATE VIEW GarletorProducts AS SELECT * FROM SdlProducts;
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
 CREATE VIEW GarletorTaxes AS SELECT * FROM SdlTaxes;
+-- 004 part 2, the imports: custom rates, sub-categories, the measures products are sold in, the
+-- products of each rate name, levies, the GL code mappings, the POS revenue IDs and the goods
+-- received lines that make a product purchased.
+CREATE TABLE SdCustomRates (CustomRateID INT NOT NULL PRIMARY KEY, RateType INT, Adultpp DECIMAL(18,2));
+CREATE TABLE SdlSubCategories (SubCategoryID INT NOT NULL PRIMARY KEY, ProductTypeID INT, Name VARCHAR(200), Description VARCHAR(500),
+    IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlProductVolumes (VolumeID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), AmountInML INT);
+CREATE TABLE SdlProductWeights (WeightID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), AmountInMG INT);
+CREATE TABLE SxRateNameProducts (RateNameID INT NOT NULL, ProductID INT NOT NULL);
+CREATE TABLE SdlLevies (LevyID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlGLCodes (GLType INT NOT NULL, RowFilter INT NOT NULL, ID INT NOT NULL, CategoryID INT, Name VARCHAR(200), ProductTypeName VARCHAR(200),
+    GLAccount VARCHAR(50), GLAccountDescription VARCHAR(200), GLAccountType VARCHAR(50));
+CREATE TABLE SdlPOSRevenueIDs (POSRevenueID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), IsActive BOOL NOT NULL DEFAULT 1);
+CREATE TABLE SdlGoodsReceivedLines (GoodsReceivedID INT NOT NULL, ProductID INT NOT NULL, Quantity DECIMAL(18,4), CostPrice DECIMAL(18,4));
 USE suite_contacts;
 CREATE TABLE SdlTitles (TitleID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), IsActive BOOL NOT NULL DEFAULT 1);
 CREATE VIEW GarletorTitles AS SELECT * FROM SdlTitles;

@@ -8,7 +8,8 @@ namespace BelraBex
         private static readonly SdlColumns mRow = new SdlColumns(typeof(GarletorContact), "SdContacts", true, "ContactID", "TitleID", "Firstname", "Lastname",
             "TelNumberCell", "TelNumberHome", "TelNumberWork", "EmailAddress", "CountryID", "Comment", "AddressPostalCntryID", "AddressPostalCntry",
             "AddressPostalProv", "AddressPostalCity", "AddressPostalAddress", "AddressPostalCode", "AddressHomeCntryID", "AddressHomeCntry", "AddressHomeProv",
-            "AddressHomeCity", "AddressHomeAddress", "AddressHomeCode", "AccountID=accountID", "ContactTypeID", "VenueID", "IDNo=IdentityNumber", "PassportNo=PassPortNumber");
+            "AddressHomeCity", "AddressHomeAddress", "AddressHomeCode", "AccountID=accountID", "ContactTypeID", "VenueID", "IDNo=IdentityNumber", "PassportNo=PassPortNumber",
+            "DateCreated", "UserID");
 
         public int TitleID { get; set; }
         public string Firstname { get { return FirstName; } set { FirstName = value; } }
@@ -37,6 +38,9 @@ namespace BelraBex
         public int accountID { get; set; }
         public int ContactTypeID { get; set; }
         public int VenueID { get; set; }
+        public DateTime DateCreated { get; set; }
+        /// <summary>The user who saved the contact last.</summary>
+        public int UserID { get; set; }
 
         public GarletorContact()
         {
@@ -58,6 +62,20 @@ namespace BelraBex
         public static string GetLastName(int pContactID)
         {
             return SdlCache.GetText("SELECT Lastname FROM " + mRow.Table + " WHERE ContactID=@ID", pContactID);
+        }
+
+        /// <summary>
+        /// Saves the contact under the user, as a new one (given its ID and today's date) when it
+        /// has no ID yet. A contact needs a last name: without one nothing is saved.
+        /// </summary>
+        public bool Save(int pUserID)
+        {
+            if (string.IsNullOrWhiteSpace(Lastname))
+                return false;
+            UserID = pUserID;
+            if (ContactID <= 0)
+                DateCreated = DateTime.Now;
+            return mRow.Save(this);
         }
     }
 }

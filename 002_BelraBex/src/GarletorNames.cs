@@ -28,4 +28,9 @@ namespace BelraBex
             return SdlCache.GetText("SELECT Name FROM SdlReferals WHERE ReferalID=@ID", pReferalID);
         }
     }
+
+    /// <summary>The sequences under the name some of the code uses.</summary>
+    public class SdlSequence : GarletorSequence
+    {
+    }
 }

@@ -8,7 +8,7 @@ using DatabaseHandlers.DatabaseInterface;
 namespace BelraBex
 {
     /// <summary>A rate's prices for one month (SdMonthRates), per product or product type and day.</summary>
-    public class SdhMonthRates
+    public partial class SdhMonthRates
     {
         public struct kRateVals
         {

@@ -6,42 +6,40 @@ namespace BelraBex
 {
     public partial class SdhProducts
     {
-        private const string cSelect = "SELECT ProductID,Name,Description,ProductTypeID,IsRecipe,IsStockItem,IsSmallProduct,IsBulkProduct,SalesQuantity,MeasurementTypeID," +
-            "CostPrice,MasterProductID,IsTaxable,IsActive FROM SdlProducts";
+        private static readonly string cSelect = SdhProduct.mRow.Select;
 
         /// <summary>The product as the database holds it now, or null when there is none with the ID.</summary>
         public static SdhProduct GetProduct(int pProductID)
         {
+            SdhProduct _product = new SdhProduct();
+            return SdhProduct.mRow.Load(_product, pProductID) ? _product : null;
+        }
+
+        /// <summary>The ID of the product (a room, say) with the name, -1 when there is none.</summary>
+        public static int GetProductID(string pName)
+        {
             using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
             {
-                database.CreateCommand(cSelect + " WHERE ProductID=@ProductID", null);
-                database.AddParameter("@ProductID", DbType.Int32, pProductID, ParameterDirection.Input);
+                database.CreateCommand("SELECT TOP 1 ProductID FROM SdlProducts WHERE Name=@Name ORDER BY IsActive DESC,ProductID", null);
+                database.AddParameter("@Name", DbType.String, pName, ParameterDirection.Input);
                 using (DbDataReader _reader = database.ExecuteReader())
                 {
-                    return _reader.Read() ? read(database, _reader) : null;
+                    return _reader.Read() ? database.SQLGetId(_reader, 0) : -1;
                 }
             }
         }
 
+        /// <summary>The name of the product's category, "" when it has none.</summary>
+        public static string GetProductTypeName(int pProductID)
+        {
+            return SdlCache.GetText("SELECT T.Name FROM SdlProducts P JOIN SdlProductTypes T ON T.ProductTypeID=P.ProductTypeID WHERE P.ProductID=@ID", pProductID);
+        }
+
         private static SdhProduct read(IDatabase pDatabase, DbDataReader pReader)
         {
-            return new SdhProduct
-            {
-                ProductID = pDatabase.SQLGetId(pReader, 0),
-                Name = pDatabase.SQLGetString(pReader, 1),
-                Description = pDatabase.SQLGetString(pReader, 2),
-                ProductTypeID = pDatabase.SQLGetId(pReader, 3),
-                IsRecipe = pDatabase.SQLGetBoolean(pReader, 4),
-                IsStockItem = pDatabase.SQLGetBoolean(pReader, 5),
-                IsSmallProduct = pDatabase.SQLGetBoolean(pReader, 6),
-                IsBulkProduct = pDatabase.SQLGetBoolean(pReader, 7),
-                SalesQuantity = pDatabase.SQLGetDecimal(pReader, 8),
-                MeasurementTypeID = pDatabase.SQLGetId(pReader, 9),
-                CostPrice = pDatabase.SQLGetDecimal(pReader, 10),
-                MasterProductID = pDatabase.SQLGetId(pReader, 11),
-                IsTaxable = pDatabase.SQLGetBoolean(pReader, 12),
-                IsActive = pDatabase.SQLGetBoolean(pReader, 13)
-            };
+            SdhProduct _product = new SdhProduct();
+            SdhProduct.mRow.Read(_product, pDatabase, pReader);
+            return _product;
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace BelraBex
 {
     public partial class SdhRateNames
@@ -6,6 +8,17 @@ namespace BelraBex
         public static string GetRateName(int pRateNameID)
         {
             return SdlCache.GetText("SELECT Name FROM SdlRateNames WHERE RateNameID=@ID", pRateNameID);
+        }
+
+        public static bool NameExists(string pName)
+        {
+            return SBase.Utils.CountRows("SdlRateNames", pName, "WHERE Name=@Name", "@Name") > 0;
+        }
+
+        /// <summary>The rate name with the name and its products, null when there is none.</summary>
+        public static SdhRateName LoadRateByName(string pName)
+        {
+            return SdhRateName.Load("WHERE Name=@Value", pName).FirstOrDefault();
         }
     }
 }

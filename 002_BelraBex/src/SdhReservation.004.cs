@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using DatabaseHandlers.DatabaseInterface;
 
 namespace BelraBex
@@ -15,7 +16,7 @@ namespace BelraBex
         private static readonly SdlColumns mRow = new SdlColumns(typeof(SdhReservation), "SdReservations", false, "ReservationID", "IsActive", "VenueID",
             "ContactID", "ProductID", "ReservationStatusID", "DateArrival", "DateDepart=DateDeparture", "DateCreated", "Remarks", "Adults", "Child1", "Child2",
             "Child3", "OtherAccID", "BookedByContactID", "RateNameID", "AccommodationTotal", "AgentID", "PaymentContactID", "ReferalID", "MarketCatID",
-            "UserText1", "ReservationText3ID", "UserText3");
+            "UserText1", "ReservationText3ID", "UserText3", "AgentAsked", "IsTempStorage", "CustomRateID", "DepositDateType", "UserID");
 
         public int ReservationID { get; set; }
         public bool IsActive { get; set; }
@@ -46,6 +47,16 @@ namespace BelraBex
         public string UserText1 { get; set; }
         public int ReservationText3ID { get; set; }
         public string UserText3 { get; set; }
+        /// <summary>Whether the agent was asked (the remote reservation services ask it).</summary>
+        public bool AgentAsked { get; set; }
+        /// <summary>Set when the room is taken over these dates already: the reservation waits to be moved.</summary>
+        public bool IsTempStorage { get; set; }
+        /// <summary>The custom rate (SdCustomRates) of a reservation not on a rate name of the venue.</summary>
+        public int CustomRateID { get; set; }
+        /// <summary>From which date the deposit is due (the venue's setting when the reservation is made).</summary>
+        public int DepositDateType { get; set; }
+        /// <summary>The user who saved the reservation last.</summary>
+        public int UserID { get; set; }
         /// <summary>The guests on the reservation, the main contact among them.</summary>
         public List<GarletorContact> Contacts { get; set; } = new List<GarletorContact>();
 
@@ -68,6 +79,31 @@ namespace BelraBex
                 }
                 _contactIDs.ForEach(id => Contacts.Add(new GarletorContact(id)));
             }
+        }
+
+        /// <summary>Puts the contact on the reservation (once); the first becomes the main contact.</summary>
+        public void AddContact(int pContactID)
+        {
+            if (pContactID <= 0 || Contacts.Exists(c => c.ContactID == pContactID))
+                return;
+            Contacts.Add(new GarletorContact(pContactID));
+            if (ContactID <= 0)
+                ContactID = pContactID;
+        }
+
+        /// <summary>
+        /// Saves the reservation under the user (a new one at the active venue, created now, when
+        /// it has no ID yet) with its guests in their order.
+        /// </summary>
+        public bool Save(int pUserID)
+        {
+            UserID = pUserID;
+            if (ReservationID <= 0)
+            {
+                VenueID = SdlCache.ActiveVenue.VenueID;
+                DateCreated = DateTime.Now;
+            }
+            return mRow.SaveWithLinks(this, "SxReservationContacts", "ContactID", Contacts.Select(c => c.ContactID));
         }
     }
 }

@@ -41,6 +41,96 @@ namespace BelraBex
             set { mReservationText3s = value; }
         }
 
+        private static SdlLookup mLuLookupPOSRevenueIDs;
+        private static List<SdlReferal> mReferals;
+        private static List<SdhProductType> mProductTypes;
+        private static List<SubCategory> mSubCategories;
+        private static List<ProductVolume> mProductVolumes;
+        private static List<ProductWeight> mProductWeights;
+        private static List<SdhRateName> mRateNames;
+
+        /// <summary>The active titles (of LuLookupTitles: a title added since it was loaded is not among them).</summary>
+        public static SdlLookup LuLookupTitlesActive
+        {
+            get { return new SdlLookup { list = LuLookupTitles.list.Where(t => t.IsActive).ToList() }; }
+        }
+
+        /// <summary>The revenue IDs POS sales are exported under (SdlPOSRevenueIDs).</summary>
+        public static SdlLookup LuLookupPOSRevenueIDs
+        {
+            get { return mLuLookupPOSRevenueIDs ?? (mLuLookupPOSRevenueIDs = new SdlLookup { list = loadNamed("SELECT POSRevenueID,Name,IsActive FROM SdlPOSRevenueIDs ORDER BY Name", (i, n, a) => new SdlLookupElement { ID = i, name = n, IsActive = a }) }); }
+            set { mLuLookupPOSRevenueIDs = value; }
+        }
+
+        public static List<SdlReferal> Referals
+        {
+            get { return mReferals ?? (mReferals = loadNamed("SELECT ReferalID,Name,IsActive FROM SdlReferals ORDER BY Name", (i, n, a) => new SdlReferal { ReferalID = i, Name = n, IsActive = a })); }
+            set { mReferals = value; }
+        }
+
+        public static List<SdhProductType> ProductTypes
+        {
+            get { return mProductTypes ?? (mProductTypes = SdhProductTypes.LoadAll()); }
+            set { mProductTypes = value; }
+        }
+
+        public static List<SubCategory> SubCategories
+        {
+            get { return mSubCategories ?? (mSubCategories = BelraBex.SubCategories.LoadAll()); }
+            set { mSubCategories = value; }
+        }
+
+        public static List<ProductVolume> ProductVolumes
+        {
+            get { return mProductVolumes ?? (mProductVolumes = ProductVolume.mRow.LoadAll<ProductVolume>("ORDER BY AmountInML")); }
+            set { mProductVolumes = value; }
+        }
+
+        public static List<ProductWeight> ProductWeights
+        {
+            get { return mProductWeights ?? (mProductWeights = ProductWeight.mRow.LoadAll<ProductWeight>("ORDER BY AmountInMG")); }
+            set { mProductWeights = value; }
+        }
+
+        /// <summary>The rate names, each with its products.</summary>
+        public static List<SdhRateName> RateNames
+        {
+            get { return mRateNames ?? (mRateNames = SdhRateName.Load("ORDER BY Name")); }
+            set { mRateNames = value; }
+        }
+
+        /// <summary>The account with the name (other than pAccountID); an ID of -1 when there is none.</summary>
+        public static Structs.Structs.AccountsStruct GetAccount(string pName, int pAccountID = -1)
+        {
+            Structs.Structs.AccountsStruct _account = new Structs.Structs.AccountsStruct { mAccountID = -1, mName = pName };
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand("SELECT TOP 1 AccountID,Name FROM " + GetSharedTableName("SdAccounts") + " WHERE Name=@Name AND AccountID<>@AccountID ORDER BY AccountID", null);
+                database.AddParameter("@Name", DbType.String, pName, ParameterDirection.Input);
+                database.AddParameter("@AccountID", DbType.Int32, pAccountID, ParameterDirection.Input);
+                using (DbDataReader _reader = database.ExecuteReader())
+                {
+                    if (_reader.Read())
+                    {
+                        _account.mAccountID = database.SQLGetId(_reader, 0);
+                        _account.mName = database.SQLGetString(_reader, 1);
+                    }
+                }
+            }
+            return _account;
+        }
+
+        public static bool ListIsNullOrEmpty<T>(List<T> pList)
+        {
+            return pList == null || pList.Count == 0;
+        }
+
+        /// <summary>False only for a category of accommodation.</summary>
+        public static bool IsTypeNonAccommodation(int pProductTypeID)
+        {
+            return SBase.Utils.CountRows("SdlProductTypes", pProductTypeID, "WHERE ProductTypeID=@ProductTypeID AND IsNonAccommodation=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false), "@ProductTypeID") == 0;
+        }
+
         /// <summary>The country's name, "" for no such country.</summary>
         public static string GetCountryString(int pCountryID)
         {

@@ -5,7 +5,7 @@ using DatabaseHandlers.DatabaseInterface;
 
 namespace BelraBex
 {
-    public class SdlExpenseTypes
+    public partial class SdlExpenseTypes
     {
         public static List<SdlExpenseType> LoadAll(bool IncludeInactive)
         {
@@ -14,11 +14,11 @@ namespace BelraBex
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("SELECT ExpenseTypeID,Description,IsTaxable FROM SdlExpenseTypes" + (IncludeInactive ? "" : " WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)) + " ORDER BY Description", null);
+                    database.CreateCommand("SELECT ExpenseTypeID,Description,IsTaxable,IsActive," + cTransExist + " FROM SdlExpenseTypes" + (IncludeInactive ? "" : " WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)) + " ORDER BY Description", null);
                     using (DbDataReader _reader = database.ExecuteReader())
                     {
                         while (_reader.Read())
-                            _types.Add(new SdlExpenseType { ExpenseTypeID = database.SQLGetId(_reader, 0), Description = database.SQLGetString(_reader, 1), IsTaxable = database.SQLGetBoolean(_reader, 2) });
+                            _types.Add(new SdlExpenseType { ExpenseTypeID = database.SQLGetId(_reader, 0), Description = database.SQLGetString(_reader, 1), IsTaxable = database.SQLGetBoolean(_reader, 2), IsActive = database.SQLGetBoolean(_reader, 3), TransExist = database.SQLGetBoolean(_reader, 4) });
                     }
                 }
             }

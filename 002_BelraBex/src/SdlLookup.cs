@@ -30,4 +30,12 @@ namespace BelraBex
         public string Name { get; set; }
         public bool IsActive { get; set; }
     }
+
+    /// <summary>A business source (referral) reservations come from (SdlReferals).</summary>
+    public class SdlReferal
+    {
+        public int ReferalID { get; set; }
+        public string Name { get; set; }
+        public bool IsActive { get; set; }
+    }
 }

@@ -5,7 +5,7 @@ using DatabaseHandlers.DatabaseInterface;
 
 namespace BelraBex
 {
-    public class SdlPaymentTypes
+    public partial class SdlPaymentTypes
     {
         public static List<SdlPaymentType> LoadAll(bool IncludeInactive)
         {
@@ -14,11 +14,11 @@ namespace BelraBex
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("SELECT PaymentTypeID,Description FROM SdlPaymentTypes" + (IncludeInactive ? "" : " WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)) + " ORDER BY Description", null);
+                    database.CreateCommand("SELECT PaymentTypeID,Description,IsActive," + cTransExist + " FROM SdlPaymentTypes" + (IncludeInactive ? "" : " WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)) + " ORDER BY Description", null);
                     using (DbDataReader _reader = database.ExecuteReader())
                     {
                         while (_reader.Read())
-                            _types.Add(new SdlPaymentType { PaymentTypeID = database.SQLGetId(_reader, 0), Description = database.SQLGetString(_reader, 1) });
+                            _types.Add(new SdlPaymentType { PaymentTypeID = database.SQLGetId(_reader, 0), Description = database.SQLGetString(_reader, 1), IsActive = database.SQLGetBoolean(_reader, 2), TransExist = database.SQLGetBoolean(_reader, 3) });
                     }
                 }
             }

@@ -5,7 +5,7 @@ using DatabaseHandlers.DatabaseInterface;
 namespace BelraBex
 {
     /// <summary>The venue's settings, one row of SdlVenues.</summary>
-    public class SdlVenue
+    public partial class SdlVenue
     {
         public int VenueID { get; set; }
         public string Name { get; set; }
@@ -29,7 +29,7 @@ namespace BelraBex
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("SELECT TOP 1 VenueID,Name,AccountID,ContactDatabaseName,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID,AllocateSupervisorPaymentsToWaiter,DefaultRateNameID,ESDDeviceID FROM SdlVenues ORDER BY VenueID", null);
+                    database.CreateCommand("SELECT TOP 1 VenueID,Name,AccountID,ContactDatabaseName,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID,AllocateSupervisorPaymentsToWaiter,DefaultRateNameID,ESDDeviceID,DefaultTitleID,InterfaceUserID,DepositDateType FROM SdlVenues ORDER BY VenueID", null);
                     using (DbDataReader _reader = database.ExecuteReader())
                     {
                         if (_reader.Read())
@@ -48,6 +48,9 @@ namespace BelraBex
                             _venue.AllocateSupervisorPaymentsToWaiter = database.SQLGetBoolean(_reader, 10);
                             _venue.DefaultRateNameID = database.SQLGetId(_reader, 11);
                             _venue.ESDDeviceID = database.SQLGetId(_reader, 12);
+                            _venue.DefaultTitleID = database.SQLGetId(_reader, 13);
+                            _venue.InterfaceUserID = database.SQLGetId(_reader, 14);
+                            _venue.DepositDateType = database.SQLGetId(_reader, 15);
                         }
                     }
                 }

@@ -1,7 +1,11 @@
+using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BelraBex;
+using BelraBex.SdlAttachment;
+using ClosedXML.Excel;
 using Suite.Tests;
 
 namespace TorteBex.Tests
@@ -18,7 +22,8 @@ namespace TorteBex.Tests
             TestDatabase.Clear("SdlVenues", "SdlCountries", "SdlProducts", "SdlProductTypes", "SdlTaxes", "SxProductTypeTax", "SdMonthRates", "SdlRecipeProducts",
                 "SdTransactions", "SxPOSRateRules", "SdReservations", "SxReservationContacts", "SdlRateNames", "SdlPaymentTypes", "SdlReferals",
                 "SdlMarketCategories", "SdlReservationTextThrees", "SsSequences", "suite_contacts.SdContacts", "suite_contacts.SdAccounts",
-                "suite_contacts.SdlTitles", "suite_contacts.GarletorContactTypes", "suite_contacts.SdlProfileInstances", "suite_contacts.SxContactProfileInstance");
+                "suite_contacts.SdlTitles", "suite_contacts.GarletorContactTypes", "suite_contacts.SdlProfileInstances", "suite_contacts.SxContactProfileInstance",
+                "SdCustomRates", "SdlSubCategories", "SdlProductVolumes", "SdlProductWeights", "SxRateNameProducts", "SdlLevies", "SdlGLCodes", "SdlExpenseTypes");
             TestDatabase.Execute(
                 "INSERT INTO SdlVenues (VenueID,Name,DefaultRateNameID) VALUES (1,'Harbour Lodge',1)",
                 "INSERT INTO SdlCountries (CountryID,Name,Code) VALUES (1,'South Africa','ZA'),(2,'Namibia','NA')",
@@ -29,6 +34,44 @@ namespace TorteBex.Tests
             SdlCache.LuLookupTitles = null;
             SdlCache.MarketCategories = null;
             SdlCache.ReservationText3s = null;
+            SdlCache.Referals = null;
+            SdlCache.PaymentTypes = null;
+            SdlCache.ProductTypes = null;
+            SdlCache.SubCategories = null;
+            SdlCache.ProductVolumes = null;
+            SdlCache.ProductWeights = null;
+            SdlCache.RateNames = null;
+        }
+
+        /// <summary>The columns of the rows of pFrom (with its WHERE and ORDER BY), '|' between columns and ' / ' between rows.</summary>
+        protected static string Db(string pColumns, string pFrom)
+        {
+            return Convert.ToString(TestDatabase.Scalar("SELECT GROUP_CONCAT(R SEPARATOR ' / ') FROM (SELECT CONCAT_WS('|'," + pColumns + ") AS R FROM " + pFrom + ") T"));
+        }
+
+        /// <summary>A posted xlsx whose first sheet holds these rows, each cell as text ("" or null leaves it blank).</summary>
+        protected static PostedFile Sheet(string pFileName, params string[][] pRows)
+        {
+            using (XLWorkbook vBook = new XLWorkbook())
+            {
+                IXLWorksheet vSheet = vBook.Worksheets.Add("Import");
+                for (int r = 0; r < pRows.Length; r++)
+                    for (int c = 0; c < pRows[r].Length; c++)
+                        if (!string.IsNullOrEmpty(pRows[r][c]))
+                            vSheet.Cell(r + 1, c + 1).SetValue(pRows[r][c]);
+                MemoryStream vStream = new MemoryStream();
+                vBook.SaveAs(vStream);
+                return new PostedFile { FileName = pFileName, Data = vStream.ToArray() };
+            }
+        }
+
+        /// <summary>A row of pCount cells, blank but for the given ones (index, text, index, text ...).</summary>
+        protected static string[] Row(int pCount, params object[] pCells)
+        {
+            string[] vRow = new string[pCount];
+            for (int i = 0; i < pCells.Length; i += 2)
+                vRow[(int)pCells[i]] = (string)pCells[i + 1];
+            return vRow;
         }
 
         /// <summary>The report's rows, each as its cells' texts joined by '|' with trailing blanks left off.</summary>

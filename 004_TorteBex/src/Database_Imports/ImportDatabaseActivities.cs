@@ -421,7 +421,7 @@ namespace TorteBex.Database_Imports
                                             }
                                             else
                                             {
-                                                SdlAccount Agent = new SdlAccount { accountTypeID = 3, name = getValue(vTbl.Rows[i].ItemArray[32]), AccountContacts = new List<SdlContact> { BookedByContact } };
+                                                SdlAccount Agent = new SdlAccount { accountTypeID = 3, name = getValue(vTbl.Rows[i].ItemArray[32]), AccountContacts = new List<SdlContact>() };
                                                 object objmsg;
                                                 Agent.Save(SdlCache.ActiveVenue.InterfaceUserID,out objmsg);
                                                 res.AgentID = Agent.accountID;

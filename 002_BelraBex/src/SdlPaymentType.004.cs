@@ -1,0 +1,23 @@
+namespace BelraBex
+{
+    public partial class SdlPaymentType
+    {
+        private static readonly SdlColumns mRow = new SdlColumns(typeof(SdlPaymentType), "SdlPaymentTypes", false, "PaymentTypeID", "Description", "IsActive");
+
+        public string Name { get { return Description; } set { Description = value; } }
+        public bool IsActive { get; set; } = true;
+        /// <summary>Transactions are paid with the type.</summary>
+        public bool TransExist { get; set; }
+
+        /// <summary>Saves the payment type, as a new one (given its ID) when it has no ID yet.</summary>
+        public bool Save()
+        {
+            return mRow.Save(this);
+        }
+    }
+
+    public partial class SdlPaymentTypes
+    {
+        private const string cTransExist = "(SELECT COUNT(*) FROM SdTransactions T WHERE T.PaymentTypeID=SdlPaymentTypes.PaymentTypeID)>0";
+    }
+}
