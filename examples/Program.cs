@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using BelraBex;
 using BelraBex.Structs;
 using StandalonePOS;
+using TorteBex;
+using TorteBex.POS_And_Stock;
 using Semper = SdlBase.SemperWCF;
 
 namespace Examples
@@ -21,6 +23,7 @@ namespace Examples
             { "dorravan-word", DorraVanWordExample },
             { "html", HtmlExample },
             { "shskins", ShSkinsExample },
+            { "tortebex", TorteBexExample },
         };
 
         static int Main(string[] args)
@@ -128,6 +131,21 @@ namespace Examples
             Application.Run(vForm);
             Semper.SdhReservation vSaved = vServer.LoadReservation(vRes.ReservationID);
             Console.WriteLine("Reservation " + vSaved.ReservationID + " saved for " + (vSaved.DateDeparture.Date - vSaved.DateArrival.Date).Days + " nights; logged: " + vServer.Activities[0].Text);
+        }
+
+        /// <summary>Three burgers sold today under a rate rule at 2.50 off each, and today's promotional loss report.</summary>
+        static void TorteBexExample()
+        {
+            using (DatabaseHandlers.DatabaseInterface.IDatabase vDatabase = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                vDatabase.CreateCommand("REPLACE INTO SdlProductTypes (ProductTypeID,Name) VALUES (901,'Food'); REPLACE INTO SdlProducts (ProductID,Name,Description,ProductTypeID) VALUES (901,'Burger','Beef burger',901);" +
+                    " REPLACE INTO SdTransactions (TransactionID,DateEffective,ProductID,CategoryID,POSRateRuleID,POSTerminalIDs,Quantity,PromotionalValue) VALUES (901,NOW(),901,901,1,'T1',3,2.5)");
+                vDatabase.ExecuteNonQuery();
+            }
+            Report vReport = new PromotionalLoss().PromotionalLossReport(DateTime.Today, DateTime.Today.AddDays(1), -1, -1);
+            Console.WriteLine(vReport.Name + ": " + string.Join(" | ", vReport.Sections[0].Columns.Select(c => c.Header)));
+            foreach (Report.Row vRow in vReport.Sections[0].Rows)
+                Console.WriteLine(string.Join(" | ", vRow.Cells.Select(c => c.Text.Trim())).Trim(' ', '|'));
         }
     }
 }
