@@ -9,7 +9,7 @@ namespace DatabaseHandlers
         /// The connection-string setting; the starting program may replace it. The database it
         /// names is the venue database.
         /// </summary>
-        public static string ConnectionString { get; set; } = "Server=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("SUITE_DB_PORT") ?? "3406") + ";User ID=root;Database=suite;Allow User Variables=true";
+        public static string ConnectionString { get; set; } = "Server=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("SUITE_DB_PORT") ?? "3406") + ";User ID=root;Database=suite";
 
         public static IDatabase GetDatabaseHandler()
         {

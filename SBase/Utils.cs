@@ -92,8 +92,6 @@ namespace SBase
         {
             Directory.CreateDirectory(LogFolder);
             File.AppendAllText(Path.Combine(LogFolder, pLogType + ".log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + pMessage + Environment.NewLine);
-            if (pShowMessage)
-                Console.Error.WriteLine(pMessage);
         }
 
         public static void WriteLog(Exception pException, LogType pLogType)

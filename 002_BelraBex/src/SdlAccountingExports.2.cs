@@ -89,12 +89,11 @@ namespace BelraBex
         /// </summary>
         public static bool Taxes(ref JArray pTaxDiscrepancies, ref string pTaxDiscrepancyID, bool pRePost)
         {
-            mRePost = pRePost;
             List<string> vIDs = new List<string>();
             using (IDatabase vDatabase = DatabaseHandler.GetDatabaseHandler())
             {
                 vDatabase.CreateCommand("SELECT TransactionID,Amount,Tax1,ROUND(Amount*Tax1Perc/(100+Tax1Perc),2) FROM SdTransactions WHERE Cancel_TransactionID IS NULL AND Tax1ID IS NOT NULL" +
-                    (mRePost ? "" : " AND Pastel_ExportID IS NULL") + " AND Tax1<>ROUND(Amount*Tax1Perc/(100+Tax1Perc),2) ORDER BY TransactionID", null);
+                    (pRePost ? "" : " AND Pastel_ExportID IS NULL") + " AND Tax1<>ROUND(Amount*Tax1Perc/(100+Tax1Perc),2) ORDER BY TransactionID", null);
                 using (DbDataReader vReader = vDatabase.ExecuteReader())
                 {
                     while (vReader.Read())
@@ -129,7 +128,6 @@ namespace BelraBex
         /// </summary>
         private static bool setTaxTypeID(int pAccountingExportID, IDatabase pDatabase, DbTransaction pTransaction, bool pIsPost, ref string pTaxDiscrepancyID)
         {
-            mIsPost = pIsPost;
             pDatabase.CreateCommand("UPDATE SdTransactions SET TaxTypeID=(SELECT CASE WHEN SdTransactions.IsLongStay=" + DatabaseHandler.SQLBoolean(true) + " THEN SdlTaxes.LongTaxTypeID ELSE SdlTaxes.TaxTypeID END FROM SdlTaxes WHERE SdlTaxes.TaxID=SdTransactions.Tax1ID) WHERE Pastel_ExportID=@ID AND Tax1ID IS NOT NULL", pTransaction);
             pDatabase.SetCommandTimeout(0);
             pDatabase.AddParameter("@ID", DbType.Int32, pAccountingExportID, ParameterDirection.Input);

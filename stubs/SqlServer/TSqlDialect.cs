@@ -1,8 +1,8 @@
 // Stand-in for Microsoft SQL Server. The project's SQL is written in SQL Server's dialect (T-SQL);
 // MariaDB stands in for the server, and this class rewrites the T-SQL forms that MariaDB lacks
 // before a command runs, so that the project's SQL strings stay as they are written:
-// (NOLOCK) hints, TOP n / DELETE TOP(n), ISNULL(a,b), GETDATE(), several statements in one batch
-// with no ';', and UPDATE alias SET ... FROM table alias JOIN ...
+// (NOLOCK) hints, TOP n / DELETE TOP(n), ISNULL(a,b), several statements in one batch with no ';',
+// and UPDATE alias SET ... FROM table alias JOIN ...
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -22,7 +22,6 @@ namespace DatabaseHandlers
 
             vSQL = Regex.Replace(vSQL, @"\s*(WITH\s*)?\(\s*NOLOCK\s*\)", " ", cIgnore);
             vSQL = Regex.Replace(vSQL, @"\bISNULL\s*\(", "IFNULL(", cIgnore);
-            vSQL = Regex.Replace(vSQL, @"\bGETDATE\s*\(\s*\)", "NOW()", cIgnore);
 
             List<string> vStatements = new List<string>();
             foreach (string vStatement in split(vSQL))
