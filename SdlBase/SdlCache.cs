@@ -22,14 +22,21 @@ namespace SdlBase
         private static List<SdlCountry> mCountries;
         private static List<SdlAccount> mAccounts;
         private static SdlLookup mLuLookupTitlesActive;
+        private static List<LordaliaWCF.SdlReservationStatus> mReservationStatuses;
+        private static Dictionary<string, SdlLookup> mLookups = new Dictionary<string, SdlLookup>();
+        private static List<int> mRecentFolios = new List<int>();
 
         /// <summary>The user signed in on this terminal.</summary>
         public static int ActiveUserID { get; set; }
+
+        /// <summary>The terminal this program runs on.</summary>
+        public static SdlTerminal ActiveTerminal { get; set; } = new SdlTerminal { TerminalNo = 1 };
 
         public static int ActiveVenueID { get { return SdlDB.DBServer.GetActiveVenue().VenueID; } }
         public static string ActiveVenueName { get { return SdlDB.DBServer.GetActiveVenue().Name; } }
         public static string ActiveVenueCurrencySymbol { get { return SdlDB.DBServer.GetActiveVenue().CurrencySymbol; } }
         public static int ActiveVenueDefaultRateNameID { get { return SdlDB.DBServer.GetActiveVenue().DefaultRateNameID; } }
+        public static string ActiveVenueVenueType { get { return SdlDB.DBServer.GetActiveVenue().VenueType; } }
 
         public static List<SdhProduct> Products
         {
@@ -79,11 +86,27 @@ namespace SdlBase
             set { mAccounts = value; }
         }
 
+        public static List<LordaliaWCF.SdlReservationStatus> ReservationStatuses
+        {
+            get { return mReservationStatuses ?? (mReservationStatuses = SdlDB.DBServer.LoadAllReservationStatuses()); }
+            set { mReservationStatuses = value; }
+        }
+
         /// <summary>The active titles, as a look-up.</summary>
         public static SdlLookup LuLookupTitlesActive
         {
             get { return mLuLookupTitlesActive ?? (mLuLookupTitlesActive = SdlDB.DBServer.LoadTitles(true)); }
             set { mLuLookupTitlesActive = value; }
+        }
+
+        /// <summary>The entries of the service's look-up of this name (Users, Taxes, ReservationTypes ...) as combo box entries.</summary>
+        public static List<ComboStruct> GetComboItems(string pLookupName)
+        {
+            if (!mLookups.ContainsKey(pLookupName))
+            {
+                mLookups[pLookupName] = SdlDB.DBServer.LoadLookup(pLookupName);
+            }
+            return mLookups[pLookupName].list.ConvertAll(e => new ComboStruct(e.ID, e.name));
         }
 
         public static string GetDefaultTaxName()
@@ -133,14 +156,6 @@ namespace SdlBase
             mLookups.Clear();
         }
 
-        private static List<LordaliaWCF.SdlReservationStatus> mReservationStatuses;
-
-        public static List<LordaliaWCF.SdlReservationStatus> ReservationStatuses
-        {
-            get { return mReservationStatuses ?? (mReservationStatuses = SdlDB.DBServer.LoadAllReservationStatuses()); }
-            set { mReservationStatuses = value; }
-        }
-
         /// <summary>The reports folder, ending in a separator; documents made on the fly go in its Temp folder.</summary>
         public static string GetReportPath()
         {
@@ -159,9 +174,6 @@ namespace SdlBase
             return ReservationStatuses.Find(s => s.ReservationStatusID == pReservationStatusID);
         }
 
-        private static Dictionary<string, SdlLookup> mLookups = new Dictionary<string, SdlLookup>();
-        private static List<int> mRecentFolios = new List<int>();
-
         /// <summary>An entry of a combo box: the record's ID and the text shown.</summary>
         public struct ComboStruct
         {
@@ -178,27 +190,6 @@ namespace SdlBase
             {
                 return mName;
             }
-        }
-
-        /// <summary>The terminal this program runs on.</summary>
-        public static SdlTerminal ActiveTerminal { get; set; } = new SdlTerminal { TerminalNo = 1 };
-
-        public static string ActiveVenueVenueType { get { return SdlDB.DBServer.GetActiveVenue().VenueType; } }
-
-        /// <summary>A look-up of the service by its name (Users, Taxes, ReservationTypes ...).</summary>
-        public static SdlLookup GetLookup(string pName)
-        {
-            if (!mLookups.ContainsKey(pName))
-            {
-                mLookups[pName] = SdlDB.DBServer.LoadLookup(pName);
-            }
-            return mLookups[pName];
-        }
-
-        /// <summary>The look-up's entries as combo box entries.</summary>
-        public static List<ComboStruct> GetComboItems(string pLookupName)
-        {
-            return GetLookup(pLookupName).list.ConvertAll(e => new ComboStruct(e.ID, e.name));
         }
 
         /// <summary>The reservations this user opened, the latest first.</summary>

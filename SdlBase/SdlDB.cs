@@ -11,7 +11,7 @@ namespace SdlBase
     /// </summary>
     public static class SdlDB
     {
-        public enum LogType { Error, SaveError, EFT }
+        public enum LogType { Error }
 
         private static SemperServiceClient mDBServer = new SemperServiceClient();
         private static string mDefaultReportsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports") + Path.DirectorySeparatorChar;

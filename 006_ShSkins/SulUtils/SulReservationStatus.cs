@@ -4,7 +4,7 @@ using SdlBase;
 
 namespace SulUtils
 {
-    /// <summary>A reservation's status, chosen from the service's ReservationStatuses look-up.</summary>
+    /// <summary>A reservation's status, chosen from the service's reservation statuses (SdlCache.ReservationStatuses).</summary>
     public class SulReservationStatus : UserControl
     {
         private Label mStatusLabel = new Label { Dock = DockStyle.Left, Width = 50, Text = "Status :" };
@@ -39,9 +39,9 @@ namespace SulUtils
             {
                 if (mStatusComboBox.Items.Count == 0)
                 {
-                    SdlCache.GetComboItems("ReservationStatuses").ForEach(s => mStatusComboBox.Items.Add(s));
+                    SdlCache.ReservationStatuses.ForEach(s => mStatusComboBox.Items.Add(new SdlCache.ComboStruct(s.ReservationStatusID, s.Description)));
                 }
-                mStatusComboBox.SelectedIndex = SdlCache.GetComboItems("ReservationStatuses").FindIndex(s => s.mID == value);
+                mStatusComboBox.SelectedIndex = SdlCache.ReservationStatuses.FindIndex(s => s.ReservationStatusID == value);
             }
         }
     }

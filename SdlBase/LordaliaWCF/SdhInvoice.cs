@@ -6,7 +6,6 @@ namespace SdlBase.LordaliaWCF
     /// <summary>An issued invoice (SdInvoices).</summary>
     public class SdhInvoice
     {
-        public int InvoiceID { get; set; }
         public DateTime IssueDate { get; set; }
     }
 }

@@ -12,9 +12,6 @@ namespace SdlBase.LordaliaWCF
         public int LevyID { get; set; }
         public int PaymentTypeID { get; set; }
         public int ExpenseTypeID { get; set; }
-        public int ReservationID { get; set; }
-        /// <summary>The reservation it was charged to before it moved to a group folio.</summary>
-        public int OriginalReservationID { get; set; }
         public DateTime BankDate { get; set; }
         public string Description { get; set; }
         public int Quantity { get; set; }

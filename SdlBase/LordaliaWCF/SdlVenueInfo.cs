@@ -23,7 +23,6 @@ namespace SdlBase.LordaliaWCF
         public string EmailManager { get; set; }
         public string WebSite { get; set; }
         public int LogoImageID { get; set; }
-        /// <summary>The tax whose name (SdlTaxes) documents print, such as VAT.</summary>
 
         public string DepositHeader { get; set; }
         public string InvoiceHeader { get; set; }

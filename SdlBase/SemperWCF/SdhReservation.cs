@@ -40,8 +40,6 @@ namespace SdlBase.SemperWCF
         public int ResTypeID { get; set; }
         public int ResReasonID { get; set; }
         public int ReferalID { get; set; }
-        /// <summary>The rate the stay is charged at; 0 or less for the venue's default rate.</summary>
-        public int RateNameID { get; set; }
         public string ETA { get; set; }
         public string ETD { get; set; }
         public string StartTime { get; set; }

@@ -34,14 +34,11 @@ namespace SdlBase.SemperWCF
         /// <summary>The reservation it was on before it was transferred; 0 when never moved.</summary>
         public int OriginalReservationID { get; set; }
         public int ContactID { get; set; }
-        public int AccountID { get; set; }
         public int ProductID { get; set; }
         public DateTime DateEffective { get; set; }
         public decimal Amount { get; set; }
         /// <summary>A night's charge for the room.</summary>
         public bool IsAccommodation { get; set; }
-        public bool IsLongStay { get; set; }
-        public int TerminalNo { get; set; }
         public int InvoiceID { get; set; }
         public bool IsClosed { get; set; }
         /// <summary>Exported to the accounting package.</summary>

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 
 namespace SdlBase.SemperWCF
 {
-    /// <summary>A run that makes charges (ChargeReservation2), and the terminal it runs on.</summary>
+    /// <summary>A run that makes charges (ChargeReservation2).</summary>
     public class SdhTransactionGenerate
     {
-        public int TerminalNo { get; set; }
     }
 }

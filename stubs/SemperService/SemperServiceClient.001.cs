@@ -126,7 +126,7 @@ namespace SdlBase.SemperWCF
         public List<SubCategory> LoadAllSubCategories() { return SubCategories.ToList(); }
         public List<ProductVolume> LoadAllProductVolumes() { return ProductVolumes.ToList(); }
         public List<ProductWeight> LoadAllProductWeights() { return ProductWeights.ToList(); }
-        public List<SdhRateName> LoadAllRateNames() { return RateNames.Select(fuller<LordaliaWCF.SdhRateName>).ToList<SdhRateName>(); }
+        public List<SdhRateName> LoadAllRateNames() { return RateNames.ConvertAll<SdhRateName>(wire<LordaliaWCF.SdhRateName>); }
 
         /// <summary>A new contact, not saved yet.</summary>
         public SdlContact LoadContact() { return new SdlContact { ContactID = -1 }; }
@@ -150,8 +150,7 @@ namespace SdlBase.SemperWCF
         public string GetGuestName(int pReservationID)
         {
             SdhReservation lRes = Reservations.Find(r => r.ReservationID == pReservationID);
-            SdlContact lContact = lRes == null ? null : Contacts.Find(c => c.ContactID == lRes.ContactID);
-            return lContact == null ? "" : (lContact.Firstname + " " + lContact.Lastname).Trim();
+            return lRes == null ? "" : GetContactNameSurname(lRes.ContactID);
         }
 
         /// <summary>A contact's title (from SdlTitles) and surname, such as "Mrs Smith"; "" for no such contact.</summary>

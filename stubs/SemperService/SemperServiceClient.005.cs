@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using System.Reflection;
 using DatabaseHandlers.DatabaseInterface;
 
 namespace SdlBase.SemperWCF
@@ -24,17 +23,17 @@ namespace SdlBase.SemperWCF
         public LordaliaWCF.SdlContact LoadContact(int pContactID)
         {
             SdlContact lContact = Contacts.Find(c => c.ContactID == pContactID);
-            return lContact == null ? new LordaliaWCF.SdlContact { ContactID = -1, AddressPostalAddress = "" } : fuller<LordaliaWCF.SdlContact>(wire(lContact));
+            return lContact == null ? new LordaliaWCF.SdlContact { ContactID = -1, AddressPostalAddress = "" } : wire<LordaliaWCF.SdlContact>(lContact);
         }
 
         /// <summary>The account with this id; another id (-1) gives a blank placeholder.</summary>
         public LordaliaWCF.SdlAccount LoadAccount(int pAccountID)
         {
-            return fuller<LordaliaWCF.SdlAccount>(Accounts.Find(a => a.accountID == pAccountID)) ?? new LordaliaWCF.SdlAccount { accountID = -1, AddressPostalAddress = "" };
+            return wire<LordaliaWCF.SdlAccount>(Accounts.Find(a => a.accountID == pAccountID)) ?? new LordaliaWCF.SdlAccount { accountID = -1, AddressPostalAddress = "" };
         }
 
         /// <summary>A new invoice record, which LoadInvoice1 fills.</summary>
-        public LordaliaWCF.SdhInvoice LoadInvoice() { return new LordaliaWCF.SdhInvoice { InvoiceID = -1 }; }
+        public LordaliaWCF.SdhInvoice LoadInvoice() { return new LordaliaWCF.SdhInvoice(); }
 
         /// <summary>Fills pInvoice from the invoice pInvoiceID in SdInvoices; false when there is none.</summary>
         public bool LoadInvoice1(ref LordaliaWCF.SdhInvoice pInvoice, int pInvoiceID)
@@ -46,7 +45,6 @@ namespace SdlBase.SemperWCF
                 using (DbDataReader lReader = lDatabase.ExecuteReader())
                 {
                     if (!lReader.Read()) { return false; }
-                    pInvoice.InvoiceID = pInvoiceID;
                     pInvoice.IssueDate = lDatabase.SQLGetDateTime(lReader, 0);
                     return true;
                 }
@@ -57,7 +55,7 @@ namespace SdlBase.SemperWCF
         public List<LordaliaWCF.SdhReservation> GetGroupReservations(int pGroupReservationFolio)
         {
             if (pGroupReservationFolio <= 0) { return null; }
-            return Reservations.FindAll(r => r.ReservationID == pGroupReservationFolio || r.GroupReservationFolio == pGroupReservationFolio).ConvertAll(r => fuller<LordaliaWCF.SdhReservation>(wire(r)));
+            return Reservations.FindAll(r => r.ReservationID == pGroupReservationFolio || r.GroupReservationFolio == pGroupReservationFolio).ConvertAll(wire<LordaliaWCF.SdhReservation>);
         }
 
         public LordaliaWCF.SdhTransactionLayout LoadTransactionLayout(LordaliaWCF.Enums.TransactionViewConsts pView, LordaliaWCF.SdhReservation pRes,
@@ -92,21 +90,6 @@ namespace SdlBase.SemperWCF
                 mDescription = t.Description, mQuantity = t.Quantity, mUnitPrice = t.Quantity == 0 ? t.Amount : t.Amount / t.Quantity,
                 mTax = t.Tax, mAmount = t.Amount, mPackageID = t.PackageID, mRateNameID = t.RateNameID
             }).ToList();
-        }
-
-        /// <summary>
-        /// A stored record as the fuller LordaliaWCF class that a call answers with: the record
-        /// itself when it is one already, else a copy of its properties; null stays null.
-        /// </summary>
-        private static T fuller<T>(object pRecord) where T : class, new()
-        {
-            if (pRecord == null || pRecord is T) { return (T)pRecord; }
-            T lFull = new T();
-            foreach (PropertyInfo lProperty in pRecord.GetType().GetProperties().Where(p => p.CanWrite))
-            {
-                lProperty.SetValue(lFull, lProperty.GetValue(pRecord));
-            }
-            return lFull;
         }
     }
 }

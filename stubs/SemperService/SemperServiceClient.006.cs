@@ -3,9 +3,7 @@
 // lock, taxes, look-ups and user rights. See SemperServiceClient.cs.
 using System;
 using System.Collections.Generic;
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using SdlBase.SemperWCF.Enums;
 using SdlBase.SemperWCF.Structs;
 
@@ -32,58 +30,29 @@ namespace SdlBase.SemperWCF
         public List<SdhTransaction> Transactions { get; } = new List<SdhTransaction>();
         public List<OpenReservationLock> OpenReservations { get; } = new List<OpenReservationLock>();
         public List<SRSAvailability> SRSAvailabilities { get; } = new List<SRSAvailability>();
-        /// <summary>The look-ups by name (Users, Taxes, ReservationTypes, ReservationReasons, Referrals, ReservationStatuses).</summary>
+        /// <summary>The look-ups by name (Users, Taxes, ReservationTypes, ReservationReasons, Referrals).</summary>
         public Dictionary<string, SdlLookup> Lookups { get; } = new Dictionary<string, SdlLookup>();
         /// <summary>The taxes chosen for each reservation.</summary>
         public Dictionary<int, List<int>> ReservationTaxIDs { get; } = new Dictionary<int, List<int>>();
         /// <summary>The options each user has the right to.</summary>
         public Dictionary<int, List<ReplicateOptions>> UserOptions { get; } = new Dictionary<int, List<ReplicateOptions>>();
 
-        /// <summary>A copy of the record, as it comes over the wire: the caller's changes stay its own until it saves them.</summary>
-        private static T wire<T>(T pRecord)
+        /// <summary>The guest's transactions on the reservation that are not cancelled, on any account (the callers pass -1).</summary>
+        private List<SdhTransaction> contactTransactions(int pReservationID, int pContactID)
         {
-            return (T)copy(pRecord);
-        }
-
-        /// <summary>A copy of a record with copies of its lists and records; texts, values and what cannot be made anew are kept.</summary>
-        private static object copy(object pValue)
-        {
-            if (pValue == null || pValue is string || pValue.GetType().IsValueType || pValue.GetType().GetConstructor(Type.EmptyTypes) == null)
-            {
-                return pValue;
-            }
-            object lCopy = Activator.CreateInstance(pValue.GetType());
-            if (pValue is IList)
-            {
-                foreach (object lItem in (IList)pValue)
-                {
-                    ((IList)lCopy).Add(copy(lItem));
-                }
-                return lCopy;
-            }
-            foreach (PropertyInfo lProperty in pValue.GetType().GetProperties().Where(p => p.CanWrite && p.GetIndexParameters().Length == 0))
-            {
-                lProperty.SetValue(lCopy, copy(lProperty.GetValue(pValue)));
-            }
-            return lCopy;
-        }
-
-        /// <summary>The guest's transactions on the reservation that are not cancelled; pAccountID -1 for any account.</summary>
-        private List<SdhTransaction> contactTransactions(int pReservationID, int pAccountID, int pContactID)
-        {
-            return Transactions.FindAll(t => t.ReservationID == pReservationID && t.ContactID == pContactID && !t.IsCancelled && (pAccountID == -1 || t.AccountID == pAccountID));
+            return Transactions.FindAll(t => t.ReservationID == pReservationID && t.ContactID == pContactID && !t.IsCancelled);
         }
 
         public SdhReservation LoadReservation(int pReservationID)
         {
             SdhReservation lRes = Reservations.Find(r => r.ReservationID == pReservationID);
-            return lRes == null ? LoadReservation() : wire(lRes);
+            return lRes == null ? LoadReservation() : wire<SdhReservation>(lRes);
         }
 
         /// <summary>The reservation's transactions that are not cancelled.</summary>
         public List<SdhTransaction> LoadTransactions(int pReservationID)
         {
-            return Transactions.FindAll(t => t.ReservationID == pReservationID && !t.IsCancelled).ConvertAll(wire);
+            return Transactions.FindAll(t => t.ReservationID == pReservationID && !t.IsCancelled).ConvertAll(wire<SdhTransaction>);
         }
 
         public string GetContactNameSurname(int pContactID)
@@ -100,7 +69,7 @@ namespace SdlBase.SemperWCF
 
         public SdlLookup LoadLookup(string pName)
         {
-            return Lookups.ContainsKey(pName) ? wire(Lookups[pName]) : new SdlLookup();
+            return Lookups.ContainsKey(pName) ? wire<SdlLookup>(Lookups[pName]) : new SdlLookup();
         }
 
         public bool MayExecuteOption(int pUserID, ReplicateOptions pOption)
@@ -114,7 +83,7 @@ namespace SdlBase.SemperWCF
         /// </summary>
         public ResponseStruct RetainCreditExistsOrClosedAndPostedTransaction(int pReservationID, int pContactID)
         {
-            foreach (SdhTransaction lTrans in contactTransactions(pReservationID, -1, pContactID))
+            foreach (SdhTransaction lTrans in contactTransactions(pReservationID, pContactID))
             {
                 SdhTransaction lCard = Transactions.Find(t => t.TransactionID == lTrans.RetainCreditTransactionID);
                 if (lCard != null && (lCard.InvoiceID > 0 || lCard.IsPosted))
@@ -131,17 +100,17 @@ namespace SdlBase.SemperWCF
 
         public bool TransactionInvoicedOnBillAccount(int pReservationID, int pAccountID, int pContactID)
         {
-            return contactTransactions(pReservationID, pAccountID, pContactID).Exists(t => t.InvoiceID > 0);
+            return contactTransactions(pReservationID, pContactID).Exists(t => t.InvoiceID > 0);
         }
 
         public bool CheckTransactionsExist(int pReservationID, int pAccountID, int pContactID)
         {
-            return contactTransactions(pReservationID, pAccountID, pContactID).Count > 0;
+            return contactTransactions(pReservationID, pContactID).Count > 0;
         }
 
         public void CancelContactTransactions(int pReservationID, int pContactID, int pUserID)
         {
-            foreach (SdhTransaction lTrans in contactTransactions(pReservationID, -1, pContactID))
+            foreach (SdhTransaction lTrans in contactTransactions(pReservationID, pContactID))
             {
                 lTrans.IsCancelled = true;
                 lTrans.CancelUserID = pUserID;
@@ -194,15 +163,14 @@ namespace SdlBase.SemperWCF
 
         public SdhTransactionGenerate LoadTransactionGenerate(int pTerminalNo)
         {
-            return new SdhTransactionGenerate { TerminalNo = pTerminalNo };
+            return new SdhTransactionGenerate();
         }
 
         /// <summary>
         /// Makes the stay's charges: one for each night from arrival to departure that has none yet,
-        /// at the room's rate for the night's month under the reservation's rate name (the venue's
-        /// default when it has none), or 0 when no rate is set. A group's master folio whose group
-        /// charges to master charges the group's other reservations too. The charges are saved when
-        /// pSave; they are long-stay charges unless pNoLongStay. Gives the new charges.
+        /// at the room's rate for the night's month under the venue's default rate name, or 0 when
+        /// no rate is set. A group's master folio whose group charges to master charges the group's
+        /// other reservations too. The charges are saved when pSave. Gives the new charges.
         /// </summary>
         public List<SdhTransaction> ChargeReservation2(ref SdhTransactionGenerate pGenerate, SdhReservation pRes, bool pSave, int pUserID, bool pNoLongStay)
         {
@@ -214,24 +182,23 @@ namespace SdlBase.SemperWCF
             List<SdhTransaction> lNew = new List<SdhTransaction>();
             foreach (SdhReservation lRes in lReses)
             {
-                int lRateNameID = lRes.RateNameID > 0 ? lRes.RateNameID : ActiveVenue.DefaultRateNameID;
                 for (DateTime lNight = lRes.DateArrival.Date; lNight < lRes.DateDeparture.Date; lNight = lNight.AddDays(1))
                 {
                     if (Transactions.Exists(t => (t.ReservationID == lRes.ReservationID || t.OriginalReservationID == lRes.ReservationID) && t.IsAccommodation && !t.IsCancelled && t.DateEffective.Date == lNight))
                     {
                         continue;
                     }
-                    ProductMonthRate lRate = MonthRates.Find(m => m.ProductID == lRes.ProductID && m.RateNameID == lRateNameID && m.MonthVal == lNight.Month && m.YearVal == lNight.Year);
+                    ProductMonthRate lRate = MonthRates.Find(m => m.ProductID == lRes.ProductID && m.RateNameID == ActiveVenue.DefaultRateNameID && m.MonthVal == lNight.Month && m.YearVal == lNight.Year);
                     SdhTransaction lTrans = new SdhTransaction
                     {
                         ReservationID = lRes.ReservationID, ContactID = lRes.ContactID, ProductID = lRes.ProductID, DateEffective = lNight,
-                        Amount = lRate == null ? 0 : lRate.Unit, IsAccommodation = true, IsLongStay = !pNoLongStay, TerminalNo = pGenerate.TerminalNo
+                        Amount = lRate == null ? 0 : lRate.Unit, IsAccommodation = true
                     };
                     if (pSave)
                     {
                         save(Transactions, lTrans, t => t.TransactionID, (t, id) => t.TransactionID = id);
                     }
-                    lNew.Add(wire(lTrans));
+                    lNew.Add(wire<SdhTransaction>(lTrans));
                 }
             }
             return lNew;

@@ -1,10 +1,10 @@
 // Stand-in for Microsoft.Office.Interop.Word: Word is a host program that cannot run here. Only the
 // members that DorraVan's BookmarkClass calls are kept, with what a test needs to lay out a template
-// and read the result: the document's body text with bookmarks at places in it, its tables of cells,
-// and one selection, where InsertAfter writes and which grows over what it wrote. As in Word, moving
-// right by a cell goes to the next cell (from the last cell of a row to the first of the next, and
-// past the end of the table into a new row), and InsertRowsBelow selects the rows it inserts, so that
-// the next move lands in the first cell of the first of them.
+// and read the result: the document's body text and tables of cells, with bookmarks at places in
+// either, and one selection, where InsertAfter writes and which grows over what it wrote. As in
+// Word, moving right by a cell goes to the next cell (from the last cell of a row to the first of
+// the next, and past the end of the table into a new row), and InsertRowsBelow selects the rows it
+// inserts, so that the next move lands in the first cell of the first of them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,8 +39,7 @@ namespace Microsoft.Office.Interop.Word
         public string Text { get { return mText.ToString(); } }
 
         public Bookmarks Bookmarks { get; }
-        public List<Table> Tables { get; } = new List<Table>();
-        public Selection Selection { get; }
+        internal Selection Selection { get; }
     }
 
     public class Table

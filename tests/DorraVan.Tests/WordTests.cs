@@ -153,7 +153,6 @@ namespace DorraVan.Tests
         {
             Document lDocument = new Document("Invoice\r");
             Table lTable = new Table(2, 6);
-            lDocument.Tables.Add(lTable);
             lDocument.Bookmarks.Add("Transactions", lTable, 2, 1);
             Application lWord = new Application { ActiveDocument = lDocument };
 
