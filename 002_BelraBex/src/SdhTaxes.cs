@@ -10,7 +10,7 @@ namespace BelraBex
     /// <summary>The taxes (SdlTaxes) of product categories and expense types.</summary>
     public class SdhTaxes
     {
-        /// <summary>The taxes of a product category, in tax order; the rate name is no longer used.</summary>
+        /// <summary>The taxes of a product category, in tax order; the rate name does not change them.</summary>
         public static List<TaxInfo> GetTaxInfos(int pCategoryID, int pRateNameID)
         {
             return LoadTaxInfos("SxProductTypeTax", "ProductTypeID", pCategoryID);

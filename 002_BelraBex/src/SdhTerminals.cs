@@ -7,25 +7,24 @@ using DatabaseHandlers.DatabaseInterface;
 
 namespace BelraBex
 {
-    /// <summary>A POS terminal's settings: which storage area and printer serve each product category.</summary>
+    /// <summary>A POS terminal's settings: which storage area serves each product category.</summary>
     public class SdhTerminals
     {
-        public int TerminalID { get; set; }
         public List<CategoryStoragePrinter> CategoryStoragePrinterList { get; set; } = new List<CategoryStoragePrinter>();
 
         public static SdhTerminals Load(int pTerminalID)
         {
-            SdhTerminals _terminal = new SdhTerminals { TerminalID = pTerminalID };
+            SdhTerminals _terminal = new SdhTerminals();
             try
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("SELECT CategoryID,StorageAreaID,PrinterID FROM SxTerminalCategories WHERE TerminalID=@TerminalID", null);
+                    database.CreateCommand("SELECT CategoryID,StorageAreaID FROM SxTerminalCategories WHERE TerminalID=@TerminalID", null);
                     database.AddParameter("@TerminalID", DbType.Int32, pTerminalID, ParameterDirection.Input);
                     using (DbDataReader _reader = database.ExecuteReader())
                     {
                         while (_reader.Read())
-                            _terminal.CategoryStoragePrinterList.Add(new CategoryStoragePrinter { CategoryID = database.SQLGetId(_reader, 0), StorageAreaID = database.SQLGetId(_reader, 1), PrinterID = database.SQLGetId(_reader, 2) });
+                            _terminal.CategoryStoragePrinterList.Add(new CategoryStoragePrinter { CategoryID = database.SQLGetId(_reader, 0), StorageAreaID = database.SQLGetId(_reader, 1) });
                     }
                 }
             }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Data.SqlTypes;
-using System.Linq;
 using System.Reflection;
 using BelraBex.Enums;
 using BelraBex.Structs;
@@ -18,20 +16,18 @@ namespace BelraBex
     /// round, so both drop out of the live lines; edits, cancels and transfers are written to
     /// SdTransactionLog with their reason.
     /// </summary>
-    public partial class SdhTransaction
+    public class SdhTransaction
     {
         public enum UpdateType { PaymentType }
 
-        // The columns of SdTransactions besides TransactionID, each held by the property of that name.
-        private static readonly string[] mColumns = { "TransactionType", "Amount", "UnitPrice", "AmountInclLevies", "CostPrice", "CashChangeAmount",
-            "PromotionalValue", "Quantity", "Tax1", "Tax1ID", "Tax1Perc", "TaxLabel", "IsLongStay", "Comments", "POSComment", "PaymentTypeID",
-            "PaymentDeviceID", "CreditCardReference", "ExpenseTypeID", "IsExpense", "IsCashSale", "LevyID", "ProductID", "CategoryID", "SubCategoryID",
-            "Barcode", "PosTabID", "POSTerminalID", "TerminalID", "DateEffective", "DateCreated", "UserID", "IsPOSPrinted", "IsPOSDouble",
-            "Tip_UserID", "Tip_AccountID", "ChargedByUserID", "RateNameID", "PackageID", "ReturnedType", "ReturnedDate", "ReturnedReason",
-            "StorageAreaID", "SalesDepartmentID", "Room_ProductID", "Modifier_TransactionID", "ModifierExpenseTranID", "ModifierRuleID",
-            "POSRateRuleID", "POSRateRuleLinkID", "PosRateRuleApplied", "HasBeenPlated", "StockUpdated", "StockExcluded",
-            "OriginalReservationID", "ReservationID", "AccountID", "ContactID", "Cancel_TransactionID" };
-        private static readonly PropertyInfo[] mProperties = mColumns.Select(c => typeof(SdhTransaction).GetProperty(c)).ToArray();
+        private static readonly SdlColumns mRow = new SdlColumns(typeof(SdhTransaction), "SdTransactions", false, "TransactionID", "TransactionType", "Amount",
+            "UnitPrice", "AmountInclLevies", "CostPrice", "CashChangeAmount", "PromotionalValue", "Quantity", "Tax1", "Tax1ID", "Tax1Perc", "TaxLabel",
+            "IsLongStay", "Comments", "POSComment", "PaymentTypeID", "PaymentDeviceID", "CreditCardReference", "ExpenseTypeID", "IsExpense", "IsCashSale",
+            "LevyID", "ProductID", "CategoryID", "SubCategoryID", "Barcode", "PosTabID", "POSTerminalID", "TerminalID", "DateEffective", "DateCreated",
+            "UserID", "IsPOSPrinted", "IsPOSDouble", "Tip_UserID", "Tip_AccountID", "ChargedByUserID", "RateNameID", "PackageID", "ReturnedType",
+            "ReturnedDate", "ReturnedReason", "StorageAreaID", "SalesDepartmentID", "Room_ProductID", "Modifier_TransactionID", "ModifierExpenseTranID",
+            "ModifierRuleID", "POSRateRuleID", "POSRateRuleLinkID", "PosRateRuleApplied", "HasBeenPlated", "StockUpdated", "StockExcluded",
+            "OriginalReservationID", "ReservationID", "AccountID", "ContactID", "Cancel_TransactionID");
 
         public int TransactionID { get; set; }
         public TransactionTypes TransactionType { get; set; }
@@ -111,7 +107,7 @@ namespace BelraBex
         /// </summary>
         public void Initialise(TransactionTypes pType)
         {
-            foreach (PropertyInfo _property in mProperties)
+            foreach (PropertyInfo _property in typeof(SdhTransaction).GetProperties())
             {
                 Type _type = _property.PropertyType;
                 _property.SetValue(this, _type == typeof(int) ? -1 : _type == typeof(string) ? "" : Activator.CreateInstance(_type));
@@ -126,18 +122,7 @@ namespace BelraBex
 
         public bool Load(int pTransactionID)
         {
-            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
-            {
-                database.CreateCommand(selectSQL(0) + "WHERE TransactionID=@TransactionID", null);
-                database.AddParameter("@TransactionID", DbType.Int32, pTransactionID, ParameterDirection.Input);
-                using (DbDataReader _reader = database.ExecuteReader())
-                {
-                    if (!_reader.Read())
-                        return false;
-                    read(database, _reader);
-                    return true;
-                }
-            }
+            return mRow.Load(this, pTransactionID);
         }
 
         /// <summary>
@@ -146,31 +131,14 @@ namespace BelraBex
         /// </summary>
         public List<SdhTransaction> LoadTransactions(string pWhere, int pTop, IDatabase pDatabase)
         {
-            List<SdhTransaction> _transactions = new List<SdhTransaction>();
-            IDatabase database = pDatabase ?? DatabaseHandlers.DatabaseHandler.GetDatabaseHandler();
             try
             {
-                database.CreateCommand(selectSQL(pTop) + pWhere, null);
-                using (DbDataReader _reader = database.ExecuteReader())
-                {
-                    while (_reader.Read())
-                    {
-                        SdhTransaction _transaction = new SdhTransaction(TransactionType);
-                        _transaction.read(database, _reader);
-                        _transactions.Add(_transaction);
-                    }
-                }
+                return mRow.LoadAll<SdhTransaction>(pWhere, null, pTop, pDatabase);
             }
             catch (Exception e)
             {
                 throw new Exception("Could not load the transactions", e);
             }
-            finally
-            {
-                if (pDatabase == null)
-                    database.Dispose();
-            }
-            return _transactions;
         }
 
         /// <summary>
@@ -189,22 +157,8 @@ namespace BelraBex
             DateCreated = DateTime.Now;
             if (UnitPrice == 0 && Quantity != 0)
                 UnitPrice = Amount / Quantity;
-            try
-            {
-                TransactionID = GarletorSequence.GetNextValue("SdTransactions");
-                using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
-                {
-                    database.CreateCommand("INSERT INTO SdTransactions (TransactionID," + string.Join(",", mColumns) + ") VALUES (@TransactionID,@" + string.Join(",@", mColumns) + ")", null);
-                    addParameters(database);
-                    return database.ExecuteNonQuery() > 0;
-                }
-            }
-            catch (Exception e)
-            {
-                SBase.Utils.WriteLog(e, SBase.Utils.LogType.SaveError);
-                TransactionID = -1;
-                return false;
-            }
+            TransactionID = -1;
+            return mRow.Save(this);
         }
 
         /// <summary>Saves a refund: a new expense row paid out of the till.</summary>
@@ -220,13 +174,13 @@ namespace BelraBex
         /// </summary>
         public bool EditTransaction(string pReason, int pActiveUserID, bool pWriteLog = true, int pSupervisorUserID = -1)
         {
+            if (TransactionID <= 0)
+                return false;
             try
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("UPDATE SdTransactions SET " + string.Join(",", mColumns.Select(c => c + "=@" + c)) + " WHERE TransactionID=@TransactionID", null);
-                    addParameters(database);
-                    if (database.ExecuteNonQuery() <= 0)
+                    if (!mRow.Save(this, database))
                         return false;
                     if (pWriteLog)
                         log(database, "WHERE TransactionID=" + TransactionID.ToString(), pReason, pActiveUserID, pSupervisorUserID);
@@ -356,6 +310,34 @@ namespace BelraBex
             }
         }
 
+        /// <summary>The reservation's live payments, in the order they were made.</summary>
+        public static List<SdhTransaction> getAllPaymentTransaction(SdhReservation pReservation)
+        {
+            return new SdhTransaction().LoadTransactions("WHERE ReservationID=" + SBase.Utils.SQLSetIdStr(pReservation.ReservationID) + " AND PaymentTypeID IS NOT NULL AND Cancel_TransactionID IS NULL ORDER BY DateCreated,TransactionID", 0, null);
+        }
+
+        /// <summary>
+        /// Saves the transaction as a new one of its reservation (and its account, when it has one)
+        /// under the user, effective at pDate and keeping the date it was made; pIsPrePaid marks it
+        /// as paid before the stay.
+        /// </summary>
+        public bool SaveResTran(int pUserID, DateTime pDate, bool pIsPrePaid)
+        {
+            DateTime _created = DateCreated;
+            DateEffective = pDate;
+            if (!SaveNew(-1, -1, -1, -1, false, pUserID))
+                return false;
+            DateCreated = _created;
+            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                database.CreateCommand("UPDATE SdTransactions SET DateCreated=@DateCreated,IsPrePaid=@IsPrePaid WHERE TransactionID=@TransactionID", null);
+                database.AddParameter("@DateCreated", DbType.DateTime, DateCreated, ParameterDirection.Input);
+                database.AddParameter("@IsPrePaid", DbType.Boolean, pIsPrePaid, ParameterDirection.Input);
+                database.AddParameter("@TransactionID", DbType.Int32, TransactionID, ParameterDirection.Input);
+                return database.ExecuteNonQuery() > 0;
+            }
+        }
+
         private static bool transfer(List<int> pTransactionIDs, int pContactID, int pAccountID, int pResID, int pActiveUserID, bool pIsTransferred, bool pIsPrePaid, int pPosTabID, string pFolioTag)
         {
             if (pTransactionIDs == null || pTransactionIDs.Count == 0)
@@ -398,48 +380,6 @@ namespace BelraBex
         private static object idParameter(int pID)
         {
             return pID > 0 ? (object)pID : DBNull.Value;
-        }
-
-        private static string selectSQL(int pTop)
-        {
-            return "SELECT " + (pTop > 0 ? "TOP " + pTop.ToString() + " " : "") + "TransactionID," + string.Join(",", mColumns) + " FROM SdTransactions ";
-        }
-
-        private void read(IDatabase pDatabase, DbDataReader pReader)
-        {
-            TransactionID = pDatabase.SQLGetId(pReader, 0);
-            for (int i = 0; i < mProperties.Length; i++)
-            {
-                Type _type = mProperties[i].PropertyType;
-                object _value;
-                if (_type == typeof(int)) _value = pDatabase.SQLGetId(pReader, i + 1);
-                else if (_type == typeof(decimal)) _value = pDatabase.SQLGetDecimal(pReader, i + 1);
-                else if (_type == typeof(bool)) _value = pDatabase.SQLGetBoolean(pReader, i + 1);
-                else if (_type == typeof(string)) _value = pDatabase.SQLGetString(pReader, i + 1);
-                else if (_type == typeof(DateTime)) _value = pDatabase.SQLGetDateTime(pReader, i + 1);
-                else if (_type.IsEnum) _value = Enum.ToObject(_type, Convert.ToInt32(pReader.GetValue(i + 1)));
-                else _value = Convert.ToInt16(pReader.GetValue(i + 1));
-                mProperties[i].SetValue(this, _value);
-            }
-        }
-
-        // Each property as a parameter of its column: IDs of zero or below and dates before SQL's
-        // first date as NULL, enums as their number.
-        private void addParameters(IDatabase pDatabase)
-        {
-            pDatabase.AddParameter("@TransactionID", DbType.Int32, TransactionID, ParameterDirection.Input);
-            foreach (PropertyInfo _property in mProperties)
-            {
-                object _value = _property.GetValue(this);
-                DbType _type = DbType.String;
-                if (_value is int) { _type = DbType.Int32; _value = idParameter((int)_value); }
-                else if (_value is decimal) _type = DbType.Decimal;
-                else if (_value is bool) _type = DbType.Boolean;
-                else if (_value is short) _type = DbType.Int16;
-                else if (_value is DateTime) { _type = DbType.DateTime; if ((DateTime)_value < SqlDateTime.MinValue.Value) _value = DBNull.Value; }
-                else if (_value is Enum) { _type = DbType.Int32; _value = Convert.ToInt32(_value); }
-                pDatabase.AddParameter("@" + _property.Name, _type, _value, ParameterDirection.Input);
-            }
         }
     }
 }

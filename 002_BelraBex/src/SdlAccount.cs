@@ -8,7 +8,7 @@ namespace BelraBex
         private static readonly SdlColumns mRow = new SdlColumns(typeof(SdlAccount), "SdAccounts", true, "AccountID=accountID", "Name=name", "AccountTypeID=accountTypeID",
             "CountryID=countryID", "AccountNumber", "VATRegNumber", "Taxed", "TelNo=telNo", "FaxNo=faxNo", "EmailAddress=emailAddress", "AddressPostalCntryID",
             "AddressPostalProv", "AddressPostalCity", "AddressPostalAddress", "AddressPostalCode", "AddressWorkCntryID", "AddressWorkProv", "AddressWorkCity",
-            "AddressWorkAddress", "AddressWorkCode", "VenueID", "IsActive", "UserID");
+            "AddressWorkAddress", "AddressWorkCode", "VenueID", "UserID");
 
         public int accountID { get; set; }
         public string name { get; set; }
@@ -31,7 +31,6 @@ namespace BelraBex
         public string AddressWorkAddress { get; set; }
         public string AddressWorkCode { get; set; }
         public int VenueID { get; set; }
-        public bool IsActive { get; set; } = true;
         /// <summary>The user who saved the account last.</summary>
         public int UserID { get; set; }
         /// <summary>The account's people; Save saves each of them (null entries are skipped) under the account.</summary>

@@ -13,7 +13,7 @@ namespace BelraBex
     /// The row of a business class: its table, key and columns, each held by the property of the
     /// same name (or "Column=Property"; a column in brackets, after the others, is worked out by
     /// the query and only read). IDs of zero or below and dates before SQL's first date are NULL
-    /// in the row; a NULL reads back as -1, "", false, 0 or SQL's first date.
+    /// in the row, enums their number; a NULL reads back as -1, "", false, 0 or SQL's first date.
     /// </summary>
     internal class SdlColumns
     {
@@ -34,65 +34,52 @@ namespace BelraBex
 
         public string Table { get { return mShared ? SdlCache.GetSharedTableName(mTable) : mTable; } }
 
-        /// <summary>The SELECT of the key and the columns, in their order, to which a WHERE may be added.</summary>
-        public string Select { get { return "SELECT " + string.Join(",", mColumns) + " FROM " + Table + " "; } }
-
         /// <summary>Loads the row with the key into pTarget; false when there is none.</summary>
         public bool Load(object pTarget, int pID)
         {
             using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
             {
-                database.CreateCommand(Select + "WHERE " + mColumns[0] + "=@ID", null);
+                database.CreateCommand(select(0) + "WHERE " + mColumns[0] + "=@ID", null);
                 database.AddParameter("@ID", DbType.Int32, pID, ParameterDirection.Input);
                 using (DbDataReader _reader = database.ExecuteReader())
                 {
                     if (!_reader.Read())
                         return false;
-                    Read(pTarget, database, _reader);
+                    read(pTarget, database, _reader);
                     return true;
                 }
             }
         }
 
         /// <summary>
-        /// The rows that pWhere (with its WHERE and ORDER BY, or "") selects, each as a new T;
-        /// pWhere may use one parameter, @Value.
+        /// The rows that pWhere (with its WHERE and ORDER BY, or "") selects, each as a new T, at
+        /// most pTop of them when pTop is above 0, read on pDatabase or on a connection of their
+        /// own when it is null; pWhere may use one parameter, @Value.
         /// </summary>
-        public List<T> LoadAll<T>(string pWhere, object pValue = null) where T : new()
+        public List<T> LoadAll<T>(string pWhere, object pValue = null, int pTop = 0, IDatabase pDatabase = null) where T : new()
         {
             List<T> _list = new List<T>();
-            using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            IDatabase database = pDatabase ?? DatabaseHandlers.DatabaseHandler.GetDatabaseHandler();
+            try
             {
-                database.CreateCommand(Select + pWhere, null);
+                database.CreateCommand(select(pTop) + pWhere, null);
                 database.AddParameter("@Value", pValue is int ? DbType.Int32 : DbType.String, pValue, ParameterDirection.Input);
                 using (DbDataReader _reader = database.ExecuteReader())
                 {
                     while (_reader.Read())
                     {
                         T _item = new T();
-                        Read(_item, database, _reader);
+                        read(_item, database, _reader);
                         _list.Add(_item);
                     }
                 }
             }
-            return _list;
-        }
-
-        /// <summary>Sets pTarget's properties from a row read with Select.</summary>
-        public void Read(object pTarget, IDatabase pDatabase, DbDataReader pReader)
-        {
-            for (int i = 0; i < mProperties.Length; i++)
+            finally
             {
-                Type _type = mProperties[i].PropertyType;
-                object _value;
-                if (_type == typeof(int)) _value = pDatabase.SQLGetId(pReader, i);
-                else if (_type == typeof(decimal)) _value = pDatabase.SQLGetDecimal(pReader, i);
-                else if (_type == typeof(bool)) _value = pDatabase.SQLGetBoolean(pReader, i);
-                else if (_type == typeof(DateTime)) _value = pDatabase.SQLGetDateTime(pReader, i);
-                else if (_type == typeof(short)) _value = (short)pDatabase.SQLGetDecimal(pReader, i);
-                else _value = pDatabase.SQLGetString(pReader, i);
-                mProperties[i].SetValue(pTarget, _value);
+                if (pDatabase == null)
+                    database.Dispose();
             }
+            return _list;
         }
 
         /// <summary>
@@ -117,6 +104,7 @@ namespace BelraBex
                 else if (_value is bool) _type = DbType.Boolean;
                 else if (_value is short) _type = DbType.Int16;
                 else if (_value is DateTime) { _type = DbType.DateTime; if ((DateTime)_value < SqlDateTime.MinValue.Value) _value = DBNull.Value; }
+                else if (_value is Enum) { _type = DbType.Int32; _value = Convert.ToInt32(_value); }
                 pDatabase.AddParameter("@" + _columns[i], _type, _value, ParameterDirection.Input);
             }
             if (pDatabase.ExecuteNonQuery() > 0)
@@ -126,9 +114,10 @@ namespace BelraBex
             return false;
         }
 
-        /// <summary>Save on a connection of its own; a failure is logged and gives false.</summary>
+        /// <summary>Save on a connection of its own; a failure is logged, leaves a new row without its ID (-1) and gives false.</summary>
         public bool Save(object pTarget)
         {
+            bool _new = (int)mProperties[0].GetValue(pTarget) <= 0;
             try
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
@@ -138,6 +127,8 @@ namespace BelraBex
             }
             catch (Exception e)
             {
+                if (_new)
+                    mProperties[0].SetValue(pTarget, -1);
                 SBase.Utils.WriteLog(e, SBase.Utils.LogType.SaveError);
                 return false;
             }
@@ -176,6 +167,30 @@ namespace BelraBex
                 SBase.Utils.WriteLog(e, SBase.Utils.LogType.SaveError);
                 return false;
             }
+        }
+
+        // Sets pTarget's properties from a row of the key and the columns, in their order.
+        private void read(object pTarget, IDatabase pDatabase, DbDataReader pReader)
+        {
+            for (int i = 0; i < mProperties.Length; i++)
+            {
+                Type _type = mProperties[i].PropertyType;
+                object _value;
+                if (_type == typeof(int)) _value = pDatabase.SQLGetId(pReader, i);
+                else if (_type == typeof(decimal)) _value = pDatabase.SQLGetDecimal(pReader, i);
+                else if (_type == typeof(bool)) _value = pDatabase.SQLGetBoolean(pReader, i);
+                else if (_type == typeof(DateTime)) _value = pDatabase.SQLGetDateTime(pReader, i);
+                else if (_type == typeof(short)) _value = (short)pDatabase.SQLGetDecimal(pReader, i);
+                else if (_type.IsEnum) _value = Enum.ToObject(_type, pDatabase.SQLGetId(pReader, i));
+                else _value = pDatabase.SQLGetString(pReader, i);
+                mProperties[i].SetValue(pTarget, _value);
+            }
+        }
+
+        // The SELECT of the key and the columns, in their order (the first pTop rows when it is above 0), to which a WHERE may be added.
+        private string select(int pTop)
+        {
+            return "SELECT " + (pTop > 0 ? "TOP " + pTop.ToString() + " " : "") + string.Join(",", mColumns) + " FROM " + Table + " ";
         }
     }
 }

@@ -10,12 +10,11 @@ namespace BelraBex.Structs
         public bool mIsActive;
     }
 
-    /// <summary>A terminal's mapping of a product category to its storage area and printer.</summary>
+    /// <summary>A terminal's mapping of a product category to its storage area.</summary>
     public struct CategoryStoragePrinter
     {
         public int CategoryID;
         public int StorageAreaID;
-        public int PrinterID;
     }
 
     /// <summary>A card payment terminal (SdlPaymentDevices).</summary>

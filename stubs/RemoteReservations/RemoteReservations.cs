@@ -3,7 +3,9 @@
 // given: whether the remote system is active (Active) and its debtor accounts (Accounts, number
 // to name), and hands them out as the client would.
 using System.Collections.Generic;
+using System.Linq;
 using BelraBex.Enums;
+using BelraBex.Structs;
 
 namespace RemoteReservations
 {
@@ -34,18 +36,10 @@ namespace RemoteReservations
             return Active;
         }
 
-        /// <summary>The remote debtor accounts, each as a T with its AccountNumber and AccountName.</summary>
-        public List<T> GetRemoteAccounts<T>() where T : new()
+        /// <summary>The remote debtor accounts, each as a POSRemoteResAccount (the one T the POS asks for).</summary>
+        public List<T> GetRemoteAccounts<T>()
         {
-            List<T> accounts = new List<T>();
-            foreach (KeyValuePair<string, string> account in Accounts)
-            {
-                object item = new T();
-                typeof(T).GetField("AccountNumber").SetValue(item, account.Key);
-                typeof(T).GetField("AccountName").SetValue(item, account.Value);
-                accounts.Add((T)item);
-            }
-            return accounts;
+            return Accounts.Select(a => (T)(object)new POSRemoteResAccount { AccountNumber = a.Key, AccountName = a.Value }).ToList();
         }
     }
 }
