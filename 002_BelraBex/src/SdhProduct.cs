@@ -10,7 +10,7 @@ namespace BelraBex
     {
         internal static readonly SdlColumns mRow = new SdlColumns(typeof(SdhProduct), "SdlProducts", false, "ProductID", "Name", "Description", "ProductTypeID",
             "SubCategoryID", "IsRecipe", "IsStockItem", "IsSmallProduct", "IsBulkProduct", "SalesQuantity", "MeasurementTypeID", "MeasurementID", "CostPrice",
-            "MasterProductID", "IsTaxable", "IsActive", "Price", "NeverSold", "CanBePurchased", "NeverIssued", "ReOrderLevel", "BarCode",
+            "MasterProductID", "IsActive", "Price", "NeverSold", "CanBePurchased", "NeverIssued", "ReOrderLevel", "BarCode",
             "(SELECT COUNT(*) FROM SdTransactions T WHERE T.ProductID=SdlProducts.ProductID)>0=TransExist",
             "(SELECT COUNT(*) FROM SdlGoodsReceivedLines G WHERE G.ProductID=SdlProducts.ProductID)>0=Purchased");
 
@@ -33,7 +33,6 @@ namespace BelraBex
         public decimal CostPrice { get; set; }
         /// <summary>Of a small product: the product it is a share of, e.g. the bottle of a tot.</summary>
         public int MasterProductID { get; set; }
-        public bool IsTaxable { get; set; }
         public bool IsActive { get; set; } = true;
         /// <summary>The selling price.</summary>
         public decimal Price { get; set; }
