@@ -12,7 +12,7 @@ CREATE TABLE SsSequences (TableName VARCHAR(100) NOT NULL PRIMARY KEY, NextValue
 
 -- The venue's settings (SdlCache.ActiveVenue) and the look-ups the cache holds.
 CREATE TABLE SdlVenues (
-    VenueID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), AccountID INT, ContactDatabaseName VARCHAR(100),
+    VenueID INT NOT NULL PRIMARY KEY, AccountID INT, ContactDatabaseName VARCHAR(100),
     VoucherHeader INT, VoucherHeaderNonTax INT, VoucherHeaderZeroTax INT, GiftVoucherExpenseTypeID INT,
     MiscellaneousFees INT, BirdFeeExpenseTypeID INT,
     AllocateSupervisorPaymentsToWaiter BOOL NOT NULL DEFAULT 0, DefaultRateNameID INT, ESDDeviceID INT,

@@ -16,7 +16,7 @@ namespace BelraBex.Tests
             TestDatabase.Execute(
                 "DELETE FROM SsSequences WHERE TableName='SdInvoices'",
                 "INSERT INTO SsSequences (TableName,NextValue) VALUES ('SdInvoices',1000)",
-                "INSERT INTO SdlVenues (VenueID,Name,AccountID,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID) VALUES (1,'Venue',900,50,51,52,53,54,55)",
+                "INSERT INTO SdlVenues (VenueID,AccountID,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID) VALUES (1,900,50,51,52,53,54,55)",
                 "INSERT INTO SdlTaxes (TaxID,Name,Percentage,TaxTypeID,LongTaxTypeID) VALUES (1,'VAT',15,8,9)",
                 "INSERT INTO SdReservations (ReservationID,IsActive) VALUES (100,1),(101,0)",
                 // January: a walk-in invoice, an open invoice on reservation 100 and a part payment.
