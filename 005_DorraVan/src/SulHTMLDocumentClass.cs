@@ -219,16 +219,13 @@ namespace DorraVan
 
             if (mActiveVenue.LogoImageID > 0)
             {
-                // The logo is written only if Temp already exists; on the very first run the
-                // folder is created after this method returns, so the image tag below can point to
-                // a missing file.
-                if (Directory.Exists(SdlCache.GetReportPath() + "Temp"))
-                {
-                    Bitmap lBitmap = SdlDB.DBServer.LoadImage(mActiveVenue.LogoImageID).Image;
-                    // Each document overwrites the same Logo.bmp, so all documents share one logo
-                    // file in Temp.
-                    lBitmap.Save(SdlCache.GetReportPath() + "Temp" + "\\" + "Logo.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
-                }
+                if (!Directory.Exists(SdlCache.GetReportPath() + "Temp"))
+                    Directory.CreateDirectory(SdlCache.GetReportPath() + "Temp");
+
+                Bitmap lBitmap = SdlDB.DBServer.LoadImage(mActiveVenue.LogoImageID).Image;
+                // Each document overwrites the same Logo.bmp, so all documents share one logo
+                // file in Temp.
+                lBitmap.Save(SdlCache.GetReportPath() + "Temp" + "\\" + "Logo.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
             }
 
             lVenueAddStr = mActiveVenue.AddressWorkAddress;
@@ -889,6 +886,11 @@ namespace DorraVan
                         DateTime lDepositDueDate = mRes.DepositDate;
                         decimal lDepositAmount = mRes.DepositAmount;
 
+                        if (mRes.DepositDate >= mRes.DateDeparture)
+                        {
+                            lDepositDueDate = mRes.DateArrival;
+                        }
+
                         string lDepositMessage = mActiveVenue.DepositMessage;
                         // The deposit message is a template: #amount# becomes the deposit amount
                         // with the currency symbol, for example 1500 prints as the symbol then "
@@ -896,14 +898,6 @@ namespace DorraVan
                         lDepositMessage = lDepositMessage.Replace("#amount#", lDepositAmount.ToString(mActiveVenue.CurrencySymbol + " 0.00"));
                         lDepositMessage = lDepositMessage.Replace("#date#", lDepositDueDate.ToString("dddd dd MMMM yyyy"));
                         lFileText += "<br><br><small>" + lDepositMessage.Replace("\n", "<br>") + "</small>";
-
-                        // This change to the due date comes after the message has been built, so
-                        // it does not affect the printed text.
-                        if (mRes.DepositDate >= mRes.DateDeparture)
-                        {
-                            lDepositDueDate = mRes.DateArrival;
-                        }
-
                     }
                 }
             }
