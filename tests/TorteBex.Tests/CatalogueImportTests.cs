@@ -27,8 +27,8 @@ namespace TorteBex.Tests
             Assert.False(ImportDatabaseActivities.PostImportedFile(Sheet("companies.csv", vAcme), ImportedDocTypes.Company, 7));
             Assert.True(ImportDatabaseActivities.PostImportedFile(Sheet("companies.xlsx", vHeader, vAcme, Row(17, 2, "NONAME"), Row(17, 0, "Beta", 1, "south africa")), ImportedDocTypes.Company, 7));
 
-            // The header row is read as a company too (its "VAT No" makes it taxed); a country name must match exactly.
-            Assert.Equal("1000|Name|3|1|- / 1001|Acme|3|1|1 / 1002|Beta|3|0|-",
+            // A country name must match exactly.
+            Assert.Equal("1000|Acme|3|1|1 / 1001|Beta|3|0|-",
                 Db("AccountID,Name,AccountTypeID,Taxed,IFNULL(CountryID,'-')", "suite_contacts.SdAccounts ORDER BY AccountID"));
             Assert.Equal("AC01|4001|011 1|011 2|info@acme.com|2|Khomas|Windhoek|PO Box 1|9000|1|Gauteng|Pretoria|1 Main Rd|0002|1|7",
                 Db("AccountNumber,VATRegNumber,TelNo,FaxNo,EmailAddress,AddressPostalCntryID,AddressPostalProv,AddressPostalCity,AddressPostalAddress,AddressPostalCode," +
@@ -36,9 +36,10 @@ namespace TorteBex.Tests
         }
 
         [Fact]
-        public void ProductsAreSavedWithTheirCategoriesAndTheSellableOnesArePricedOnTheDefaultRate()
+        public void ProductsAreSavedWithTheirCategoriesAndTheSellableOnesArePricedOnTheFirstRateNameWhenTheDefaultIsMissing()
         {
             TestDatabase.Execute(
+                "UPDATE SdlVenues SET DefaultRateNameID=2",
                 "INSERT INTO SdlRateNames (RateNameID,Name) VALUES (1,'Rack')",
                 "INSERT INTO SxRateNameProducts (RateNameID,ProductID) VALUES (1,11)",
                 "INSERT INTO SdlProductTypes (ProductTypeID,Name) VALUES (4,'Drinks')",
@@ -46,6 +47,7 @@ namespace TorteBex.Tests
                 "INSERT INTO SdlProductVolumes (VolumeID,Name,AmountInML) VALUES (1,'Unspecified',0),(2,'750 ml',750)");
 
             ImportedProductsStruct vResult = ImportDatabaseActivities.ImportProducts(Sheet("products.xlsx",
+                Row(15, 0, "Category", 1, "Sub Category", 2, "Product Name", 3, "Description", 4, "Price"),
                 Row(15, 0, "Food", 1, "Burgers", 2, "Burger", 3, "Beef burger", 4, "50", 5, "20", 6, "x", 7, "x", 9, "x", 14, "600100"),
                 Row(15, 0, "drinks", 2, "beer ", 4, "30", 6, "x"),
                 Row(15, 0, "Drinks", 1, "Spirits", 2, "Rum", 5, "150", 7, "x", 9, "x", 11, "x", 12, "v"),
@@ -73,15 +75,16 @@ namespace TorteBex.Tests
             TestDatabase.Execute(
                 "INSERT INTO SdlProductTypes (ProductTypeID,Name,IsNonAccommodation) VALUES (3,'Food',1),(4,'Rooms',0)",
                 "INSERT INTO SdlSubCategories (SubCategoryID,ProductTypeID,Name) VALUES (5,3,'Burgers')",
-                "INSERT INTO SdlProducts (ProductID,Name,ProductTypeID,SubCategoryID,NeverSold,CanBePurchased,IsActive) VALUES (10,'Burger',3,5,0,0,1),(1001,'Rum',3,NULL,1,1,1),(12,'Old',3,NULL,0,0,0)",
+                "INSERT INTO SdlProducts (ProductID,Name,ProductTypeID,SubCategoryID,NeverSold,CanBePurchased,IsActive) VALUES (10,'Burger',3,5,0,0,1),(1001,'Rum',3,NULL,0,1,1),(12,'Old',3,NULL,0,0,0)",
                 "INSERT INTO SdlLevies (LevyID,Name) VALUES (1,'Tourism')",
                 "INSERT INTO SdlPaymentTypes (PaymentTypeID,Description) VALUES (1,'Cash')",
                 "INSERT INTO SdlExpenseTypes (ExpenseTypeID,Description) VALUES (1,'Discount')",
                 "INSERT INTO SdlGLCodes (GLType,RowFilter,ID,Name,GLAccount) VALUES (3,3,1,'Cash','1000'),(4,4,1,'Discount','5000')");
 
             SdlGLCodesWeb vCodes = ImportDatabaseActivities.ImportGLCodes(Sheet("gl.xlsx",
-                new[] { "Lordalia Code", "GL Account", "Description", "Level", "Type" },
+                new[] { "Code", "GL Account", "Description", "Level", "Type" },
                 new[] { "Burger", "4000", "Food sales", "Income", "1" },
+                new[] { "Rum", "4200", "Bar sales", "Income", "1" },
                 new[] { "Rum (Purchases)", "6000", "Bar purchases", "Expense", "1" },
                 new[] { "Old", "4100", "", "", "1" },
                 new[] { "Tourism", "2200", "Levies", "Liability", "2" },
@@ -91,7 +94,7 @@ namespace TorteBex.Tests
                 new[] { "Burgers", "4010", "", "", "6" },
                 new[] { "Card", "1200", "", "", "" }));
 
-            Assert.Equal(new[] { "1|2|10|Burger|4000|Food sales|Income|Food", "1|5|1001|Rum (Purchases)|6000|Bar purchases|Expense|Food", "2|2|1|Tourism|2200|Levies|Liability|",
+            Assert.Equal(new[] { "1|2|10|Burger|4000|Food sales|Income|Food", "1|2|1001|Rum|4200|Bar sales|Income|Food", "1|5|1001|Rum (Purchases)|6000|Bar purchases|Expense|Food", "2|2|1|Tourism|2200|Levies|Liability|",
                 "3|3|1|Cash|1100|Cash on hand|Asset|", "4|4|1|Discount|5000|||", "5|6|3|Food|4000|Food sales|Income|", "6|9|5|Burgers|4010|||" },
                 vCodes.TableData.Select(G => G.GLType + "|" + G.RowFilter + "|" + G.ID + "|" + G.Name + "|" + G.GLAccount + "|" + G.GLAccountDescription + "|" + G.GLAccountType + "|" + G.ProductTypeName));
             Assert.Equal(3, vCodes.TableData.Last().CategoryID);

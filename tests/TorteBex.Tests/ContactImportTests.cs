@@ -31,6 +31,7 @@ namespace TorteBex.Tests
         public void EachGuestIsSavedWithItsReservationBookerAgentCompanionsAndPayments()
         {
             PostedFile vFile = Sheet("guests.xlsx",
+                Row(83, 0, "Title", 1, "First Name", 2, "Last Name", 6, "Email Address"),
                 Row(83, 0, "Dr", 1, "John", 2, "Smith", 3, "0821234567", 6, "j@x.com", 7, "South Africa", 8, "Sea view", 9, "Late arrival", 10, "South Africa", 11, "Gauteng",
                     12, "Pretoria", 13, "1 Main Rd", 14, "2196", 15, "Atlantis", 16, "Nowhere", 18, "2 Home St", 20, "10/03/2026", 21, "12/03/2026", 22, "Room 1", 23, "2", 24, "1",
                     27, "Acme Travel", 28, "Bob", 29, "Booker", 30, "Special", 31, "1500", 32, "Agent Co", 33, "Pam", 34, "Payer", 35, "EFT", 36, "09/03/2026", 37, "150,50",
@@ -64,22 +65,23 @@ namespace TorteBex.Tests
         public void AReservationExportReadBackInGivesTheSameGuestsAndReservation()
         {
             TestDatabase.Execute(
-                "INSERT INTO suite_contacts.SdAccounts (AccountID,Name) VALUES (10,'Acme Travel'),(11,'Agent Co')",
+                "INSERT INTO suite_contacts.SdAccounts (AccountID,Name) VALUES (10,'O''Brien Travel'),(11,'Agent Co')",
                 "INSERT INTO suite_contacts.SdContacts (ContactID,TitleID,Firstname,Lastname,TelNumberCell,TelNumberHome,EmailAddress,CountryID,Comment,AccountID," +
                 "AddressPostalCntryID,AddressPostalCntry,AddressPostalProv,AddressPostalCity,AddressPostalAddress,AddressPostalCode) VALUES " +
-                "(2,1,'John','Smith','0821234567','011 555','j@x.com',1,'Sea view',NULL,1,'South Africa','Gauteng','Pretoria','1 Main Rd','2196')," +
+                "(2,1,'John','O''Neil','0821234567','011 555','j@x.com',1,'Sea view',NULL,1,'South Africa','Gauteng','Pretoria','1 Main Rd','2196')," +
                 "(3,1,'Bob','Booker','','','',1,'',10,NULL,'','','','','')," +
                 "(4,2,'Pam','Payer','','','',1,'',11,NULL,'','','','','')," +
                 "(5,2,'Anna','Smith','0827654321','','a@x.com',2,'Vegan',NULL,NULL,'','','','','')",
+                "INSERT INTO SdlRateNames (RateNameID,Name) VALUES (2,'Owner''s Rate')",
                 "INSERT INTO SdReservations (ReservationID,IsActive,ContactID,ProductID,ReservationStatusID,DateArrival,DateDepart,Remarks,Adults,Child1," +
                 "OtherAccID,BookedByContactID,RateNameID,AccommodationTotal,AgentID,PaymentContactID,ReferalID,MarketCatID,UserText1,ReservationText3ID,UserText3) VALUES " +
-                "(100,1,2,30,2,'2026-03-10','2026-03-12','Late arrival',2,1,10,3,1,1500,11,4,1,1,'UT1',1,'UT3')",
+                "(100,1,2,30,2,'2026-03-10','2026-03-12','Late arrival',2,1,10,3,2,1500,11,4,1,1,'UT1',1,'UT3')",
                 "INSERT INTO SxReservationContacts (ReservationID,ContactID) VALUES (100,2),(100,5)",
                 "INSERT INTO SdTransactions (TransactionID,ReservationID,PaymentTypeID,Amount,DateCreated) VALUES (1,100,1,150,'2026-03-09 10:00')");
             Func<Report> vExport = () => new ReservationExport().ReservationExportReport(new DateTime(2026, 3, 10), new DateTime(2026, 3, 10), new ReservationByStruct { Arrival = true });
             Report vBefore = vExport();
             PostedFile vFile = asWorkbook(vBefore);
-            TestDatabase.Clear("suite_contacts.SdContacts", "suite_contacts.SdAccounts", "SdReservations", "SxReservationContacts", "SdTransactions");
+            TestDatabase.Clear("suite_contacts.SdContacts", "SdReservations", "SxReservationContacts", "SdTransactions");
 
             Assert.True(ImportDatabaseActivities.PostImportedFile(vFile, ImportedDocTypes.Contact, 7));
 

@@ -76,14 +76,12 @@ namespace TorteBex.Database_Imports
 
                 int TotalRows = mWorkSheet.LastRowUsed().RowNumber();
 
-                // The header row is part of the table and goes through the same checks. It is
-                // imported as a contact whenever its column 2 cell holds text.
                 DataTable vTbl = import(mWorkSheet.Range(1, 1, TotalRows, 83));
 
                 if (vTbl != null)
                 {
                     List<bool> vResults = new List<bool>();
-                    for (int i=0; i < vTbl.Rows.Count; i++)
+                    for (int i=1; i < vTbl.Rows.Count; i++)
                     {
                         try
                         {
@@ -991,13 +989,11 @@ namespace TorteBex.Database_Imports
                 // would already have thrown into the outer catch.
                 if (vTbl != null)
                 {
-                    for (int i = 0; i < vTbl.Rows.Count; i++)
+                    for (int i = 1; i < vTbl.Rows.Count; i++)
                     {
                         try
                         {
-                            // Rows without a company name in column 0 are skipped. The header row
-                            // is not skipped, so it is saved as an account unless its first cell
-                            // is blank.
+                            // Rows without a company name in column 0 are skipped.
                             if (string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[0])))
                             {
                                 continue;
@@ -1138,15 +1134,14 @@ namespace TorteBex.Database_Imports
 
                     if (vTbl != null)
                     {
-                        for (int i = 0; i < vTbl.Rows.Count; i++)
+                        for (int i = 1; i < vTbl.Rows.Count; i++)
                         {
                             try
                             {
                                 string proCat = getValue(vTbl.Rows[i].ItemArray[0]);
 
                                 // A row needs both a category in column 0 and a product name in
-                                // column 2, otherwise it is skipped. The header row passes this
-                                // test whenever those header cells hold text.
+                                // column 2, otherwise it is skipped.
                                 if (string.IsNullOrEmpty(proCat))
                                 {
                                     continue;
@@ -1457,12 +1452,11 @@ namespace TorteBex.Database_Imports
                                                             rateName.ProductIDs.Add(MyProduct.ProductID);
                                                             rateName.Save();
                                                         }
+
+                                                        // Monthly rates are added for 12 months at the sell
+                                                        // price, on the rate name the product was added to.
+                                                        new SdhMonthRates().AddNewProductRates(MyProduct.ProductID, -1, rateName.RateNameID, 12, MyProduct.Price);
                                                     }
-                                                    
-                                                    // Monthly rates are added for 12 months at the sell
-                                                    // price, using the default rate name ID even when
-                                                    // the fallback rate name was the one updated.
-                                                    new SdhMonthRates().AddNewProductRates(MyProduct.ProductID, -1, SdlCache.ActiveVenue.DefaultRateNameID, 12, MyProduct.Price);
                                                 }
                                                 // The product cache is reloaded after each insert,
                                                 // so a later row with the same name counts as
@@ -1611,11 +1605,9 @@ namespace TorteBex.Database_Imports
                                     else
                                         codeInfo.RowFilter = 2;
 
-                                    // Only the first sheet row for a given GLType and ID is kept,
-                                    // so later duplicates in the sheet are ignored. Sale and
-                                    // purchase rows for one product share GLType 1 and the same
-                                    // ID, so only whichever comes first survives.
-                                    if (!AllRows.Any(G => G.GLType == codeInfo.GLType && G.ID == codeInfo.ID))
+                                    // Only the first sheet row for a given GLType, RowFilter and ID
+                                    // is kept, so later duplicates in the sheet are ignored.
+                                    if (!AllRows.Any(G => G.GLType == codeInfo.GLType && G.RowFilter == codeInfo.RowFilter && G.ID == codeInfo.ID))
                                         AllRows.Add(codeInfo);
                                     break;
                                 #endregion
@@ -1873,11 +1865,8 @@ namespace TorteBex.Database_Imports
         /// </summary>
         private static string getValue(object pObject)
         {
-            // Single quotes become a typographic apostrophe. All text from the sheet, including
-            // names compared against cached lookups, therefore carries the replaced character, and
-            // a cached name that holds a plain quote will not match.
             if (pObject != null)
-                return pObject.ToString().Replace("'", "’");
+                return pObject.ToString();
 
             return "";
         }
@@ -1902,8 +1891,7 @@ namespace TorteBex.Database_Imports
             int j;
             foreach (var row in pRange.Rows())
             {
-                // The header row is copied too. The contact, company and product imports start at
-                // row 0, and only ImportGLCodes skips it.
+                // The header row is copied too; every import starts at row 1 to skip it.
                 table.Rows.Add();
                 j = 0;
 
