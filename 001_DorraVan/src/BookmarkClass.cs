@@ -116,8 +116,8 @@ namespace DorraVan
                                                 if (pDebtor.PaymentAllocations != null)
                                                 {
                                                     // The first pass only sums the allocations against
-                                                    // this invoice, to get the net amount. The second
-                                                    // pass below prints them.
+                                                    // this invoice, to get the net amount that account
+                                                    // debtors are shown. The second pass below prints them.
                                                     foreach (DebtorTrans pa in pDebtor.PaymentAllocations)
                                                     {
                                                             if (pa.mInvoiceID == mInv.mInvoiceID)
@@ -131,13 +131,11 @@ namespace DorraVan
                                                 total = mInv.mTotal;
                                                 // Only account debtors show the invoice net of its
                                                 // allocations. Example: a total of 500.00 with
-                                                // allocations of -200.00 gives an Amount of 700.00,
-                                                // because subtracting a negative sum adds it. A
-                                                // total of 500.00 with allocations of 200.00 gives
-                                                // 300.00. Reservation debtors show the full 500.00.
+                                                // allocations of -200.00 gives an Amount of 300.00.
+                                                // Reservation debtors show the full 500.00.
                                                 if (pDebtor.AccountID > 0 && pDebtor.ReservationID <= 0)
                                                 {
-                                                    total -= aAmount;
+                                                    total += aAmount;
                                                 }
                                                 // cBalance is the running balance in the last
                                                 // column, carried across every section printed
@@ -175,9 +173,12 @@ namespace DorraVan
                                                             // Each allocation changes the running balance by its
                                                             // own signed amount, straight after the invoice row.
                                                             // For account debtors the invoice line above was
-                                                            // already netted by the same allocations, so those
-                                                            // debtors see them counted in both places.
-                                                            cBalance += pa.mAmount;
+                                                            // already netted by the same allocations, so their
+                                                            // balance stays as it is.
+                                                            if (!(pDebtor.AccountID > 0 && pDebtor.ReservationID <= 0))
+                                                            {
+                                                                cBalance += pa.mAmount;
+                                                            }
                                                             pWordApp.Selection.InsertAfter(pa.mDate != SqlDateTime.MinValue.Value ? pa.mDate.ToString("dd MMMM yy") : "");
                                                             pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                             pWordApp.Selection.InsertAfter("".PadRight(8, ' '));
@@ -300,15 +301,7 @@ namespace DorraVan
                                                     pWordApp.Selection.InsertAfter("Uninvoiced Expenses");
                                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 }
-                                                // The running total adds the full expense amount,
-                                                // but the Amount column prints the unallocated
-                                                // remainder. The Balance column then subtracts the
-                                                // allocated sum again for display. Example: cBalance
-                                                // of 1000.00 before, an expense of 150.00 with 50.00
-                                                // allocated gives a stored cBalance of 1150.00, an
-                                                // Amount of 100.00 and a displayed Balance of
-                                                // 1100.00. Later rows build on the stored 1150.00.
-                                                cBalance += expenses.mAmount;
+                                                cBalance += (expenses.mAmount - balance);
                                                 pWordApp.Selection.InsertAfter(expenses.mDate != SqlDateTime.MinValue.Value ? expenses.mDate.ToString("dd MMMM yy") : "");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter("");
@@ -318,7 +311,7 @@ namespace DorraVan
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter((expenses.mAmount - balance).ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter((cBalance - balance).ToString("0.00"));
+                                                pWordApp.Selection.InsertAfter(cBalance.ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 // pBalance and pUnAllocated take only the remainder
                                                 // (amount minus allocated), the same as the Amount

@@ -298,7 +298,7 @@ namespace DorraVan
                 // phones, 6 email and 7 comment. Indexes 8-12 are the postal address and 13-17 the
                 // home address. Indexes 18-29 are reservation fields, and 30-36 are the travel
                 // agent's title, names, phones and email.
-                System.Data.DataTable dt = import(mWorkSheet.Range(1, 1, lLastRow, 37));
+                System.Data.DataTable dt = import(mWorkSheet.Range(2, 1, lLastRow, 37));
                 if (dt != null)
                 {
                     SdlContact lContact;
@@ -312,8 +312,7 @@ namespace DorraVan
                         try
                         {
                             // The last name is the only required contact field. A row without one
-                            // is logged, flagged as an error and skipped, and this includes a
-                            // header row.
+                            // is logged, flagged as an error and skipped.
                             if (string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[2])))
                             {
                                 SdlDB.WriteLog(new Exception("Could not import contact " + (i + 1) + " of " + dt.Rows.Count + " -  No Last name specified"), SdlDB.LogType.Error);
@@ -617,9 +616,9 @@ namespace DorraVan
                                         if (!string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[36])))
                                         { lAgent.EmailAddress = getValue(dt.Rows[i].ItemArray[36]); }
 
-                                        // The agent is linked only if it saved. The reservation is
-                                        // saved last, so both contacts are attached to it.
-                                        if (SdlDB.DBServer.SaveContact(ref lAgent, SdlCache.ActiveUserID))
+                                        // An agent is saved and linked only when the row names one. The
+                                        // reservation is saved last, so both contacts are attached to it.
+                                        if ((!string.IsNullOrEmpty(lAgent.Firstname) || !string.IsNullOrEmpty(lAgent.Lastname)) && SdlDB.DBServer.SaveContact(ref lAgent, SdlCache.ActiveUserID))
                                         {
                                             SdlDB.DBServer.AddContact(ref lReservation, lAgent.ContactID);
                                         }
@@ -884,8 +883,8 @@ namespace DorraVan
                 IXLWorksheets lWorkSheets = mWorkBook.Worksheets;
                 mWorkSheet = lWorkSheets.Worksheet(1);
                 int lLastRow = mWorkSheet.LastRowUsed().RowNumber();
-                System.Data.DataTable dt = import(mWorkSheet.Range(1, 1, lLastRow, 17));
-                // lTotal counts every row read, including a header and blank rows. The closing
+                System.Data.DataTable dt = import(mWorkSheet.Range(2, 1, lLastRow, 17));
+                // lTotal counts every row below the header, including blank rows. The closing
                 // "Saved x of y" can therefore show fewer saved even when nothing failed.
                 lTotal = dt.Rows.Count;
                 if (dt != null)
@@ -995,7 +994,7 @@ namespace DorraVan
                 // and 4-5 price and cost. Indexes 6-11 are the sale, purchase, out, stock, recipe
                 // and issue flags. Index 12 is the measurement type, 13 the measurement name and
                 // 14 the barcode.
-                System.Data.DataTable dt = import(mWorkSheet.Range(1, 1, lLastRow, 15));
+                System.Data.DataTable dt = import(mWorkSheet.Range(2, 1, lLastRow, 15));
                 if (dt != null)
                 {
                     SubCategory lSubCategory;
@@ -1265,16 +1264,15 @@ namespace DorraVan
                                                         // A sellable product is added to the venue's default
                                                         // rate name, or to the first rate name if the
                                                         // default is not found. Its price is then set over
-                                                        // 12 months.
+                                                        // 12 months on that rate name.
                                                         SdhRateName lDefaultRateName = SdlCache.RateNames.Find(a => a.RateNameID == SdlCache.ActiveVenueDefaultRateNameID) ?? SdlCache.RateNames.First();
                                                         if (!lDefaultRateName.ProductIDs.Contains(lLiquor.ProductID))
                                                         {
                                                             lDefaultRateName.ProductIDs.Add(lLiquor.ProductID);
                                                             SdlDB.DBServer.SaveRateName(ref lDefaultRateName);
                                                         }
+                                                        SdlDB.DBServer.UpdateProductMonthRate(lLiquor.ProductID, -1, lDefaultRateName.RateNameID, 12, lLiquor.Price);
                                                     }
-
-                                                    SdlDB.DBServer.UpdateProductMonthRate(lLiquor.ProductID, -1, SdlCache.ActiveVenueDefaultRateNameID, 12, lLiquor.Price);
                                                 }
                                                 SdlCache.Products = SdlDB.DBServer.LoadAllProducts();
                                                 this.AddedProducts.Add(lLiquor);
@@ -1314,7 +1312,6 @@ namespace DorraVan
         public void ImportRevenueProjections(string pFilePath)
         {
             List<RevenueStruct> lRevenue = new List<RevenueStruct>();
-            int RevID = 1000;
             RevenueStruct strRevenue = new RevenueStruct();
             strRevenue.ConfirmedAmounts = new decimal[12];
             strRevenue.ProvisionalAmounts = new decimal[12];
@@ -1324,8 +1321,7 @@ namespace DorraVan
                 IXLWorksheets lWorkSheets = mWorkBook.Worksheets;
                 mWorkSheet = lWorkSheets.Worksheet(1);
                 int lLastRow = mWorkSheet.LastRowUsed().RowNumber();
-                // The range starts at sheet row 2, so the header row is skipped here, unlike the
-                // other imports.
+                // The range starts at sheet row 2, so the header row is skipped.
                 System.Data.DataTable dt = import(mWorkSheet.Range(2, 1, lLastRow, 25));
 
                 if (dt != null)
@@ -1336,9 +1332,7 @@ namespace DorraVan
                         strRevenue = new RevenueStruct();
                         strRevenue.ConfirmedAmounts = new decimal[12];
                         strRevenue.ProvisionalAmounts = new decimal[12];
-                        // IDs are numbered from 1000 upward, one per row, in sheet order. For
-                        // three rows this gives 1000, 1001 and 1002.
-                        strRevenue.RevenueID = RevID++;
+                        strRevenue.RevenueID = SdlDB.DBServer.GetnextValueSequence("SdlRevenue");
 
                         //Dates
                         string[] lStrDate = getValue(dt.Rows[i].ItemArray[0]).Split(new char[] { '/' });
@@ -1504,17 +1498,6 @@ namespace DorraVan
 
                         SdlDB.DBServer.SetDataSet2(lSqlStr, lParams);
                     }
-
-                    lParams = new List<DBParam>();
-                    DBParam lDbParam = new DBParam();
-                    lDbParam = new DBParam();
-                    lDbParam.Name = "@RevID";
-                    lDbParam.DBType = System.Data.DbType.Int32;
-                    lDbParam.Value = RevID;
-                    lParams.Add(lDbParam);
-                    // The sequence is set to the next unused ID. After three rows, NextValue
-                    // becomes 1003.
-                    SdlDB.DBServer.SetDataSet2("UPDATE SsSequences SET NextValue=@RevID WHERE TableName='SdlRevenue'", lParams);
 
                     System.Windows.Forms.MessageBox.Show("Revenue projections successfully imported into Semper !", "Semper", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }

@@ -38,7 +38,7 @@ namespace DorraVan.Tests
             mServer.Products.Add(new SdhProduct { ProductID = 1, Name = "Room 1" });
             mServer.MarketCategories.Add(new SdlMarketCategory { MarketCategoryID = 3, Name = "Leisure", IsActive = true });
             mServer.ReservationText3s.Add(new SdlReservationTextThree { ReservationText3ID = 4, Name = "Sea view", IsActive = true });
-            string lPath = WriteSheet(
+            string lPath = WriteSheet(Row(37, 0, "Title", 1, "First Name", 2, "Last Name", 20, "Room", 31, "Agent First Name"),
                 Row(37, 0, "Dr", 1, "Ann", 2, "Smith", 6, "ann@mail.test", 8, "South Africa", 10, "Cape Town", 11, "1 Main Rd", 13, "Atlantis", 15, "Deep", 16, "2 Side St",
                     18, "05/03/2024", 19, "08/03/2024", 20, "Room 1", 21, "2", 25, "1", 26, "Leisure", 27, "VIP", 28, "Sea view", 29, "Late", 30, "Mr", 31, "Tom", 32, "Travel"),
                 Row(37, 1, "Bob", 2, "Jones", 18, "06/03/2024", 19, "07/03/2024", 20, "Room 1", 25, "9"));
@@ -47,6 +47,7 @@ namespace DorraVan.Tests
 
             Assert.Equal(new[] { "Contacts imported successfully" }, lMessages);
             Assert.Equal("Dr", TestDatabase.Scalar("SELECT Name FROM SdlTitles WHERE TitleID=10 AND IsActive=1"));
+            Assert.Equal(new[] { "Smith", "Travel", "Jones" }, mServer.Contacts.Select(c => c.Lastname));
             SdlContact lAnn = mServer.Contacts.Single(c => c.Lastname == "Smith");
             Assert.Equal(10, lAnn.TitleID);
             Assert.Equal(new object[] { 1, "Cape Town", null, "2 Side St" }, new object[] { lAnn.AddressPostalCntryID, lAnn.AddressPostalCity, lAnn.AddressHomeCity, lAnn.AddressHomeAddress });
@@ -57,6 +58,7 @@ namespace DorraVan.Tests
             Assert.Equal(1, lFirst.Contacts[1].TitleID);
             SdhReservation lSecond = mServer.Reservations.Single(r => r != lFirst);
             Assert.Equal(new object[] { true, 0, (short)1, 1 }, new object[] { lSecond.IsTempStorage, lSecond.ReservationStatusID, lSecond.Adults, lSecond.Contacts[0].TitleID });
+            Assert.Equal(new[] { "Bob" }, lSecond.Contacts.Select(c => c.Firstname));
         }
 
         [Fact]
@@ -87,7 +89,7 @@ namespace DorraVan.Tests
         {
             mServer.Countries.AddRange(new[] { new SdlCountry { ID = 1, Name = "South Africa" }, new SdlCountry { ID = 2, Name = "Namibia" } });
             SdlCache.Accounts = new List<SdlAccount>();
-            string lPath = WriteSheet(
+            string lPath = WriteSheet(Row(17, 0, "Company Name", 1, "Country", 3, "VAT Number"),
                 Row(17, 0, "Acme Ltd", 1, "South Africa", 2, "ACC1", 3, "4123", 6, "info@acme.test", 7, "South Africa", 9, "Cape Town", 10, "1 Dock Rd", 12, "Namibia", 14, "Windhoek", 16, "9000"),
                 Row(17, 2, "no name"), Row(17, 0, "Beta Trading", 4, "021 555"));
 
@@ -109,7 +111,7 @@ namespace DorraVan.Tests
             mServer.RateNames.Add(new SdhRateName { RateNameID = 2 });
             mServer.Products.Add(new SdhProduct { ProductID = 1, Name = "Cola" });
             mServer.ProductVolumes.AddRange(new[] { new ProductVolume { VolumeID = 1, Name = "Unspecified", AmountInML = 1000 }, new ProductVolume { VolumeID = 2, Name = "Bottle", AmountInML = 750 } });
-            string lPath = WriteSheet(
+            string lPath = WriteSheet(Row(15, 0, "Category", 1, "Sub Category", 2, "Product Name", 4, "Price", 6, "Sale"),
                 Row(15, 0, "Drinks", 1, "Beer", 2, "Lager", 4, "25.50", 5, "10", 6, "Y", 7, "Y", 9, "Y", 14, "600100"),
                 Row(15, 0, "Drinks", 1, "Spirits", 2, "Gin", 3, "Gin 750ml", 5, "80", 7, "Y", 9, "Y", 11, "Y", 12, "v"),
                 Row(15, 0, "drinks ", 1, "Beer", 2, "cola ", 4, "5", 6, "Y"));
@@ -132,10 +134,23 @@ namespace DorraVan.Tests
         }
 
         [Fact]
+        public void WithoutTheDefaultRateNameANewProductIsPricedUnderTheFirstRateName()
+        {
+            mServer.RateNames.Add(new SdhRateName { RateNameID = 1 });
+            string lPath = WriteSheet(Row(15, 0, "Category", 2, "Product Name", 4, "Price", 6, "Sale"), Row(15, 0, "Drinks", 2, "Lager", 4, "25.50", 6, "Y"));
+
+            mExcel.ImportProducts(lPath);
+
+            int lLager = mServer.Products.Single(p => p.Name == "Lager").ProductID;
+            Assert.Equal(new[] { lLager }, mServer.RateNames.Single().ProductIDs);
+            Assert.Equal(Enumerable.Repeat(1, 12), mServer.MonthRates.Where(m => m.ProductID == lLager).Select(m => m.RateNameID));
+        }
+
+        [Fact]
         public void RevenueProjectionsAreInsertedAndTheSequenceMovedOn()
         {
             TestDatabase.Clear("SdlRevenue");
-            TestDatabase.Execute("DELETE FROM SsSequences WHERE TableName='SdlRevenue'", "INSERT INTO SsSequences (TableName,NextValue) VALUES ('SdlRevenue',1)");
+            TestDatabase.Execute("DELETE FROM SsSequences WHERE TableName='SdlRevenue'", "INSERT INTO SsSequences (TableName,NextValue) VALUES ('SdlRevenue',40)");
             string[] lHeader = Enumerable.Range(0, 25).Select(i => "Col" + i).ToArray();
             string[] lMarch = Enumerable.Range(0, 25).Select(i => i == 0 ? "01/03/2024" : (i * 10).ToString()).ToArray();
             string[] lApril = Enumerable.Range(0, 25).Select(i => i == 0 ? "01/04/2024" : "1.5").ToArray();
@@ -143,9 +158,9 @@ namespace DorraVan.Tests
             List<string> lMessages = ClosingMessageBoxes(() => mExcel.ImportRevenueProjections(WriteSheet(lHeader, lMarch, lApril)));
 
             Assert.Equal(new[] { "Revenue projections successfully imported into Semper !" }, lMessages);
-            Assert.Equal("1000|2024-03-01|10.00|120.00|130.00|240.00", TestDatabase.Scalar("SELECT CONCAT_WS('|',RevenueID,DATE(RevenueDate),ConfirmedAmount1,ConfirmedAmount12,ProvisionalAmount1,ProvisionalAmount12) FROM SdlRevenue WHERE RevenueID=1000"));
-            Assert.Equal("1001|2024-04-01|1.50", TestDatabase.Scalar("SELECT CONCAT_WS('|',RevenueID,DATE(RevenueDate),ProvisionalAmount12) FROM SdlRevenue WHERE RevenueID=1001"));
-            Assert.Equal(1002, TestDatabase.Scalar("SELECT NextValue FROM SsSequences WHERE TableName='SdlRevenue'"));
+            Assert.Equal("40|2024-03-01|10.00|120.00|130.00|240.00", TestDatabase.Scalar("SELECT CONCAT_WS('|',RevenueID,DATE(RevenueDate),ConfirmedAmount1,ConfirmedAmount12,ProvisionalAmount1,ProvisionalAmount12) FROM SdlRevenue WHERE RevenueID=40"));
+            Assert.Equal("41|2024-04-01|1.50", TestDatabase.Scalar("SELECT CONCAT_WS('|',RevenueID,DATE(RevenueDate),ProvisionalAmount12) FROM SdlRevenue WHERE RevenueID=41"));
+            Assert.Equal(42, TestDatabase.Scalar("SELECT NextValue FROM SsSequences WHERE TableName='SdlRevenue'"));
 
             Exception lError = Assert.Throws<Exception>(() => mExcel.ImportRevenueProjections(WriteSheet(lHeader, Row(25, 0, "March", 1, "10"))));
             Assert.Equal("Could not import the Revenue projections...", lError.Message);

@@ -57,7 +57,8 @@ namespace DorraVan.Tests
                     new DebtorInvoice { mInvoiceID = 11, mDate = new DateTime(2024, 3, 2), mDescription = "Dinner", mVoucher = "", mTotal = 80, balance = 0 } },
                 PaymentAllocations = new List<DebtorTrans> {
                     new DebtorTrans { mTransactionID = 21, mInvoiceID = 12, mAmount = -200, mDate = new DateTime(2024, 3, 12), mDescription = "EFT" },
-                    new DebtorTrans { mTransactionID = 22, mInvoiceID = 11, mAmount = -80, mDate = new DateTime(2024, 3, 3), mDescription = "Cash" } },
+                    new DebtorTrans { mTransactionID = 22, mInvoiceID = 11, mAmount = -80, mDate = new DateTime(2024, 3, 3), mDescription = "Cash" },
+                    new DebtorTrans { mTransactionID = 31, mInvoiceID = 10, mAmount = 15, mDate = new DateTime(2024, 3, 15), mDescription = "Refund" } },
                 DebtorPayments = new List<DebtorTrans> {
                     new DebtorTrans { mTransactionID = 21, mAmount = -300, mDate = new DateTime(2024, 3, 12), mDescription = "EFT" },
                     new DebtorTrans { mTransactionID = 22, mAmount = -80, mDate = new DateTime(2024, 3, 3), mDescription = "Cash" } },
@@ -80,10 +81,10 @@ namespace DorraVan.Tests
 
             Dictionary<string, string[]> lDoc = filled(lWord);
             Assert.Equal(new[] { line("Date", "Invoice #", "Description", "Amount", "Balance") }, lDoc["Heading"]);
-            Assert.Equal(new[] { "", "Invoice 12", line("10 March 24", "12      ", "Conference (V7)", "700.00", "700.00"), line("12 March 24", "        ", "EFT", "-200.00", "500.00"),
-                "", "Unallocated Payments", line("12 March 24", "", "", "EFT", "-100.00", "400.00"),
-                "", "Uninvoiced Expenses", line("15 March 24", "", "", "Refund", "40.00", "440.00"), "" }, lDoc["Details"]);
-            Assert.Equal(new[] { "https://pay.test/statement?account=5&contact=9&reservation=-1&amount=240.00" }, lDoc["PaymentLink"]);
+            Assert.Equal(new[] { "", "Invoice 12", line("10 March 24", "12      ", "Conference (V7)", "300.00", "300.00"), line("12 March 24", "        ", "EFT", "-200.00", "300.00"),
+                "", "Unallocated Payments", line("12 March 24", "", "", "EFT", "-100.00", "200.00"),
+                "", "Uninvoiced Expenses", line("15 March 24", "", "", "Refund", "25.00", "225.00"), "" }, lDoc["Details"]);
+            Assert.Equal(new[] { "https://pay.test/statement?account=5&contact=9&reservation=-1&amount=225.00" }, lDoc["PaymentLink"]);
         }
 
         [Fact]
@@ -94,15 +95,15 @@ namespace DorraVan.Tests
             new BookmarkClass().LoadStatementBookMarks(lWord, 0, 0, debtor(), SulWordStatementClass.StatementType.Period, mStart, mEnd, new SdhReservation { ReservationID = 4 }, 5, 9);
 
             Dictionary<string, string[]> lDoc = filled(lWord);
-            Assert.Equal(new[] { "", "Invoice 11", line("02 March 24", "11      ", "Dinner", "160.00", "160.00"), line("03 March 24", "        ", "Cash", "-80.00", "80.00"),
-                "", "Invoice 12", line("10 March 24", "12      ", "Conference (V7)", "700.00", "780.00"), line("12 March 24", "        ", "EFT", "-200.00", "580.00"),
-                "", "Unallocated Payments", line("12 March 24", "", "", "EFT", "-100.00", "480.00"),
-                "", "Uninvoiced Expenses", line("15 March 24", "", "", "Refund", "40.00", "520.00"), line("16 March 24", "", "", "Credit note", "25.00", "545.00"),
+            Assert.Equal(new[] { "", "Invoice 11", line("02 March 24", "11      ", "Dinner", "0.00", "0.00"), line("03 March 24", "        ", "Cash", "-80.00", "0.00"),
+                "", "Invoice 12", line("10 March 24", "12      ", "Conference (V7)", "300.00", "300.00"), line("12 March 24", "        ", "EFT", "-200.00", "300.00"),
+                "", "Unallocated Payments", line("12 March 24", "", "", "EFT", "-100.00", "200.00"),
+                "", "Uninvoiced Expenses", line("15 March 24", "", "", "Refund", "25.00", "225.00"), line("16 March 24", "", "", "Credit note", "25.00", "250.00"),
                 "", "Invoices with allocated Payments or Expenses", line("02 March 24", "11      ", "Dinner", "80.00", ""), line("03 March 24", "", "", "Cash", "-80.00", ""),
                 line("", "", "", "Allocated to Invoice 11", "80.00", ""), line("10 March 24", "12      ", "Conference (V7)", "500.00", ""),
                 line("12 March 24", "", "", "EFT", "-300.00", ""), line("", "", "", "Allocated to Invoice 12", "200.00", ""),
                 "", "Commission Transactions Paid", line("18 March 24", "", "", "Agent commission", "35.00", ""), "" }, lDoc["Details"]);
-            Assert.Equal(new[] { "https://pay.test/statement?account=5&contact=9&reservation=4&amount=265.00" }, lDoc["PaymentLink"]);
+            Assert.Equal(new[] { "https://pay.test/statement?account=5&contact=9&reservation=4&amount=250.00" }, lDoc["PaymentLink"]);
         }
 
         private List<Trans> transactions()
