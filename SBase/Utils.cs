@@ -14,7 +14,7 @@ namespace SBase
         public enum LogType { Error, SaveError, EFT }
 
         /// <summary>The folder the logs are written to, one file per LogType.</summary>
-        public static string LogFolder { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs");
+        public static string LogFolder { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs");
 
         public static int CountRows(string pTable, string pWhere = "")
         {

@@ -192,12 +192,7 @@ namespace SdlBase
             }
         }
 
-        /// <summary>The reservations this user opened, the latest first.</summary>
-        public static List<int> RecentFolios
-        {
-            get { lock (mRecentFolios) { return new List<int>(mRecentFolios); } }
-        }
-
+        /// <summary>Puts the reservation first among the reservations this user opened.</summary>
         public static void AddRecentFolio(int pReservationID)
         {
             lock (mRecentFolios)

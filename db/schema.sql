@@ -12,7 +12,7 @@ CREATE TABLE SsSequences (TableName VARCHAR(100) NOT NULL PRIMARY KEY, NextValue
 
 -- The venue's settings (SdlCache.ActiveVenue) and the look-ups the cache holds.
 CREATE TABLE SdlVenues (
-    VenueID INT NOT NULL PRIMARY KEY, AccountID INT, ContactDatabaseName VARCHAR(100),
+    VenueID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), AccountID INT, ContactDatabaseName VARCHAR(100),
     VoucherHeader INT, VoucherHeaderNonTax INT, VoucherHeaderZeroTax INT, GiftVoucherExpenseTypeID INT,
     MiscellaneousFees INT, BirdFeeExpenseTypeID INT,
     AllocateSupervisorPaymentsToWaiter BOOL NOT NULL DEFAULT 0, DefaultRateNameID INT, ESDDeviceID INT,
@@ -66,7 +66,7 @@ CREATE TABLE SxInvoiceTransaction (
     IsCancelled BOOL NOT NULL DEFAULT 0, IsAllocated BOOL NOT NULL DEFAULT 0, IsPayment BOOL NOT NULL DEFAULT 0,
     DateCreated DATETIME, Pastel_ExportID INT);
 CREATE TABLE SdlGoodsReceivedHeader (
-    GoodsReceivedID INT NOT NULL PRIMARY KEY, SupplierID INT, DateTimeReceived DATETIME, TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    SupplierID INT, DateTimeReceived DATETIME, TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0,
     Pastel_ExportID INT);
 CREATE TABLE SdlAccountingExports (
     AccountingExportID INT NOT NULL PRIMARY KEY, DateClosed DATETIME, UserID INT, OpenBalance DECIMAL(18,2),

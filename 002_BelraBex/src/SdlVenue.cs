@@ -9,6 +9,7 @@ namespace BelraBex
     public class SdlVenue
     {
         public int VenueID { get; set; }
+        public string Name { get; set; }
         public int AccountID { get; set; }
         /// <summary>The shared contact database of the same server.</summary>
         public string ContactDatabaseName { get; set; } = "suite_contacts";
@@ -35,7 +36,7 @@ namespace BelraBex
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("SELECT TOP 1 VenueID,AccountID,ContactDatabaseName,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID,AllocateSupervisorPaymentsToWaiter,DefaultRateNameID,ESDDeviceID,DefaultTitleID,InterfaceUserID,DepositDateType FROM SdlVenues ORDER BY VenueID", null);
+                    database.CreateCommand("SELECT TOP 1 VenueID,AccountID,ContactDatabaseName,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID,AllocateSupervisorPaymentsToWaiter,DefaultRateNameID,ESDDeviceID,DefaultTitleID,InterfaceUserID,DepositDateType,Name FROM SdlVenues ORDER BY VenueID", null);
                     using (DbDataReader _reader = database.ExecuteReader())
                     {
                         if (_reader.Read())
@@ -56,6 +57,7 @@ namespace BelraBex
                             _venue.DefaultTitleID = database.SQLGetId(_reader, 12);
                             _venue.InterfaceUserID = database.SQLGetId(_reader, 13);
                             _venue.DepositDateType = database.SQLGetId(_reader, 14);
+                            _venue.Name = database.SQLGetString(_reader, 15);
                         }
                     }
                 }
@@ -70,14 +72,14 @@ namespace BelraBex
         /// <summary>
         /// The active reservations other than pReservationID that have the product (room) over part
         /// of the stay from pArrive to pDepart; the times ("HH:mm", or "" for none) are those of the
-        /// day of arrival and departure.
+        /// day of arrival and departure. Reservations in temporary storage do not hold their room.
         /// </summary>
         public int CountReservationsOnProduct(DateTime pArrive, DateTime pDepart, string pArriveTime, string pDepartTime, int pProductID, int pReservationID)
         {
             using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
             {
                 database.CreateCommand("SELECT COUNT(*) FROM SdReservations WHERE IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true) +
-                    " AND ProductID=@ProductID AND ReservationID<>@ReservationID AND DateArrival<@Depart AND DateDepart>@Arrive", null);
+                    " AND IsTempStorage=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + " AND ProductID=@ProductID AND ReservationID<>@ReservationID AND DateArrival<@Depart AND DateDepart>@Arrive", null);
                 database.AddParameter("@ProductID", DbType.Int32, pProductID, ParameterDirection.Input);
                 database.AddParameter("@ReservationID", DbType.Int32, pReservationID, ParameterDirection.Input);
                 database.AddParameter("@Arrive", DbType.DateTime, string.IsNullOrEmpty(pArriveTime) ? pArrive : pArrive.Date + TimeSpan.Parse(pArriveTime), ParameterDirection.Input);

@@ -6,15 +6,23 @@ using ClosedXML.Excel;
 namespace TorteBex
 {
     /// <summary>
-    /// DorraVan's Excel report wrapper, with what the data side's reports add to it: the rows of
-    /// column headers, merging with a chosen alignment, "@" as the text format, and the workbook
-    /// as xlsx bytes.
+    /// DorraVan's Excel report wrapper, with what the data side's reports add to it: the header
+    /// with the data side's venue, the rows of column headers, merging with a chosen alignment,
+    /// "@" as the text format, and the workbook as xlsx bytes.
     /// ReportConverter.Converter turns the sheet into a Report.
     /// </summary>
     public class ClosedXML : DorraVan.ClosedXML
     {
         public ClosedXML(string pReportName) : base(pReportName)
         {
+        }
+
+        /// <summary>As DorraVan's, with the name of the venue the data side loads (SdlVenues) in row 1.</summary>
+        public new int setHeader(string pDescription = "", string pStartDateStr = "", string pEndDateStr = "")
+        {
+            int lRow = base.setHeader(pDescription, pStartDateStr, pEndDateStr);
+            setCellValue(1, 1, BelraBex.SdlCache.ActiveVenue.Name);
+            return lRow;
         }
 
         /// <summary>

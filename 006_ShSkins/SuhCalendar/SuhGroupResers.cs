@@ -54,6 +54,7 @@ namespace SuhCalendar
             if (mIsPayer)
             {
                 lTarget.PaymentContactID = mContactID;
+                mRes.PaymentContactID = 0;
             }
             SdlCache.RemoveContactFromReservation(ref mRes, mContactID);
             foreach (SdhTransaction lTrans in SdlDB.DBServer.LoadTransactions(mRes.ReservationID))

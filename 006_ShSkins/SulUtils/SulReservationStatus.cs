@@ -31,10 +31,9 @@ namespace SulUtils
             }
         }
 
-        /// <summary>The status shown; -1 when none is.</summary>
+        /// <summary>Shows the status with this id.</summary>
         public int StatusID
         {
-            get { return mStatusComboBox.SelectedItem == null ? -1 : ((SdlCache.ComboStruct)mStatusComboBox.SelectedItem).mID; }
             set
             {
                 if (mStatusComboBox.Items.Count == 0)

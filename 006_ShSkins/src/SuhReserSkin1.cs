@@ -168,10 +168,10 @@ namespace ShSkins
                 Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 saveChangedContacts();
                 SuhGroupResers pGroupR = new SuhGroupResers(pCont, mRes, GuestsDataGrid[GuestsDataGrid.CurrentCell.RowNumber, 1].ToString() == "True");
-                pGroupR.ShowDialog(this);
-                // The contact is removed locally however the dialog was closed, including when it
-                // was cancelled. No saveRes call follows here.
-                SdlCache.RemoveContactFromReservation(ref mRes, pCont);
+                // The contact is removed locally only when the dialog moved him (OK), which saved
+                // both reservations; a cancelled move leaves him. No saveRes call follows here.
+                if (pGroupR.ShowDialog(this) == DialogResult.OK)
+                    SdlCache.RemoveContactFromReservation(ref mRes, pCont);
                 loadContacts();
                 Cursor.Current = System.Windows.Forms.Cursors.Default;
             }

@@ -176,15 +176,15 @@ namespace SdlBase.SemperWCF
         }
 
         /// <summary>
-        /// The reservations other than pReservationID that hold the room for part of the stay from
-        /// pArrival to pDeparture; a time ("HH:mm") in pETA or pETD narrows the day to the hour.
-        /// Reservations in temporary storage do not hold their room.
+        /// The active reservations other than pReservationID that hold the room for part of the
+        /// stay from pArrival to pDeparture; a time ("HH:mm") in pETA or pETD narrows the day to the
+        /// hour. Reservations in temporary storage do not hold their room.
         /// </summary>
         public int CountReservationsOnProduct1(DateTime pArrival, DateTime pDeparture, string pETA, string pETD, int pProductID, int pReservationID)
         {
             DateTime lFrom = string.IsNullOrEmpty(pETA) ? pArrival : pArrival.Date + TimeSpan.Parse(pETA);
             DateTime lTo = string.IsNullOrEmpty(pETD) ? pDeparture : pDeparture.Date + TimeSpan.Parse(pETD);
-            return Reservations.Count(r => r.ProductID == pProductID && r.ReservationID != pReservationID && !r.IsTempStorage
+            return Reservations.Count(r => r.IsActive && r.ProductID == pProductID && r.ReservationID != pReservationID && !r.IsTempStorage
                 && r.DateArrival < lTo && r.DateDeparture > lFrom);
         }
 

@@ -16,8 +16,8 @@ namespace SdlBase.SemperWCF
     public partial class SemperServiceClient
     {
         /// <summary>
-        /// Stores pRecord in pStore in place of the stored record with its id; a record with no id
-        /// yet (0 or less) is given the next one.
+        /// Stores a copy of pRecord in pStore in place of the stored record with its id, as a server
+        /// keeps what it was sent; a record with no id yet (0 or less) is given the next one.
         /// </summary>
         private static bool save<T>(List<T> pStore, T pRecord, Func<T, int> pGetID, Action<T, int> pSetID)
         {
@@ -26,7 +26,7 @@ namespace SdlBase.SemperWCF
                 pSetID(pRecord, pStore.Count == 0 ? 1 : pStore.Max(pGetID) + 1);
             }
             pStore.RemoveAll(r => pGetID(r) == pGetID(pRecord));
-            pStore.Add(pRecord);
+            pStore.Add((T)copy(pRecord));
             return true;
         }
 

@@ -38,7 +38,7 @@ namespace BelraBex.Tests
                 "INSERT INTO SdInvoices (InvoiceID,IssueDate,ReservationID,ContactID,IsCancelled) VALUES (3,'2026-02-07',100,5,0)",
                 "INSERT INTO SxInvoiceTransaction (InvoiceID,TransactionID,Amount,DateCreated) VALUES (3,12,50,'2026-02-07')",
                 "INSERT INTO SdTransactions (TransactionID,Amount,PaymentTypeID,DateEffective,BankDate,DateCreated,ReservationID,ContactID) VALUES (13,-20,1,'2026-02-10','2026-02-10','2026-02-10',100,5)",
-                "INSERT INTO SdlGoodsReceivedHeader (GoodsReceivedID,SupplierID,DateTimeReceived,TotalAmount) VALUES (1,700,'2026-02-11',80),(2,900,'2026-02-11',5)");
+                "INSERT INTO SdlGoodsReceivedHeader (SupplierID,DateTimeReceived,TotalAmount) VALUES (700,'2026-02-11',80),(900,'2026-02-11',5)");
         }
 
         private static object exportID(string pTable, string pWhere)
@@ -82,8 +82,8 @@ namespace BelraBex.Tests
             foreach (int vID in new[] { 10, 11, 12, 13 })
                 Assert.Equal(2, exportID("SdTransactions", "TransactionID=" + vID));
             Assert.Equal(8, TestDatabase.Scalar("SELECT TaxTypeID FROM SdTransactions WHERE TransactionID=12"));
-            Assert.Equal(2, exportID("SdlGoodsReceivedHeader", "GoodsReceivedID=1"));
-            Assert.Equal(DBNull.Value, exportID("SdlGoodsReceivedHeader", "GoodsReceivedID=2"));
+            Assert.Equal(2, exportID("SdlGoodsReceivedHeader", "SupplierID=700"));
+            Assert.Equal(DBNull.Value, exportID("SdlGoodsReceivedHeader", "SupplierID=900"));
             Assert.Equal(60m, balance("OpenBalance", 2));
             Assert.Equal(105m, balance("Sales", 2));
             Assert.Equal(-20m, balance("Payments", 2));

@@ -176,10 +176,10 @@ namespace DorraVan.HtmlDocuments.Tests
         public void AGroupFolioSpansItsReservationsAndNamesEachLinesGuest()
         {
             Reservation lOther = new Reservation { ContactID = saved(new Contact { Firstname = "Ben", Lastname = "Ash" }).ContactID, Adults = 3, Child2 = 2,
-                DateArrival = new DateTime(2024, 3, 2), DateDeparture = new DateTime(2024, 3, 9) };
+                DateArrival = new DateTime(2024, 3, 2), DateDeparture = new DateTime(2024, 3, 9), GroupReservationFolio = mRes.ReservationID };
             SdlBase.SemperWCF.SdhReservation lRes = lOther;
             mServer.SaveReservation(ref lRes, 1);
-            mRes.GroupReservationFolio = lOther.GroupReservationFolio = mRes.ReservationID;
+            mRes.GroupReservationFolio = mRes.ReservationID;
             mRes.GroupName = "Choir";
             mTrans.ForEach(t => t.ReservationID = mRes.ReservationID);
             mTrans[0].OriginalReservationID = lOther.ReservationID;

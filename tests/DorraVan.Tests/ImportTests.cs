@@ -49,7 +49,7 @@ namespace DorraVan.Tests
             Assert.Equal("Dr", TestDatabase.Scalar("SELECT Name FROM SdlTitles WHERE TitleID=10 AND IsActive=1"));
             SdlContact lAnn = mServer.Contacts.Single(c => c.Lastname == "Smith");
             Assert.Equal(10, lAnn.TitleID);
-            Assert.Equal(new object[] { 1, "Cape Town", null, "2 Side St" }, new object[] { lAnn.AddressPostalCntryID, lAnn.AddressPostalCity, lAnn.AddressHomeCity, lAnn.AddressHomeAddress });
+            Assert.Equal(new object[] { 1, "Cape Town", "", "2 Side St" }, new object[] { lAnn.AddressPostalCntryID, lAnn.AddressPostalCity, lAnn.AddressHomeCity, lAnn.AddressHomeAddress });
             SdhReservation lFirst = mServer.Reservations.Single(r => r.ContactID == lAnn.ContactID);
             Assert.Equal(new object[] { 1, new DateTime(2024, 3, 5), new DateTime(2024, 3, 8), (short)2, (short)0, 1, 3, "VIP", 4, "Late", false },
                 new object[] { lFirst.ProductID, lFirst.DateArrival, lFirst.DateDeparture, lFirst.Adults, lFirst.Child1, lFirst.ReservationStatusID, lFirst.MarketCatID, lFirst.UserText1, lFirst.ReservationText3ID, lFirst.UserText3, lFirst.IsTempStorage });

@@ -15,7 +15,8 @@ namespace ShSkins.Tests
         [Fact]
         public void RemovingAGuestSavesTheReservationWithoutThemCancelsTheirTransactionsAndLogsIt()
         {
-            SdlContact lAnn = Guest("Ann", "Smith"), lBob = Guest("Bob", "Jones", "Vegetarian");
+            SdlContact lAnn = Guest("Ann", "Smith"), lBob = Guest("Bob", "Jones");
+            lBob.Comment = "Vegetarian";
             Reservation(1, lAnn, lBob).Remarks = "Late arrival\r\nBob Jones Vegetarian";
             mServer.Transactions.Add(new SdhTransaction { TransactionID = 1, ReservationID = 1, ContactID = lBob.ContactID, Amount = 50 });
             SuhReserSkin1 lForm = Open(1);
@@ -30,6 +31,20 @@ namespace ShSkins.Tests
             Assert.Equal(new object[] { true, 7 }, new object[] { mServer.Transactions[0].IsCancelled, mServer.Transactions[0].CancelUserID });
             Assert.Equal("User deleted guest Bob Jones from reservation", mServer.Activities.Last().Text);
             Assert.Single((DataView)Get<DataGrid>(lForm, "GuestsDataGrid").DataSource);
+        }
+
+        [Fact]
+        public void RemovingAGuestWithoutACommentLeavesTheRemarks()
+        {
+            Reservation(1, Guest("Ann", "Smith"), Guest("Bob", "Jones")).Remarks = "Bob Jones arrives late";
+            SuhReserSkin1 lForm = Open(1);
+            SelectGuest(lForm, 1);
+
+            Answering(() => Get<Button>(lForm, "GuestRemoveButton").PerformClick());
+
+            SdhReservation lSaved = mServer.Reservations.Single();
+            Assert.Equal(new[] { "Ann" }, lSaved.Contacts.Select(c => c.Firstname));
+            Assert.Equal("Bob Jones arrives late", lSaved.Remarks);
         }
 
         [Fact]
@@ -79,9 +94,26 @@ namespace ShSkins.Tests
             SdhReservation lTarget = mServer.Reservations.Single(r => r.ReservationID == 11);
             Assert.Equal(new[] { "Carl", "Bob" }, lTarget.Contacts.Select(c => c.Firstname));
             Assert.Equal(lBob.ContactID, lTarget.PaymentContactID);
-            Assert.Equal(new[] { "Ann" }, mServer.Reservations.Single(r => r.ReservationID == 10).Contacts.Select(c => c.Firstname));
+            SdhReservation lSource = mServer.Reservations.Single(r => r.ReservationID == 10);
+            Assert.Equal(new object[] { "Ann", 0 }, new object[] { lSource.Contacts.Single().Firstname, lSource.PaymentContactID });
             Assert.Equal(new[] { 11, 10 }, new[] { mServer.Transactions[0].ReservationID, mServer.Transactions[0].OriginalReservationID });
             Assert.Single((DataView)Get<DataGrid>(lForm, "GuestsDataGrid").DataSource);
+        }
+
+        [Fact]
+        public void CancellingAMoveKeepsTheGuestOnTheReservation()
+        {
+            Reservation(210, Guest("Uma", "Stone"), Guest("Max", "Hill"));
+            SuhReserSkin1 lForm = Open(210);
+            SelectGuest(lForm, 1);
+
+            Answering(() =>
+            {
+                Get<Button>(lForm, "GuestMoveButton").PerformClick();
+                Get<Button>(lForm, "OKButton").PerformClick();
+            });
+
+            Assert.Equal(new[] { "Uma", "Max" }, mServer.Reservations.Single().Contacts.Select(c => c.Firstname));
         }
 
         [Fact]

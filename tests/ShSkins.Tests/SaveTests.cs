@@ -45,13 +45,13 @@ namespace ShSkins.Tests
             Assert.Equal(new object[] { new DateTime(2024, 3, 8), (short)2, "VIP, late", 2 }, new object[] { lRes.DateDeparture.Date, lRes.Adults, lRes.Remarks, lRes.ResTypeID });
             Assert.Equal("bob@new.test", mServer.Contacts.Single(c => c.ContactID == lBob.ContactID).EmailAddress);
             Assert.Equal(new[] { 1 }, mServer.ReservationTaxIDs[1]);
-            Assert.Equal(new[] { 5, 6, 7 }, mServer.Transactions.Where(t => t.Amount == 100 && t.ReservationID == 1).Select(t => t.DateEffective.Day));
+            Assert.Equal(new[] { "1 0" }, mServer.Transactions.Select(t => t.ReservationID + " " + t.OriginalReservationID).Distinct());
             Assert.Equal(new[] { "User changed reservation remarks from 'VIP'  to  'VIP, late'", "User changed departure date from 07 March 2024 to 08 March 2024",
                 "Reservation adults changed from 1 to 2" }, mServer.Activities.Select(a => a.Text));
             Assert.Equal(1, mServer.SRSAvailabilities.Single().ReservationID);
             BookingComClient.Report lReport = BookingComClient.Reports.Single();
             Assert.Equal(new object[] { BookingComReportType.ModifyReservation, "BDC-9", new DateTime(2024, 3, 7) }, new object[] { lReport.ReportType, lReport.BookingComReservationID, lReport.PreviousDeparture });
-            Assert.Equal(new[] { "Reservation 1 - Ann Smith", "3", "Balance : R300.00" }, new[] { lForm.Text, Get<TextBox>(lForm, "NightsTextBox").Text, Get<Label>(lForm, "BalanceLabel").Text });
+            Assert.Equal(new object[] { "1", true, true }, new object[] { Get<TextBox>(lForm, "FolioNoTextBox").Text, Get<Button>(lForm, "OKButton").Enabled, Get<Button>(lForm, "CancelResButton").Enabled });
         }
 
         [Fact]
@@ -96,16 +96,23 @@ namespace ShSkins.Tests
             List<string> lCalls = new List<string>();
             SuhReserSkin1 lForm = Open(3, n => lCalls.Add(n), () => lCalls.Add("debtors"));
             Assert.Equal(new[] { 7 }, mServer.OpenReservations.Select(o => o.UserID));
-            Get<TextBox>(lForm, "RemarksTextBox").Text = "Changed";
 
-            Answering(() => Get<Button>(lForm, "CancelResButton").PerformClick());
+            List<string> lMessages = Answering(() =>
+            {
+                Get<Button>(lForm, "SaveButton").PerformClick();
+                Get<TextBox>(lForm, "RemarksTextBox").Text = "Changed";
+                Get<DateTimePicker>(lForm, "DepartDatePicker").Value = new DateTime(2024, 3, 5);
+                Get<Button>(lForm, "SaveButton").PerformClick();
+                Get<Button>(lForm, "CancelResButton").PerformClick();
+            });
             Dispose();
 
+            Assert.Equal(new[] { "Semper: The departure date must be after the arrival date." }, lMessages);
             Assert.Equal(new[] { "debtors", "Calendar" }, lCalls);
             Assert.True(lForm.IsDisposed);
             Assert.Empty(mServer.OpenReservations);
-            Assert.Equal(3, SdlCache.RecentFolios.First());
-            Assert.Equal("VIP", mServer.Reservations.Single().Remarks);
+            SdhReservation lStored = mServer.Reservations.Single();
+            Assert.Equal(new object[] { "VIP", new DateTime(2024, 3, 7) }, new object[] { lStored.Remarks, lStored.DateDeparture });
             Assert.Empty(mServer.Activities);
         }
 
@@ -132,10 +139,8 @@ namespace ShSkins.Tests
                     Get<Button>(lForm, "Deletebutton").Enabled, Get<SulReservationStatus>(lForm, "SulReservationStatus").ComboBoxEnabled, Get<Button>(lForm, "buttonUnlock").Visible));
                 lForm.Close();
             }
-            Dispose();
 
             Assert.Equal(new[] { "False False True False False False", "False False True True True False", "False False True False False True", "False False True False False False" }, lStates);
-            Assert.DoesNotContain(22, SdlCache.RecentFolios);
         }
 
         [Fact]

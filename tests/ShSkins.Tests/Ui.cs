@@ -30,20 +30,24 @@ namespace ShSkins.Tests
             BookingComClient.Reports.Clear();
         }
 
-        protected SdlContact Guest(string pFirstname, string pLastname, string pComment = "")
+        /// <summary>A guest saved on the service, as the service keeps it.</summary>
+        protected SdlContact Guest(string pFirstname, string pLastname)
         {
-            SdlContact lContact = new SdlContact { Firstname = pFirstname, Lastname = pLastname, Comment = pComment };
+            SdlContact lContact = new SdlContact { Firstname = pFirstname, Lastname = pLastname };
             mServer.SaveContact(ref lContact, 7);
-            return lContact;
+            return mServer.Contacts.Last();
         }
 
-        /// <summary>A saved reservation of room 1 from 5 to 7 March 2024 for one adult; the first guest is the main guest.</summary>
+        /// <summary>
+        /// A reservation of room 1 from 5 to 7 March 2024 for one adult saved on the service; the
+        /// first guest is the main guest. Gives it as the service keeps it.
+        /// </summary>
         protected SdhReservation Reservation(int pID, params SdlContact[] pGuests)
         {
             SdhReservation lRes = new SdhReservation { ReservationID = pID, ProductID = 1, DateArrival = new DateTime(2024, 3, 5), DateDeparture = new DateTime(2024, 3, 7), Adults = 1, Remarks = "", ContactID = pGuests[0].ContactID };
             lRes.Contacts.AddRange(pGuests);
             mServer.SaveReservation(ref lRes, 7);
-            return lRes;
+            return mServer.Reservations.Last();
         }
 
         /// <summary>The form on the reservation as the service loads it, shown.</summary>

@@ -37,6 +37,8 @@ namespace TorteBex.Tests
                     38, "Cash", 39, "11/03/2026", 40, "20", 41, "Website", 42, "2", 43, "Leisure", 44, "UT1", 45, "VIP", 46, "UT3",
                     47, "Ms", 48, "Anna", 49, "Smith", 50, "0827654321", 53, "a@x.com", 54, "Namibia", 55, "Vegan", 57, "Tom", 58, "Smith"),
                 Row(83, 1, "Nolast", 6, "n@x.com"));
+            // Room 1 has a reservation in temporary storage over the stay, which does not hold the room.
+            TestDatabase.Execute("INSERT INTO SdReservations (ReservationID,ProductID,DateArrival,DateDepart,IsTempStorage) VALUES (1,30,'2026-03-10','2026-03-12',1)");
 
             Assert.True(ImportDatabaseActivities.PostImportedFile(vFile, ImportedDocTypes.Contact, 7));
 
@@ -52,7 +54,7 @@ namespace TorteBex.Tests
             Assert.Equal("1000|Acme Travel|3 / 1001|Agent Co|3", Db("AccountID,Name,AccountTypeID", "suite_contacts.SdAccounts ORDER BY AccountID"));
             Assert.Equal("1000|1000|30|2026-03-10 00:00:00|2026-03-12 00:00:00|Late arrival|2|1|1000|1001|1|1|1500.00|1001|1002|1|2|1|UT1|1|UT3|1|0|2|1|7",
                 Db("ReservationID,ContactID,ProductID,DateArrival,DateDepart,Remarks,Adults,Child1,OtherAccID,BookedByContactID,RateNameID,CustomRateID,AccommodationTotal," +
-                "AgentID,PaymentContactID,ReferalID,ReservationStatusID,MarketCatID,UserText1,ReservationText3ID,UserText3,AgentAsked,IsTempStorage,DepositDateType,VenueID,UserID", "SdReservations"));
+                "AgentID,PaymentContactID,ReferalID,ReservationStatusID,MarketCatID,UserText1,ReservationText3ID,UserText3,AgentAsked,IsTempStorage,DepositDateType,VenueID,UserID", "SdReservations WHERE ReservationID=1000"));
             Assert.Equal("1000 / 1003 / 1004", Db("ContactID", "SxReservationContacts ORDER BY ReservationContactID"));
             Assert.Equal("1|750.00", Db("RateType,Adultpp", "SdCustomRates"));
             Assert.Equal("1000|100|150.50|2026-03-09 00:00:00|2026-03-09 00:00:00|1000|1001|9|1 / 1001|1|20.00|2026-03-11 00:00:00|2026-03-11 00:00:00|1000|1001|9|1",

@@ -45,8 +45,6 @@ namespace TorteBex.Tests
         public void RecalculatingCostsIngredientsAtTheirLastPricesAndSmallProductsAsAShareOfTheirMaster()
         {
             TestDatabase.Execute("UPDATE SdlProducts SET CostPrice=300 WHERE ProductID=21");
-            // The header is DorraVan's, with the venue the suite's service gives.
-            SdlBase.SdlDB.DBServer.ActiveVenue.Name = "Harbour Lodge";
 
             string[] vRows = Rows(new RecipeProducts().RecipeProductsReport(true, true));
 

@@ -25,7 +25,7 @@ namespace TorteBex.Tests
                 "suite_contacts.SdlTitles", "suite_contacts.GarletorContactTypes", "suite_contacts.SdlProfileInstances", "suite_contacts.SxContactProfileInstance",
                 "SdCustomRates", "SdlSubCategories", "SdlProductVolumes", "SdlProductWeights", "SxRateNameProducts", "SdlLevies", "SdlGLCodes", "SdlExpenseTypes");
             TestDatabase.Execute(
-                "INSERT INTO SdlVenues (VenueID,DefaultRateNameID) VALUES (1,1)",
+                "INSERT INTO SdlVenues (VenueID,Name,DefaultRateNameID) VALUES (1,'Harbour Lodge',1)",
                 "INSERT INTO SdlCountries (CountryID,Name,Code) VALUES (1,'South Africa','ZA'),(2,'Namibia','NA')",
                 "INSERT INTO suite_contacts.SdlTitles (TitleID,Name) VALUES (1,'Mr'),(2,'Ms')");
             SdlCache.ActiveVenue = null;
