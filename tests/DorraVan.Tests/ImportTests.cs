@@ -7,6 +7,8 @@ using SdlBase.SemperWCF;
 using Suite.Tests;
 using Xunit;
 using static DorraVan.Tests.Desk;
+using static Suite.Tests.Dialogs;
+using static Suite.Tests.Sheets;
 
 namespace DorraVan.Tests
 {
@@ -43,9 +45,9 @@ namespace DorraVan.Tests
                     18, "05/03/2024", 19, "08/03/2024", 20, "Room 1", 21, "2", 25, "1", 26, "Leisure", 27, "VIP", 28, "Sea view", 29, "Late", 30, "Mr", 31, "Tom", 32, "Travel"),
                 Row(37, 1, "Bob", 2, "Jones", 18, "06/03/2024", 19, "07/03/2024", 20, "Room 1", 25, "9"));
 
-            List<string> lMessages = ClosingMessageBoxes(() => mExcel.ImportContacts(lPath));
+            List<string> lMessages = Answering(() => mExcel.ImportContacts(lPath));
 
-            Assert.Equal(new[] { "Contacts imported successfully" }, lMessages);
+            Assert.Equal(new[] { "Semper: Contacts imported successfully" }, lMessages);
             Assert.Equal("Dr", TestDatabase.Scalar("SELECT Name FROM SdlTitles WHERE TitleID=10 AND IsActive=1"));
             Assert.Equal(new[] { "Smith", "Travel", "Jones" }, mServer.Contacts.Select(c => c.Lastname));
             SdlContact lAnn = mServer.Contacts.Single(c => c.Lastname == "Smith");
@@ -93,9 +95,9 @@ namespace DorraVan.Tests
                 Row(17, 0, "Acme Ltd", 1, "South Africa", 2, "ACC1", 3, "4123", 6, "info@acme.test", 7, "South Africa", 9, "Cape Town", 10, "1 Dock Rd", 12, "Namibia", 14, "Windhoek", 16, "9000"),
                 Row(17, 2, "no name"), Row(17, 0, "Beta Trading", 4, "021 555"));
 
-            List<string> lMessages = ClosingMessageBoxes(() => mExcel.ImportCompanies(lPath));
+            List<string> lMessages = Answering(() => mExcel.ImportCompanies(lPath));
 
-            Assert.Equal(new[] { "Saved 2 of 3 rows" }, lMessages);
+            Assert.Equal(new[] { "Semper: Saved 2 of 3 rows" }, lMessages);
             SdlAccount lAcme = mServer.Accounts.Single(a => a.name == "Acme Ltd");
             Assert.Equal(new object[] { 3, 1, "ACC1", true, 1, "Cape Town", 2, "Windhoek", "9000" },
                 new object[] { lAcme.accountTypeID, lAcme.countryID, lAcme.AccountNumber, lAcme.Taxed, lAcme.AddressPostalCntryID, lAcme.AddressPostalCity, lAcme.AddressWorkCntryID, lAcme.AddressWorkCity, lAcme.AddressWorkCode });
@@ -116,7 +118,7 @@ namespace DorraVan.Tests
                 Row(15, 0, "Drinks", 1, "Spirits", 2, "Gin", 3, "Gin 750ml", 5, "80", 7, "Y", 9, "Y", 11, "Y", 12, "v"),
                 Row(15, 0, "drinks ", 1, "Beer", 2, "cola ", 4, "5", 6, "Y"));
 
-            Assert.Empty(ClosingMessageBoxes(() => mExcel.ImportProducts(lPath)));
+            Assert.Empty(Answering(() => mExcel.ImportProducts(lPath)));
 
             Assert.Equal(new[] { "Lager", "Gin" }, mExcel.AddedProducts.Select(p => p.Name));
             Assert.Equal(new[] { "cola " }, mExcel.ExistingProducts.Select(p => p.Name));
@@ -155,9 +157,9 @@ namespace DorraVan.Tests
             string[] lMarch = Enumerable.Range(0, 25).Select(i => i == 0 ? "01/03/2024" : (i * 10).ToString()).ToArray();
             string[] lApril = Enumerable.Range(0, 25).Select(i => i == 0 ? "01/04/2024" : "1.5").ToArray();
 
-            List<string> lMessages = ClosingMessageBoxes(() => mExcel.ImportRevenueProjections(WriteSheet(lHeader, lMarch, lApril)));
+            List<string> lMessages = Answering(() => mExcel.ImportRevenueProjections(WriteSheet(lHeader, lMarch, lApril)));
 
-            Assert.Equal(new[] { "Revenue projections successfully imported into Semper !" }, lMessages);
+            Assert.Equal(new[] { "Semper: Revenue projections successfully imported into Semper !" }, lMessages);
             Assert.Equal("40|2024-03-01|10.00|120.00|130.00|240.00", TestDatabase.Scalar("SELECT CONCAT_WS('|',RevenueID,DATE(RevenueDate),ConfirmedAmount1,ConfirmedAmount12,ProvisionalAmount1,ProvisionalAmount12) FROM SdlRevenue WHERE RevenueID=40"));
             Assert.Equal("41|2024-04-01|1.50", TestDatabase.Scalar("SELECT CONCAT_WS('|',RevenueID,DATE(RevenueDate),ProvisionalAmount12) FROM SdlRevenue WHERE RevenueID=41"));
             Assert.Equal(42, TestDatabase.Scalar("SELECT NextValue FROM SsSequences WHERE TableName='SdlRevenue'"));

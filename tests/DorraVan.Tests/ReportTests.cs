@@ -81,7 +81,7 @@ namespace DorraVan.Tests
             string lFolder = SdlBase.SdlDB.DefaultReportsPath + @"Custom\Temp\";
             DateTime lStart = DateTime.Now.AddSeconds(-1);
 
-            Assert.Empty(Desk.ClosingMessageBoxes(lReport.showExcel));
+            Assert.Empty(Suite.Tests.Dialogs.Answering(lReport.showExcel));
 
             string lPath = Directory.GetFiles(lFolder, "Occupancy_*.xlsx").Single(f => File.GetLastWriteTime(f) >= lStart);
             using (XLWorkbook lBook = new XLWorkbook(lPath))

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using SdlBase.SemperWCF;
 using Xunit;
+using static Suite.Tests.Dialogs;
 
 namespace ShSkins.Tests
 {

@@ -8,6 +8,7 @@ using SdlBase.SemperWCF.Enums;
 using SuReports;
 using SulUtils;
 using Xunit;
+using static Suite.Tests.Dialogs;
 
 namespace ShSkins.Tests
 {

@@ -6,6 +6,7 @@ using BelraBex.Structs;
 using Suite.Tests;
 using TorteBex.Database_Imports;
 using Xunit;
+using static Suite.Tests.Sheets;
 
 namespace TorteBex.Tests
 {

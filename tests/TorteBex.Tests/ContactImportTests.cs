@@ -9,6 +9,7 @@ using Suite.Tests;
 using TorteBex.Database_Imports;
 using TorteBex.Reservations;
 using Xunit;
+using static Suite.Tests.Sheets;
 
 namespace TorteBex.Tests
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using BelraBex;
 using BelraBex.SdlAttachment;
-using ClosedXML.Excel;
 using Suite.Tests;
 
 namespace TorteBex.Tests
@@ -49,29 +47,10 @@ namespace TorteBex.Tests
             return Convert.ToString(TestDatabase.Scalar("SELECT GROUP_CONCAT(R SEPARATOR ' / ') FROM (SELECT CONCAT_WS('|'," + pColumns + ") AS R FROM " + pFrom + ") T"));
         }
 
-        /// <summary>A posted xlsx whose first sheet holds these rows, each cell as text ("" or null leaves it blank).</summary>
+        /// <summary>A posted xlsx whose first sheet holds these rows (Sheets.Xlsx).</summary>
         protected static PostedFile Sheet(string pFileName, params string[][] pRows)
         {
-            using (XLWorkbook vBook = new XLWorkbook())
-            {
-                IXLWorksheet vSheet = vBook.Worksheets.Add("Import");
-                for (int r = 0; r < pRows.Length; r++)
-                    for (int c = 0; c < pRows[r].Length; c++)
-                        if (!string.IsNullOrEmpty(pRows[r][c]))
-                            vSheet.Cell(r + 1, c + 1).SetValue(pRows[r][c]);
-                MemoryStream vStream = new MemoryStream();
-                vBook.SaveAs(vStream);
-                return new PostedFile { FileName = pFileName, Data = vStream.ToArray() };
-            }
-        }
-
-        /// <summary>A row of pCount cells, blank but for the given ones (index, text, index, text ...).</summary>
-        protected static string[] Row(int pCount, params object[] pCells)
-        {
-            string[] vRow = new string[pCount];
-            for (int i = 0; i < pCells.Length; i += 2)
-                vRow[(int)pCells[i]] = (string)pCells[i + 1];
-            return vRow;
+            return new PostedFile { FileName = pFileName, Data = Sheets.Xlsx(pRows) };
         }
 
         /// <summary>The report's rows, each as its cells' texts joined by '|' with trailing blanks left off.</summary>
