@@ -41,7 +41,7 @@ CREATE TABLE SdReservations (ReservationID INT NOT NULL PRIMARY KEY, IsActive BO
 CREATE TABLE SdTransactions (
     TransactionID INT NOT NULL PRIMARY KEY, Amount DECIMAL(18,2) NOT NULL DEFAULT 0, Pastel_ExportID INT,
     Cancel_TransactionID INT, PaymentTypeID INT, ExpenseTypeID INT, DateEffective DATETIME, BankDate DATETIME,
-    DateCreated DATETIME, AccountID INT, ReservationID INT, ContactID INT, CreditNote_InvoiceID INT, PosTabID INT,
+    DateCreated DATETIME(3), AccountID INT, ReservationID INT, ContactID INT, CreditNote_InvoiceID INT, PosTabID INT,
     Tax1ID INT, Tax1 DECIMAL(18,2) NOT NULL DEFAULT 0, Tax1Perc DECIMAL(18,4) NOT NULL DEFAULT 0,
     IsLongStay BOOL NOT NULL DEFAULT 0, TaxTypeID INT,
     TransactionType TINYINT UNSIGNED NOT NULL DEFAULT 0, UserID INT, Comments VARCHAR(500), POSComment VARCHAR(2000),

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlTypes;
+using System.Linq;
 using System.Reflection;
 using BelraBex.Enums;
 using BelraBex.Structs;
@@ -11,7 +12,8 @@ namespace BelraBex
 {
     /// <summary>
     /// One row of SdTransactions: a charge, payment, expense, discount, gratuity or refund on a POS
-    /// tab, a reservation or an account. IDs of zero or below mean "none" and are stored as NULL.
+    /// tab, a reservation or an account. IDs of zero or below mean "none" and are stored as NULL;
+    /// a text is "" when there is none (null is held as "").
     /// A cancelled row points at its reversing row through Cancel_TransactionID and the other way
     /// round, so both drop out of the live lines; edits, cancels and transfers are written to
     /// SdTransactionLog with their reason.
@@ -27,7 +29,9 @@ namespace BelraBex
             "UserID", "IsPOSPrinted", "IsPOSDouble", "Tip_UserID", "Tip_AccountID", "ChargedByUserID", "RateNameID", "PackageID", "ReturnedType",
             "ReturnedDate", "ReturnedReason", "StorageAreaID", "SalesDepartmentID", "Room_ProductID", "Modifier_TransactionID", "ModifierExpenseTranID",
             "ModifierRuleID", "POSRateRuleID", "POSRateRuleLinkID", "PosRateRuleApplied", "HasBeenPlated", "StockUpdated", "StockExcluded",
-            "OriginalReservationID", "ReservationID", "AccountID", "ContactID", "Cancel_TransactionID");
+            "OriginalReservationID", "ReservationID", "AccountID", "ContactID", "Cancel_TransactionID") { NullBelowOne = true };
+
+        private string mTaxLabel, mComments, mPOSComment, mCreditCardReference, mBarcode, mPOSTerminalID, mTerminalID, mReturnedReason;
 
         public int TransactionID { get; set; }
         public TransactionTypes TransactionType { get; set; }
@@ -41,13 +45,13 @@ namespace BelraBex
         public decimal Tax1 { get; set; }
         public int Tax1ID { get; set; }
         public decimal Tax1Perc { get; set; }
-        public string TaxLabel { get; set; }
+        public string TaxLabel { get { return mTaxLabel; } set { mTaxLabel = value ?? ""; } }
         public bool IsLongStay { get; set; }
-        public string Comments { get; set; }
-        public string POSComment { get; set; }
+        public string Comments { get { return mComments; } set { mComments = value ?? ""; } }
+        public string POSComment { get { return mPOSComment; } set { mPOSComment = value ?? ""; } }
         public int PaymentTypeID { get; set; }
         public int PaymentDeviceID { get; set; }
-        public string CreditCardReference { get; set; }
+        public string CreditCardReference { get { return mCreditCardReference; } set { mCreditCardReference = value ?? ""; } }
         public int ExpenseTypeID { get; set; }
         public bool IsExpense { get; set; }
         public bool IsCashSale { get; set; }
@@ -55,10 +59,10 @@ namespace BelraBex
         public int ProductID { get; set; }
         public int CategoryID { get; set; }
         public int SubCategoryID { get; set; }
-        public string Barcode { get; set; }
+        public string Barcode { get { return mBarcode; } set { mBarcode = value ?? ""; } }
         public int PosTabID { get; set; }
-        public string POSTerminalID { get; set; }
-        public string TerminalID { get; set; }
+        public string POSTerminalID { get { return mPOSTerminalID; } set { mPOSTerminalID = value ?? ""; } }
+        public string TerminalID { get { return mTerminalID; } set { mTerminalID = value ?? ""; } }
         public DateTime DateEffective { get; set; }
         public DateTime DateCreated { get; set; }
         /// <summary>The user the row is booked under.</summary>
@@ -72,7 +76,7 @@ namespace BelraBex
         public int PackageID { get; set; }
         public ReturnedTypes ReturnedType { get; set; }
         public DateTime ReturnedDate { get; set; }
-        public string ReturnedReason { get; set; }
+        public string ReturnedReason { get { return mReturnedReason; } set { mReturnedReason = value ?? ""; } }
         public int StorageAreaID { get; set; }
         public int SalesDepartmentID { get; set; }
         /// <summary>On a POS line, the reservation the line is to go to.</summary>
@@ -183,7 +187,7 @@ namespace BelraBex
                     if (!mRow.Save(this, database))
                         return false;
                     if (pWriteLog)
-                        log(database, "WHERE TransactionID=" + TransactionID.ToString(), pReason, pActiveUserID, pSupervisorUserID);
+                        log(database, new List<int> { TransactionID }, pReason, pActiveUserID, pSupervisorUserID);
                     return true;
                 }
             }
@@ -197,10 +201,13 @@ namespace BelraBex
         /// <summary>
         /// Cancels the line: a reversing row (the amounts negated) is saved under pActiveUserID, the
         /// two rows point at each other through Cancel_TransactionID, the line's own values (stock
-        /// flags, charged-by user) are saved with it and the reason is logged.
+        /// flags, charged-by user) are saved with it and the reason is logged. A line already
+        /// cancelled is refused: false, nothing saved.
         /// </summary>
         public bool CancelTransaction(string pReason, int pActiveUserID, int pSupervisorUserID = -1)
         {
+            if (SBase.Utils.CountRows("SdTransactions", TransactionID, "WHERE TransactionID=@TransactionID AND Cancel_TransactionID IS NOT NULL", "@TransactionID") > 0)
+                return false;
             SdhTransaction _reversal = (SdhTransaction)MemberwiseClone();
             _reversal.Amount = -Amount;
             _reversal.UnitPrice = -UnitPrice;
@@ -216,7 +223,7 @@ namespace BelraBex
         /// <summary>Cancels the live modifier expense rows of a line and returns them.</summary>
         public static List<SdhTransaction> CancelModifierExpenseTransaction(int pModifierTransactionID, string pReason, int pActiveUserID)
         {
-            List<SdhTransaction> _transactions = new SdhTransaction().LoadTransactions("WHERE Cancel_TransactionID IS NULL AND ModifierExpenseTranID=" + SBase.Utils.SQLSetIdStr(pModifierTransactionID), 0, null);
+            List<SdhTransaction> _transactions = mRow.LoadAll<SdhTransaction>("WHERE Cancel_TransactionID IS NULL AND ModifierExpenseTranID=@Value", pModifierTransactionID);
             foreach (SdhTransaction _transaction in _transactions)
                 _transaction.CancelTransaction(pReason, pActiveUserID);
             return _transactions;
@@ -313,7 +320,7 @@ namespace BelraBex
         /// <summary>The reservation's live payments, in the order they were made.</summary>
         public static List<SdhTransaction> getAllPaymentTransaction(SdhReservation pReservation)
         {
-            return new SdhTransaction().LoadTransactions("WHERE ReservationID=" + SBase.Utils.SQLSetIdStr(pReservation.ReservationID) + " AND PaymentTypeID IS NOT NULL AND Cancel_TransactionID IS NULL ORDER BY DateCreated,TransactionID", 0, null);
+            return mRow.LoadAll<SdhTransaction>("WHERE ReservationID=@Value AND PaymentTypeID IS NOT NULL AND Cancel_TransactionID IS NULL ORDER BY DateCreated,TransactionID", pReservation.ReservationID);
         }
 
         /// <summary>
@@ -342,13 +349,12 @@ namespace BelraBex
         {
             if (pTransactionIDs == null || pTransactionIDs.Count == 0)
                 return false;
-            string _where = "WHERE TransactionID IN (" + string.Join(",", pTransactionIDs) + ")";
             try
             {
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID,AccountID=@AccountID,ContactID=@ContactID,IsTransferred=@IsTransferred," +
-                        "IsPrePaid=@IsPrePaid,FolioTag=@FolioTag,PosTabID=ISNULL(@PosTabID,PosTabID) " + _where, null);
+                    createCommand(database, "UPDATE SdTransactions SET ReservationID=@ReservationID,AccountID=@AccountID,ContactID=@ContactID,IsTransferred=@IsTransferred," +
+                        "IsPrePaid=@IsPrePaid,FolioTag=@FolioTag,PosTabID=ISNULL(@PosTabID,PosTabID)", pTransactionIDs);
                     database.AddParameter("@ReservationID", DbType.Int32, idParameter(pResID), ParameterDirection.Input);
                     database.AddParameter("@AccountID", DbType.Int32, idParameter(pAccountID), ParameterDirection.Input);
                     database.AddParameter("@IsTransferred", DbType.Boolean, pIsTransferred, ParameterDirection.Input);
@@ -357,7 +363,7 @@ namespace BelraBex
                     database.AddParameter("@ContactID", DbType.Int32, idParameter(pContactID), ParameterDirection.Input);
                     database.AddParameter("@PosTabID", DbType.Int32, idParameter(pPosTabID), ParameterDirection.Input);
                     bool _moved = database.ExecuteNonQuery() > 0;
-                    log(database, _where, pResID > 0 ? "Transferred to reservation " + pResID.ToString() : "Transferred to account " + pAccountID.ToString(), pActiveUserID, -1);
+                    log(database, pTransactionIDs, pResID > 0 ? "Transferred to reservation " + pResID.ToString() : "Transferred to account " + pAccountID.ToString(), pActiveUserID, -1);
                     return _moved;
                 }
             }
@@ -367,14 +373,22 @@ namespace BelraBex
             }
         }
 
-        private static void log(IDatabase pDatabase, string pWhere, string pReason, int pUserID, int pSupervisorUserID)
+        private static void log(IDatabase pDatabase, List<int> pTransactionIDs, string pReason, int pUserID, int pSupervisorUserID)
         {
-            pDatabase.CreateCommand("INSERT INTO SdTransactionLog (TransactionID,UserID,SupervisorUserID,DateCreated,Reason) SELECT TransactionID,@UserID,@SupervisorUserID,@DateCreated,@Reason FROM SdTransactions " + pWhere, null);
+            createCommand(pDatabase, "INSERT INTO SdTransactionLog (TransactionID,UserID,SupervisorUserID,DateCreated,Reason) SELECT TransactionID,@UserID,@SupervisorUserID,@DateCreated,@Reason FROM SdTransactions", pTransactionIDs);
             pDatabase.AddParameter("@UserID", DbType.Int32, idParameter(pUserID), ParameterDirection.Input);
             pDatabase.AddParameter("@SupervisorUserID", DbType.Int32, idParameter(pSupervisorUserID), ParameterDirection.Input);
             pDatabase.AddParameter("@DateCreated", DbType.DateTime, DateTime.Now, ParameterDirection.Input);
             pDatabase.AddParameter("@Reason", DbType.String, pReason ?? "", ParameterDirection.Input);
             pDatabase.ExecuteNonQuery();
+        }
+
+        // Creates the command of pSQL on the transactions with the IDs, given as its parameters @ID0, @ID1 ...
+        private static void createCommand(IDatabase pDatabase, string pSQL, List<int> pTransactionIDs)
+        {
+            pDatabase.CreateCommand(pSQL + " WHERE TransactionID IN (@ID" + string.Join(",@ID", Enumerable.Range(0, pTransactionIDs.Count)) + ")", null);
+            for (int i = 0; i < pTransactionIDs.Count; i++)
+                pDatabase.AddParameter("@ID" + i.ToString(), DbType.Int32, pTransactionIDs[i], ParameterDirection.Input);
         }
 
         private static object idParameter(int pID)

@@ -40,8 +40,9 @@ namespace BelraBex
         /// <summary>
         /// Works out the balances of a close from the rows tagged with its id: the open balance is
         /// the close balance of the period before (0 for the first), sales are what its invoices
-        /// charge, payments its live payments, expenses its goods received; the close balance is
-        /// the open balance with the sales and payments.
+        /// charge less their linked payments that Create tagged 0 (the invoice carries them), payments
+        /// its live payments, expenses its goods received; the close balance is the open balance
+        /// with the sales and payments.
         /// </summary>
         public static bool UpdateBalances(int pAccountingExportID)
         {
@@ -51,7 +52,7 @@ namespace BelraBex
                 {
                     decimal vOpen, vSales, vPayments, vExpenses;
                     vDatabase.CreateCommand("SELECT (SELECT CloseBalance FROM SdlAccountingExports WHERE AccountingExportID=@PreviousID)," +
-                        "(SELECT SUM(X.Amount) FROM SxInvoiceTransaction X INNER JOIN SdInvoices I ON I.InvoiceID=X.InvoiceID WHERE I.Pastel_ExportID=@ID AND X.IsCancelled=" + DatabaseHandler.SQLBoolean(false) + " AND X.IsPayment=" + DatabaseHandler.SQLBoolean(false) + ")," +
+                        "(SELECT SUM(X.Amount) FROM SxInvoiceTransaction X INNER JOIN SdInvoices I ON I.InvoiceID=X.InvoiceID WHERE I.Pastel_ExportID=@ID AND X.IsCancelled=" + DatabaseHandler.SQLBoolean(false) + " AND (X.IsPayment=" + DatabaseHandler.SQLBoolean(false) + " OR X.TransactionID IN (SELECT TransactionID FROM SdTransactions WHERE Pastel_ExportID=0)))," +
                         "(SELECT SUM(Amount) FROM SdTransactions WHERE Pastel_ExportID=@ID AND Cancel_TransactionID IS NULL AND PaymentTypeID IS NOT NULL)," +
                         "(SELECT SUM(TotalAmount) FROM SdlGoodsReceivedHeader WHERE Pastel_ExportID=@ID)", null);
                     vDatabase.AddParameter("@PreviousID", DbType.Int32, pAccountingExportID - 1, ParameterDirection.Input);

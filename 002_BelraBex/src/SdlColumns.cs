@@ -12,8 +12,9 @@ namespace BelraBex
     /// <summary>
     /// The row of a business class: its table, key and columns, each held by the property of the
     /// same name (or "Column=Property"; a column in brackets, after the others, is worked out by
-    /// the query and only read). IDs of zero or below and dates before SQL's first date are NULL
-    /// in the row, enums their number; a NULL reads back as -1, "", false, 0 or SQL's first date.
+    /// the query and only read). An int of -1 (no ID; with NullBelowOne any of zero or below) and
+    /// dates before SQL's first date are NULL in the row, enums their number; a NULL reads back as
+    /// -1, "", false, 0 or SQL's first date.
     /// </summary>
     internal class SdlColumns
     {
@@ -33,6 +34,9 @@ namespace BelraBex
         }
 
         public string Table { get { return mShared ? SdlCache.GetSharedTableName(mTable) : mTable; } }
+
+        /// <summary>Ints of zero or below are NULL in the row too, for rows whose IDs of zero or below mean none.</summary>
+        public bool NullBelowOne { get; set; }
 
         /// <summary>Loads the row with the key into pTarget; false when there is none.</summary>
         public bool Load(object pTarget, int pID)
@@ -99,7 +103,7 @@ namespace BelraBex
             {
                 object _value = mProperties[i].GetValue(pTarget);
                 DbType _type = DbType.String;
-                if (_value is int) { _type = DbType.Int32; if ((int)_value <= 0) _value = DBNull.Value; }
+                if (_value is int) { _type = DbType.Int32; if ((int)_value == -1 || (NullBelowOne && (int)_value <= 0)) _value = DBNull.Value; }
                 else if (_value is decimal) _type = DbType.Decimal;
                 else if (_value is bool) _type = DbType.Boolean;
                 else if (_value is short) _type = DbType.Int16;

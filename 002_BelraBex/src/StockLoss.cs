@@ -15,7 +15,8 @@ namespace BelraBex
                 using (IDatabase database = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
                     database.CreateCommand("INSERT INTO SdStockLoss (StockLossID,TransactionID,ProductID,StorageAreaID,SalesDepartmentID,PosTabID,Quantity,Reason,DateCreated) " +
-                        "VALUES (" + _stockLossID.ToString() + ",@TransactionID,@ProductID,@StorageAreaID,@SalesDepartmentID,@PosTabID,@Qty,@Reason,@DateCreated)", null);
+                        "VALUES (@StockLossID,@TransactionID,@ProductID,@StorageAreaID,@SalesDepartmentID,@PosTabID,@Qty,@Reason,@DateCreated)", null);
+                    database.AddParameter("@StockLossID", DbType.Int32, _stockLossID, ParameterDirection.Input);
                     database.AddParameter("@TransactionID", DbType.Int32, pTransactionID, ParameterDirection.Input);
                     database.AddParameter("@ProductID", DbType.Int32, pProductID, ParameterDirection.Input);
                     database.AddParameter("@StorageAreaID", DbType.Int32, pStorageAreaID > 0 ? (object)pStorageAreaID : DBNull.Value, ParameterDirection.Input);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using SBase;
 
 namespace StandalonePOS
@@ -13,7 +14,7 @@ namespace StandalonePOS
         {
             if (pReservationIDs == null || pReservationIDs.Count == 0)
                 return false;
-            return Utils.CountRows("SdReservations", "WHERE ReservationStatusID=" + cTentativeStatusID.ToString() + " AND ReservationID IN (" + string.Join(",", pReservationIDs) + ")") > 0;
+            return pReservationIDs.Any(id => Utils.CountRows("SdReservations", id, "WHERE ReservationStatusID=" + cTentativeStatusID.ToString() + " AND ReservationID=@ReservationID", "@ReservationID") > 0);
         }
     }
 }

@@ -382,13 +382,9 @@ namespace StandalonePOS
 
                 if (!string.IsNullOrEmpty(cc_ref))
                 {
-                    // At this point tran.Amount is -payAmount. For a positive payAmount the else
-                    // branch runs and the stored amount becomes positive again. For a negative
-                    // payAmount, final_amount becomes -2 × payAmount, which is positive.
+                    // tran.Amount keeps the payment stored negative, as set above.
                     if(payAmount < tran.Amount)
                         final_amount = (payAmount - tran.Amount) * -1;
-                    else
-                        tran.Amount = payAmount;
 
                     tran.CreditCardReference = cc_ref;
                 }
@@ -496,9 +492,9 @@ namespace StandalonePOS
                     }
             }
 
-            // The row is saved under the tip user when one is set; otherwise it is saved under the
-            // tip account ID.
-            return SaveNewTransaction(ref _tran, -1, -1, -1, -1, true, ((_tran.Tip_UserID != -1) ?  _tran.Tip_UserID :  _tran.Tip_AccountID));
+            // The row is saved under the tip user when one is set; otherwise (a tip account) under
+            // the tab's user.
+            return SaveNewTransaction(ref _tran, -1, -1, -1, -1, true, ((_tran.Tip_UserID != -1) ?  _tran.Tip_UserID :  pPosTabUserID));
         }
 
         /// <summary>
@@ -1215,7 +1211,7 @@ namespace StandalonePOS
         /// <summary>
         /// Processes returned lines: brought-back stock goes back on hand (recipes through their
         /// ingredients), anything else is logged as a loss. Every line is then flagged as
-        /// stock-processed. Always returns false.
+        /// stock-processed. True once every line is processed; false when there are none.
         /// </summary>
         public static bool DoPOSReturns(List<POSReturnStock> pReturns, int pActiveUserID, int pPosTerminalID)
         {
@@ -1252,6 +1248,7 @@ namespace StandalonePOS
 
                     SdlCache.GetDataSet("UPDATE SdTransactions SET StockUpdated=" + DatabaseHandler.SQLBoolean(true) + ", IsStockProcessed=" + DatabaseHandler.SQLBoolean(true) + " WHERE TransactionID=" + tran.TransactionID.ToString());
                 }
+                res = true;
             }
             catch (Exception ex)
             {
@@ -1780,8 +1777,9 @@ namespace StandalonePOS
 
                 if (!tran.IsPOSPrinted)
                 {
+                    if (!tran.CancelTransaction("Cancelled (Unprocessed)", pActiveUserID))
+                        continue;
                     posVoidResponse.VoidLog += tran.Comments + " ,";
-                    tran.CancelTransaction("Cancelled (Unprocessed)", pActiveUserID);
 
                     if (tran.Modifier_TransactionID > 0)
                     {
@@ -1920,7 +1918,7 @@ namespace StandalonePOS
                     {
                         if (tran.Modifier_TransactionID > 0)
                         {
-                            List<SdhTransaction> mList = SdhTransaction.CancelModifierExpenseTransaction(tran.Modifier_TransactionID, pReason, pSuperVisorUserID > 0 ? pSuperVisorUserID : pActiveUserID);
+                            List<SdhTransaction> mList = SdhTransaction.CancelModifierExpenseTransaction(tran.Modifier_TransactionID, pReason, pActiveUserID);
                             if (mList != null && mList.Count > 0)
                                 modTrans.AddRange(mList.ToArray());
                         }

@@ -19,12 +19,13 @@ namespace BelraBex.Tests
                 "INSERT INTO SdlVenues (VenueID,AccountID,VoucherHeader,VoucherHeaderNonTax,VoucherHeaderZeroTax,GiftVoucherExpenseTypeID,MiscellaneousFees,BirdFeeExpenseTypeID) VALUES (1,900,50,51,52,53,54,55)",
                 "INSERT INTO SdlTaxes (TaxID,Name,Percentage,TaxTypeID,LongTaxTypeID) VALUES (1,'VAT',15,8,9)",
                 "INSERT INTO SdReservations (ReservationID,IsActive) VALUES (100,1),(101,0)",
-                // January: a walk-in invoice, an open invoice on reservation 100 and a part payment.
+                // January: a walk-in invoice, an open invoice on reservation 100 and a part payment linked to it.
                 "INSERT INTO SdInvoices (InvoiceID,IssueDate,IsCancelled) VALUES (1,'2026-01-10',0)",
                 "INSERT INTO SdInvoices (InvoiceID,IssueDate,ReservationID,ContactID,IsCancelled) VALUES (2,'2026-01-15',100,5,0)",
                 "INSERT INTO SdTransactions (TransactionID,Amount,ExpenseTypeID,DateEffective,DateCreated,ReservationID,ContactID) VALUES (1,100,2,'2026-01-15','2026-01-15',100,5)",
                 "INSERT INTO SxInvoiceTransaction (InvoiceID,TransactionID,Amount,DateCreated) VALUES (2,1,100,'2026-01-15')",
-                "INSERT INTO SdTransactions (TransactionID,Amount,PaymentTypeID,DateEffective,BankDate,DateCreated,ReservationID,ContactID) VALUES (2,-40,1,'2026-01-20','2026-01-20','2026-01-20',100,5)");
+                "INSERT INTO SdTransactions (TransactionID,Amount,PaymentTypeID,DateEffective,BankDate,DateCreated,ReservationID,ContactID) VALUES (2,-40,1,'2026-01-20','2026-01-20','2026-01-20',100,5)",
+                "INSERT INTO SxInvoiceTransaction (InvoiceID,TransactionID,Amount,IsPayment,DateCreated) VALUES (2,2,-40,1,'2026-01-20')");
             SdlCache.ActiveVenue = null;
         }
 
@@ -59,9 +60,9 @@ namespace BelraBex.Tests
             Assert.Equal(0, exportID("SdInvoices", "InvoiceID=1"));
             Assert.Equal(1, exportID("SdInvoices", "InvoiceID=2"));
             Assert.Equal(0, exportID("SdTransactions", "TransactionID=1"));
-            Assert.Equal(1, exportID("SdTransactions", "TransactionID=2"));
-            Assert.Equal(100m, balance("Sales", 1));
-            Assert.Equal(-40m, balance("Payments", 1));
+            Assert.Equal(0, exportID("SdTransactions", "TransactionID=2"));
+            Assert.Equal(60m, balance("Sales", 1));
+            Assert.Equal(0m, balance("Payments", 1));
             Assert.Equal(60m, balance("CloseBalance", 1));
 
             // A second Create leaves the first period as it is.

@@ -16,7 +16,7 @@ namespace StandalonePOS.Tests
         {
             TestDatabase.Execute(
                 "INSERT INTO SdlRateNames (RateNameID,Name,IsPackage) VALUES (4,'Half board',1)",
-                "INSERT INTO SdTransactions (TransactionID,PosTabID,ProductID,Quantity,UnitPrice,Amount,DateCreated) VALUES (1,7,20,1,12,12,'2026-01-01 10:00')");
+                "INSERT INTO SdTransactions (TransactionID,PosTabID,ProductID,Quantity,UnitPrice,Amount,DateCreated) VALUES (1,7,20,1,30,30,'2026-01-01 10:00:00.100'),(2,7,20,1,34,34,'2026-01-01 10:00:00.900')");
             SdhTransaction vCheese = new SdhTransaction(TransactionTypes.ChargedExpense) { Comments = "Extra cheese", Amount = 2, PosTabID = 7 };
 
             POSChargeResponse vResponse = Transactions.ChargePOSTransactionProduct(new POSProductChargeStruct {
@@ -27,9 +27,20 @@ namespace StandalonePOS.Tests
             Assert.True(vResponse.Saved);
             Assert.Equal(new[] { vResponse.TransID + " Burger 11.50 23.00", "-2 *No onion 0.00 0.00", vCheese.TransactionID + " Extra cheese 2.00 2.00" },
                 vResponse.Transactions.Select(t => t.TransactionID + " " + t.Description + " " + t.UnitPrice.ToString("0.00") + " " + t.Total.ToString("0.00")));
-            Assert.Equal("23.00|2|3.00|VAT|4|12.00|T1|2|5|0|0|1", Rows("Amount,Quantity,Tax1,TaxLabel,PackageID,PromotionalValue,POSTerminalID,StorageAreaID,UserID,IsPOSPrinted,StockUpdated,StockExcluded", "TransactionID=" + vResponse.TransID));
+            Assert.Equal("23.00|2|3.00|VAT|4|34.00|T1|2|5|0|0|1", Rows("Amount,Quantity,Tax1,TaxLabel,PackageID,PromotionalValue,POSTerminalID,StorageAreaID,UserID,IsPOSPrinted,StockUpdated,StockExcluded", "TransactionID=" + vResponse.TransID));
             Assert.Equal(System.DBNull.Value, TestDatabase.Scalar("SELECT RateNameID FROM SdTransactions WHERE TransactionID=" + vResponse.TransID));
             Assert.Equal(vResponse.TransID.ToString(), Rows("ModifierExpenseTranID", "TransactionID=" + vCheese.TransactionID));
+        }
+
+        [Fact]
+        public void AProductChargedWithoutModifierTextHasNoModifierLines()
+        {
+            POSChargeResponse vResponse = Transactions.ChargePOSTransactionProduct(new POSProductChargeStruct {
+                ProductID = 20, Qty = 1, Price = 12, PosTabID = 7, Product = new SdhProduct { Description = "Burger" }, Terminal = new Terminal.POSTerminal { TerminalNo = "T1", RateNameID = 4 },
+                ModifierList = new List<ModifierDetailsStruct>(), ActiveUserID = 5 });
+
+            Assert.True(vResponse.Saved);
+            Assert.Equal(new[] { vResponse.TransID }, vResponse.Transactions.Select(t => t.TransactionID));
         }
 
         [Fact]

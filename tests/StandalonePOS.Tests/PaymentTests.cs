@@ -11,13 +11,18 @@ namespace StandalonePOS.Tests
     public class PaymentTests : PosDatabase
     {
         [Fact]
-        public void ACashPaymentIsTenderedLessChangeAndItsTipGoesToTheTipUser()
+        public void ACashPaymentIsTenderedLessChangeAndItsTipGoesToTheTipUserOrToATipAccountUnderTheTabUser()
         {
-            POSResponseStruct vResponse = Transactions.AddPOSPayment(new POSPaymentStruct { Tendered = 50, Change = 8, PaymentTypeID = 1, PosTabID = 7, PosTerminalID = "T1", PosTabUserID = 5, TipUserID = 6, Gratuity = 5 }, 5);
+            POSPaymentStruct vPayment = new POSPaymentStruct { Tendered = 50, Change = 8, PaymentTypeID = 1, PosTabID = 7, PosTerminalID = "T1", PosTabUserID = 5, TipUserID = 6, Gratuity = 5 };
+            POSResponseStruct vResponse = Transactions.AddPOSPayment(vPayment, 5);
+            vPayment.TipUserID = 0;
+            vPayment.TipAccountID = 40;
+            Assert.True(Transactions.AddPOSPayment(vPayment, 5).Result);
 
             Assert.True(vResponse.Result);
-            Assert.Equal("-42.00|8.00|Cash|1|1|5|T1", Rows("Amount,CashChangeAmount,Comments,PaymentTypeID,IsPOSPrinted,UserID,POSTerminalID", "PaymentTypeID IS NOT NULL"));
-            Assert.Equal("5.00|Gratuity|2|6|0.65|VAT|6", Rows("Amount,Comments,ExpenseTypeID,Tip_UserID,Tax1,TaxLabel,UserID", "ExpenseTypeID IS NOT NULL"));
+            Assert.Equal("-42.00|8.00|Cash|1|1|5|T1 / -42.00|8.00|Cash|1|1|5|T1", Rows("Amount,CashChangeAmount,Comments,PaymentTypeID,IsPOSPrinted,UserID,POSTerminalID", "PaymentTypeID IS NOT NULL"));
+            Assert.Equal("5.00|Gratuity|2|6|-|0.65|VAT|6 / 5.00|Gratuity|2|-|40|0.65|VAT|5",
+                Rows("Amount,Comments,ExpenseTypeID,IFNULL(Tip_UserID,'-'),IFNULL(Tip_AccountID,'-'),Tax1,TaxLabel,UserID", "ExpenseTypeID IS NOT NULL"));
         }
 
         [Fact]
@@ -50,8 +55,8 @@ namespace StandalonePOS.Tests
                 Assert.True(Transactions.AddPOSPayment(vPayment, 6).Result);
 
                 // The socket payment, the tip keyed in on its terminal, then the serial payment,
-                // stored positive as the code's comment on that branch says; all under the waiter.
-                Assert.Equal("-30.00|PB2-000001|5|2|NULL / 4.00|PB2-000001|5|NULL|2 / 12.00|PB1-000002|5|2|NULL",
+                // stored negative as every payment is; all under the waiter.
+                Assert.Equal("-30.00|PB2-000001|5|2|NULL / 4.00|PB2-000001|5|NULL|2 / -12.00|PB1-000002|5|2|NULL",
                     Rows("Amount,CreditCardReference,UserID,IFNULL(PaymentTypeID,'NULL'),IFNULL(ExpenseTypeID,'NULL')", "TransactionID>0"));
             }
             finally
@@ -59,6 +64,20 @@ namespace StandalonePOS.Tests
                 vTerminal.Stop();
                 PayBayInterface.Charges.Clear();
             }
+        }
+
+        [Fact]
+        public void ACardPaymentOnASocketTerminalThatCannotBeReachedSavesNothing()
+        {
+            TcpListener vTerminal = new TcpListener(IPAddress.Loopback, 0);
+            vTerminal.Start();
+            int vPort = ((IPEndPoint)vTerminal.LocalEndpoint).Port;
+            vTerminal.Stop();
+            TestDatabase.Execute("INSERT INTO SdlPaymentDevices (DeviceID,DeviceTypeID,IPAddress,Port) VALUES (2,2,'127.0.0.1'," + vPort + ")");
+            SdhTransaction vPayment = new SdhTransaction { Amount = -20, PaymentTypeID = 2, PaymentDeviceID = 2, PosTabID = 7 };
+
+            Assert.False(Transactions.SaveNewTransaction(ref vPayment, -1, -1, -1, 2, true, 5));
+            Assert.Equal(0, Count("SdTransactions", "1=1"));
         }
 
         [Fact]

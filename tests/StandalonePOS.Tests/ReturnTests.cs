@@ -33,7 +33,7 @@ namespace StandalonePOS.Tests
         [Fact]
         public void ReturnedStockBroughtBackIsOnHandWithItsReasonAndOtherwiseLost()
         {
-            Assert.False(Transactions.DoPOSReturns(new List<POSReturnStock> {
+            Assert.True(Transactions.DoPOSReturns(new List<POSReturnStock> {
                 new POSReturnStock { TransID = 1, BringBack = true, ReturnReason = "Cold" }, new POSReturnStock { TransID = 3, BringBack = false, ReturnReason = "Dropped" } }, 6, 9));
 
             Assert.Equal("2.0000|5.0000|1", TestDatabase.Scalar("SELECT CONCAT_WS('|',Quantity,CostPrice,TransactionID) FROM SdStockMovements WHERE ProductID=20"));

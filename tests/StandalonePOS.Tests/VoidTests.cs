@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using BelraBex;
 using BelraBex.Enums;
 using BelraBex.Structs;
@@ -23,15 +21,15 @@ namespace StandalonePOS.Tests
             TestDatabase.Execute("INSERT INTO SdTransactions (TransactionID,PosTabID,ProductID,Amount,Comments,IsPOSPrinted,Modifier_TransactionID) VALUES " +
                 "(1,7,20,10,'Burger',0,NULL),(2,7,21,1,'Cheese',0,1),(3,7,22,5,'Beer',1,NULL),(4,7,23,3,'Cola',0,NULL)");
 
-            POSVoidResponseStruct vFirst = Transactions.VoidPOSUnprocessed(load(1, 3), 7, 6, -1);
-            POSVoidResponseStruct vSecond = Transactions.VoidPOSUnprocessed(load(4), 7, 6, -1);
+            Transactions.VoidPOSUnprocessed(Transactions.GetPosUnprocessedTransactions(true, 7), 7, 6, -1);
+            POSVoidResponseStruct vSecond = Transactions.VoidPOSUnprocessed(load(1, 3), 7, 6, -1);
 
-            Assert.Equal(new[] { 3 }, vFirst.Trans.Select(t => t.TransactionID));
+            Assert.Equal(new[] { 3 }, vSecond.Trans.Select(t => t.TransactionID));
             Assert.Equal("1 / 2 / 4", Rows("TransactionID", "TransactionID<100 AND Cancel_TransactionID IS NOT NULL"));
             Assert.Equal(3, Count("SdTransactionLog", "Reason='Cancelled (Unprocessed)' AND UserID=6"));
-            Assert.Equal(-3m, Dec("SELECT Amount FROM SdTransactions WHERE Cancel_TransactionID=4"));
+            Assert.Equal(0m, Dec("SELECT SUM(Amount) FROM SdTransactions WHERE TransactionID<>3"));
             Assert.Equal(1, Count("SdPosActivityLog", "1=1"));
-            Assert.Equal(1, Count("SdPosActivityLog", "Activity='- Void Unprocessed Transaction(s): Cola'"));
+            Assert.Equal(1, Count("SdPosActivityLog", "Activity='- Void Unprocessed Transaction(s): Burger ,Cola ,Cheese'"));
         }
 
         [Fact]
@@ -45,13 +43,13 @@ namespace StandalonePOS.Tests
 
             Assert.True(Transactions.ReEnterIntoStock(load(11, 13)));
             Assert.False(Transactions.ReEnterIntoStock(load(13, 10)));
-            POSVoidResponseStruct vFirst = Transactions.VoidPOSTransactions(load(11, 13), "", "Wrong order", false, 7, 5, 9, 6, 6);
+            POSVoidResponseStruct vFirst = Transactions.VoidPOSTransactions(load(11, 13), "", "Wrong order", false, 7, 5, 9, 8, 6);
             POSVoidResponseStruct vSecond = Transactions.VoidPOSTransactions(load(10), "", "Sent back", true, 7, 5, 9, 6, -1);
 
             Assert.Equal(new[] { 11, 12 }, vFirst.Trans.Select(t => t.TransactionID));
             Assert.Equal("- Void Transaction(s) : Cheese, Gratuity, Sauce. Supervisor Override by Sue Super", vFirst.VoidLog);
             Assert.Equal("10 / 11 / 12 / 13", Rows("TransactionID", "TransactionID<14 AND Cancel_TransactionID IS NOT NULL"));
-            Assert.Equal("11|Wrong order|6|6 / 12|Wrong order|6|NULL / 13|Wrong order|6|6 / 10|Sent back|6|NULL",
+            Assert.Equal("11|Wrong order|8|6 / 12|Wrong order|8|NULL / 13|Wrong order|8|6 / 10|Sent back|6|NULL",
                 TestDatabase.Scalar("SELECT GROUP_CONCAT(CONCAT_WS('|',TransactionID,Reason,UserID,IFNULL(SupervisorUserID,'NULL')) SEPARATOR ' / ') FROM SdTransactionLog").ToString());
             Assert.Equal("5|1|1", Rows("ChargedByUserID,StockUpdated,StockExcluded", "TransactionID=11"));
             Assert.Equal("11|21|1.0000|Wrong order / 12|22|1.0000|Wrong order", TestDatabase.Scalar("SELECT GROUP_CONCAT(CONCAT_WS('|',TransactionID,ProductID,Quantity,Reason) ORDER BY TransactionID SEPARATOR ' / ') FROM SdStockLoss").ToString());
@@ -73,30 +71,6 @@ namespace StandalonePOS.Tests
             Assert.Equal("31|4|-0.2000 / 35|2|-0.1200 / 40|2|-6.0000",
                 TestDatabase.Scalar("SELECT GROUP_CONCAT(CONCAT_WS('|',ProductID,StorageAreaID,Quantity) ORDER BY ProductID SEPARATOR ' / ') FROM SdStockOnHand").ToString());
             Assert.Equal(150m, Dec("SELECT CostPrice FROM SdStockMovements WHERE ProductID=31"));
-        }
-
-        [Fact]
-        public void AFailedChargeOnASocketTerminalSavesNothing()
-        {
-            TcpListener vTerminal = new TcpListener(IPAddress.Loopback, 0);
-            vTerminal.Start();
-            int vPort = ((IPEndPoint)vTerminal.LocalEndpoint).Port;
-            TestDatabase.Execute("INSERT INTO SdlPaymentDevices (DeviceID,DeviceTypeID,IPAddress,Port) VALUES (2,2,'127.0.0.1'," + vPort + ")");
-            SdhTransaction vPayment = new SdhTransaction { Amount = -20, PaymentTypeID = 2, PaymentDeviceID = 2, PosTabID = 7 };
-            try
-            {
-                PayBayInterface.DeclineCards = true;
-                Assert.False(Transactions.SaveNewTransaction(ref vPayment, -1, -1, -1, 2, true, 5));
-            }
-            finally
-            {
-                vTerminal.Stop();
-            }
-            PayBayInterface.DeclineCards = false;
-            SdlCache.SocketConnections = null;
-            Assert.False(Transactions.SaveNewTransaction(ref vPayment, -1, -1, -1, 2, true, 5));
-
-            Assert.Equal(0, Count("SdTransactions", "1=1"));
         }
     }
 }

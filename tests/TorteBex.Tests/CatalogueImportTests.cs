@@ -28,7 +28,7 @@ namespace TorteBex.Tests
             Assert.True(ImportDatabaseActivities.PostImportedFile(Sheet("companies.xlsx", vHeader, vAcme, Row(17, 2, "NONAME"), Row(17, 0, "Beta", 1, "south africa")), ImportedDocTypes.Company, 7));
 
             // The header row is read as a company too (its "VAT No" makes it taxed); a country name must match exactly.
-            Assert.Equal("1000|Name|3|1|- / 1001|Acme|3|1|1 / 1002|Beta|3|0|-",
+            Assert.Equal("1000|Name|3|1|0 / 1001|Acme|3|1|1 / 1002|Beta|3|0|0",
                 Db("AccountID,Name,AccountTypeID,Taxed,IFNULL(CountryID,'-')", "suite_contacts.SdAccounts ORDER BY AccountID"));
             Assert.Equal("AC01|4001|011 1|011 2|info@acme.com|2|Khomas|Windhoek|PO Box 1|9000|1|Gauteng|Pretoria|1 Main Rd|0002|1|7",
                 Db("AccountNumber,VATRegNumber,TelNo,FaxNo,EmailAddress,AddressPostalCntryID,AddressPostalProv,AddressPostalCity,AddressPostalAddress,AddressPostalCode," +
@@ -57,7 +57,7 @@ namespace TorteBex.Tests
             Assert.Equal("4|Drinks / 100|Food", Db("ProductTypeID,Name", "SdlProductTypes ORDER BY ProductTypeID"));
             Assert.Equal("100|100|Burgers / 101|4|Spirits", Db("SubCategoryID,ProductTypeID,Name", "SdlSubCategories ORDER BY SubCategoryID"));
             // Rum is a bulk liquid (never sold, issued as a stock item), Gin is sold by the 750 ml bottle.
-            Assert.Equal("1000|Burger|Beef burger|100|100|50.00|20.0000|0|1|1|1|0|-|600100 / 1001|Rum|Rum|4|101|0.00|150.0000|1|1|0|1|1|1|- / " +
+            Assert.Equal("1000|Burger|Beef burger|100|100|50.00|20.0000|0|1|1|1|0|0|600100 / 1001|Rum|Rum|4|101|0.00|150.0000|1|1|0|1|1|1|- / " +
                 "1002|Gin|Gin|4|101|60.00|0.0000|0|0|1|0|0|1|-",
                 Db("ProductID,Name,Description,ProductTypeID,SubCategoryID,Price,CostPrice,NeverSold,CanBePurchased,NeverIssued,IsStockItem,IsBulkProduct,IFNULL(MeasurementTypeID,'-'),IFNULL(BarCode,'-')",
                 "SdlProducts WHERE ProductID>=1000 ORDER BY ProductID"));

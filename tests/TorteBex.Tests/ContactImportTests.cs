@@ -46,16 +46,16 @@ namespace TorteBex.Tests
                 Db("ContactID,TitleID,Firstname,Lastname,TelNumberCell,EmailAddress,CountryID,Comment,AddressPostalCntryID,AddressPostalCntry,AddressPostalProv,AddressPostalCity," +
                 "AddressPostalAddress,AddressPostalCode,IFNULL(AddressHomeCntry,'-'),IFNULL(AddressHomeProv,'-'),AddressHomeAddress", "suite_contacts.SdContacts WHERE ContactID=1000"));
             // The booker stays with the account that booked, the payment contact goes with the agent.
-            Assert.Equal("1000|John|-|7 / 1001|Bob|1000|9 / 1002|Pam|1001|9 / 1003|Anna|-|7 / 1004|Tom|-|7",
+            Assert.Equal("1000|John|0|7 / 1001|Bob|1000|9 / 1002|Pam|1001|9 / 1003|Anna|0|7 / 1004|Tom|0|7",
                 Db("ContactID,Firstname,IFNULL(AccountID,'-'),UserID", "suite_contacts.SdContacts ORDER BY ContactID"));
-            Assert.Equal("2|Smith|0827654321|a@x.com|2|Vegan / 1|Smith", Db("TitleID,Lastname,TelNumberCell,EmailAddress,CountryID,Comment", "suite_contacts.SdContacts WHERE ContactID>1002 ORDER BY ContactID"));
+            Assert.Equal("2|Smith|0827654321|a@x.com|2|Vegan / 1|Smith|0", Db("TitleID,Lastname,TelNumberCell,EmailAddress,CountryID,Comment", "suite_contacts.SdContacts WHERE ContactID>1002 ORDER BY ContactID"));
             Assert.Equal("1000|Acme Travel|3 / 1001|Agent Co|3", Db("AccountID,Name,AccountTypeID", "suite_contacts.SdAccounts ORDER BY AccountID"));
             Assert.Equal("1000|1000|30|2026-03-10 00:00:00|2026-03-12 00:00:00|Late arrival|2|1|1000|1001|1|1|1500.00|1001|1002|1|2|1|UT1|1|UT3|1|0|2|1|7",
                 Db("ReservationID,ContactID,ProductID,DateArrival,DateDepart,Remarks,Adults,Child1,OtherAccID,BookedByContactID,RateNameID,CustomRateID,AccommodationTotal," +
                 "AgentID,PaymentContactID,ReferalID,ReservationStatusID,MarketCatID,UserText1,ReservationText3ID,UserText3,AgentAsked,IsTempStorage,DepositDateType,VenueID,UserID", "SdReservations"));
             Assert.Equal("1000 / 1003 / 1004", Db("ContactID", "SxReservationContacts ORDER BY ReservationContactID"));
             Assert.Equal("1|750.00", Db("RateType,Adultpp", "SdCustomRates"));
-            Assert.Equal("1000|100|150.50|2026-03-09 00:00:00|2026-03-09 00:00:00|1000|1001|9|1 / 1001|1|20.00|2026-03-11 00:00:00|2026-03-11 00:00:00|1000|1001|9|1",
+            Assert.Equal("1000|100|150.50|2026-03-09 00:00:00.000|2026-03-09 00:00:00|1000|1001|9|1 / 1001|1|20.00|2026-03-11 00:00:00.000|2026-03-11 00:00:00|1000|1001|9|1",
                 Db("TransactionID,PaymentTypeID,Amount,DateCreated,DateEffective,ReservationID,AccountID,UserID,IsPrePaid", "SdTransactions ORDER BY TransactionID"));
             Assert.Equal("100|EFT", Db("PaymentTypeID,Description", "SdlPaymentTypes WHERE PaymentTypeID>1"));
         }
@@ -73,7 +73,7 @@ namespace TorteBex.Tests
                 "(5,2,'Anna','Smith','0827654321','','a@x.com',2,'Vegan',NULL,NULL,'','','','','')",
                 "INSERT INTO SdReservations (ReservationID,IsActive,ContactID,ProductID,ReservationStatusID,DateArrival,DateDepart,Remarks,Adults,Child1," +
                 "OtherAccID,BookedByContactID,RateNameID,AccommodationTotal,AgentID,PaymentContactID,ReferalID,MarketCatID,UserText1,ReservationText3ID,UserText3) VALUES " +
-                "(100,1,2,30,2,'2026-03-10','2026-03-12','Late arrival',2,1,10,3,1,1500,11,4,1,1,'UT1',1,'UT3')",
+                "(100,1,2,30,0,'2026-03-10','2026-03-12','Late arrival',2,1,10,3,1,1500,11,4,1,1,'UT1',1,'UT3')",
                 "INSERT INTO SxReservationContacts (ReservationID,ContactID) VALUES (100,2),(100,5)",
                 "INSERT INTO SdTransactions (TransactionID,ReservationID,PaymentTypeID,Amount,DateCreated) VALUES (1,100,1,150,'2026-03-09 10:00')");
             Func<Report> vExport = () => new ReservationExport().ReservationExportReport(new DateTime(2026, 3, 10), new DateTime(2026, 3, 10), new ReservationByStruct { Arrival = true });
