@@ -5,6 +5,8 @@ using System.Data.Common;
 using System.IO;
 using SPMS2CRS;
 using System.Drawing;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO.Compression;
 
@@ -101,6 +103,7 @@ namespace BelraBex
                         GarletorBilkers[] Bilkers = null;
                         stream = new MemoryStream(_bytes);
                         BinaryFormatter serializer = new BinaryFormatter();
+                        serializer.Binder = new RegisterBinder();
                         Bilkers = (GarletorBilkers[])serializer.Deserialize(stream);
                         stream.Close();
 
@@ -168,6 +171,7 @@ namespace BelraBex
                 {
                     stream = new MemoryStream(_bytes);
                     BinaryFormatter serializer = new BinaryFormatter();
+                    serializer.Binder = new RegisterBinder();
                     contact = (GarletorContact)serializer.Deserialize(stream);
                     stream.Close();
 
@@ -182,6 +186,7 @@ namespace BelraBex
                 {
                     stream = new MemoryStream(_bytes);
                     BinaryFormatter serializer = new BinaryFormatter();
+                    serializer.Binder = new RegisterBinder();
                     bilker = (GarletorBilkers)serializer.Deserialize(stream);
                     stream.Close();
 
@@ -223,5 +228,21 @@ namespace BelraBex
 
         }
 
+        /// <summary>Lets the register's answers hold only the register's own types, so no other
+        /// type named in the bytes is made.</summary>
+        private sealed class RegisterBinder : SerializationBinder
+        {
+            private static readonly Type[] mTypes = { typeof(GarletorBilkers), typeof(GarletorBilkers[]), typeof(GarletorContact), typeof(Bitmap) };
+
+            public override Type BindToType(string pAssemblyName, string pTypeName)
+            {
+                foreach (Type _type in mTypes)
+                {
+                    if (_type.FullName == pTypeName && _type.Assembly.GetName().Name == new AssemblyName(pAssemblyName).Name)
+                        return _type;
+                }
+                throw new SerializationException("The register sent an unexpected type: " + pTypeName);
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ using DatabaseHandlers.DatabaseInterface;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 
 namespace BelraBex
 {
@@ -67,12 +68,12 @@ namespace BelraBex
             if (mCommentID <= 0)
             {
                 mCommentID = GarletorSequence.GetNextValue("GarletorPOSComments");
-                _sql = "INSERT INTO GarletorPOSComments (POSCommentID,POSComment,IsActive,Price,Quantity,GroupID,ProductID,OnlineModifierDescription) VALUES (" + SBase.Utils.SQLSetIdStr(mCommentID) + "," + SBase.Utils.SQLString(mComment, false) + "," + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsActive) + "," + mPrice.ToString() + "," + mQuantity.ToString() + "," + SBase.Utils.SQLSetIdStr(mGroupID) + "," + SBase.Utils.SQLSetIdStr(mProductID) + "," + SBase.Utils.SQLString(mOnlineModifierDescription, false) +")";
+                _sql = "INSERT INTO GarletorPOSComments (POSCommentID,POSComment,IsActive,Price,Quantity,GroupID,ProductID,OnlineModifierDescription) VALUES (" + SBase.Utils.SQLSetIdStr(mCommentID) + "," + SBase.Utils.SQLString(mComment, false) + "," + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsActive) + "," + mPrice.ToString(CultureInfo.InvariantCulture) + "," + mQuantity.ToString(CultureInfo.InvariantCulture) + "," + SBase.Utils.SQLSetIdStr(mGroupID) + "," + SBase.Utils.SQLSetIdStr(mProductID) + "," + SBase.Utils.SQLString(mOnlineModifierDescription, false) +")";
             }
             else
             {
-                _sql = "UPDATE GarletorPOSComments SET POSComment=" + SBase.Utils.SQLString(mComment,false) + ",IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsActive) + ",Price=" + mPrice.ToString() + 
-                    ",Quantity=" + mQuantity.ToString() + ",GroupID=" + SBase.Utils.SQLSetIdStr(mGroupID) + ",ProductID=" + SBase.Utils.SQLSetIdStr(mProductID) + ",OnlineModifierDescription=" + SBase.Utils.SQLString(mOnlineModifierDescription, false) + 
+                _sql = "UPDATE GarletorPOSComments SET POSComment=" + SBase.Utils.SQLString(mComment,false) + ",IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(mIsActive) + ",Price=" + mPrice.ToString(CultureInfo.InvariantCulture) + 
+                    ",Quantity=" + mQuantity.ToString(CultureInfo.InvariantCulture) + ",GroupID=" + SBase.Utils.SQLSetIdStr(mGroupID) + ",ProductID=" + SBase.Utils.SQLSetIdStr(mProductID) + ",OnlineModifierDescription=" + SBase.Utils.SQLString(mOnlineModifierDescription, false) + 
                     " WHERE POSCommentID=" + mCommentID.ToString();
             }
 

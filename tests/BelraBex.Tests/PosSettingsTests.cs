@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using BelraBex;
 using Suite.Tests;
@@ -42,6 +43,29 @@ namespace BelraBex.Tests
             Assert.Equal("Extra ice", vCached.Comment);
             Assert.Equal(3m, vCached.Price);
             Assert.False(vCached.IsActive);
+        }
+
+        [Fact]
+        public void ASellingOptionKeepsItsFractionsUnderACultureWithADecimalComma()
+        {
+            TestDatabase.Clear("GarletorPOSComments");
+            CultureInfo vCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SellingOptions vOption = new SellingOptions { Comment = "Half tot", IsActive = true, Price = 2.5m, Quantity = 2, GroupID = 3 };
+                Assert.True(vOption.Save());
+                vOption.Price = 3.25m;
+                Assert.True(vOption.Save());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = vCulture;
+            }
+
+            SellingOptions vCached = SdlCache.SellingOptions.Single();
+            Assert.Equal(3.25m, vCached.Price);
+            Assert.Equal(2m, vCached.Quantity);
         }
     }
 }
