@@ -292,10 +292,10 @@ namespace StandalonePOS
                                     if (accountList != null && accountList.Count > 0)
                                     {
                                         // FirstOrDefault returns a default struct when nothing
-                                        // matches, so vr is never null. Its AccountNumber may be
-                                        // null, though.
+                                        // matches, so vr is never null; its AccountNumber is then
+                                        // null and the row keeps "Allocated To Remote Account".
                                         POSRemoteResAccount vr = accountList.FirstOrDefault(A => A.AccountNumber == externalAccountID.ToString());
-                                        if (!string.IsNullOrEmpty(vr.AccountNumber.Trim()))
+                                        if (!string.IsNullOrWhiteSpace(vr.AccountNumber))
                                         {
                                             string accName = vr.AccountName;
                                             allocationString = "Allocated To : "+accName;
@@ -1430,10 +1430,9 @@ namespace StandalonePOS
 
                 if (pProductChargeStruct.Price != 0)
                 {
-                    // Tabs on an employee account have the price replaced by the staff amount. At
-                    // this point StorageAreaID is still unset on tran.
+                    // Tabs on an employee account have the price replaced by the staff amount.
                     if(pProductChargeStruct.TableAccountID > 0)
-                        pProductChargeStruct.Price = EmployeeAccounts.GetStaffAmount(pProductChargeStruct.ProductID,pProductChargeStruct.Price,tran.Quantity,pProductChargeStruct.PosTabID,tran.StorageAreaID,-1);
+                        pProductChargeStruct.Price = EmployeeAccounts.GetStaffAmount(pProductChargeStruct.ProductID,pProductChargeStruct.Price,tran.Quantity,pProductChargeStruct.PosTabID,pProductChargeStruct.StorageAreaID,-1);
                 }
                 else if (pProductChargeStruct.ModifierList != null && pProductChargeStruct.ModifierList.Count > 0 && getProductPrice(pProductChargeStruct.ProductID, _rateNameID) != 0) //small product ''modification''
                 {
@@ -1561,8 +1560,7 @@ namespace StandalonePOS
                         posResponse.Transactions.Add(modTran);
                     }
 
-                    // ModifierList is dereferenced here without a null check.
-                    if (pProductChargeStruct.ModifierList.Count > 0)
+                    if (pProductChargeStruct.ModifierList != null && pProductChargeStruct.ModifierList.Count > 0)
                         posResponse.ModifierList = pProductChargeStruct.ModifierList;
 
                     //also need to add the modifier trans to the trans list

@@ -33,11 +33,11 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void AProductChargedWithoutModifierTextHasNoModifierLines()
+        public void AProductChargedWithoutModifierTextOrModifierListHasNoModifierLines()
         {
             POSChargeResponse vResponse = Transactions.ChargePOSTransactionProduct(new POSProductChargeStruct {
                 ProductID = 20, Qty = 1, Price = 12, PosTabID = 7, Product = new SdhProduct { Description = "Burger" }, Terminal = new Terminal.POSTerminal { TerminalNo = "T1", RateNameID = 4 },
-                ModifierList = new List<ModifierDetailsStruct>(), ActiveUserID = 5 });
+                ActiveUserID = 5 });
 
             Assert.True(vResponse.Saved);
             Assert.Equal(new[] { vResponse.TransID }, vResponse.Transactions.Select(t => t.TransactionID));

@@ -41,18 +41,19 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void AClosedTabOnARemoteAccountShowsTheGuestAndTheRemoteAccount()
+        public void AClosedTabOnARemoteAccountShowsTheGuestAndTheRemoteAccountOrThatItIsRemoteWhenTheServiceLacksIt()
         {
             SemperRemoteReservations.Active = true;
             SemperRemoteReservations.Accounts["777"] = "Remote Co";
             TestDatabase.Execute(
-                "INSERT INTO SdPosTabs (PosTabID,Name,ExternalAccountID,IsClosed) VALUES (9,'Table 9',777,1)",
+                "INSERT INTO SdPosTabs (PosTabID,Name,ExternalAccountID,IsClosed) VALUES (9,'Table 9',777,1),(10,'Table 10',778,1)",
                 "INSERT INTO SdTransactions (TransactionID,PosTabID,Comments,Quantity,UnitPrice,Amount,DateCreated,ReservationID) VALUES " +
-                "(10,9,'Steak',1,30,30,'2026-01-01 10:00',100),(11,9,'Tea',1,6,6,'2026-01-01 10:01',NULL)");
+                "(10,9,'Steak',1,30,30,'2026-01-01 10:00',100),(11,9,'Tea',1,6,6,'2026-01-01 10:01',NULL),(12,10,'Tea',1,6,6,'2026-01-01 10:02',NULL)");
 
             List<Transaction> vList = Transactions.GetTransactions(9, true, null);
 
             Assert.Equal(new[] { "10 Steak 1 30.00 30.00", "11 Tea 1 6.00 6.00", "-1 Allocated To : Ann Guest 1 -30.00 -30.00", "-1 Allocated To : Remote Co 1 -6.00 -6.00" }, rows(vList));
+            Assert.Equal(new[] { "12 Tea 1 6.00 6.00", "-1 Allocated To Remote Account 1 -6.00 -6.00" }, rows(Transactions.GetTransactions(10, true, null)));
         }
 
         [Fact]
