@@ -347,6 +347,8 @@ namespace DorraVan
                                     {
                                         SdlDB.WriteLog(new Exception("Could not insert title " + lTitle + " of " + dt.Rows.Count), SdlDB.LogType.Error);
                                     }
+                                    // The cached titles are loaded again, so the next row with this title finds it.
+                                    SdlCache.LuLookupTitlesActive = null;
                                 }
                             }
                             else
@@ -596,6 +598,7 @@ namespace DorraVan
                                                 {
                                                     SdlDB.WriteLog(new Exception("Could not insert title 2 " + lTitle2 + " of " + dt.Rows.Count), SdlDB.LogType.Error);
                                                 }
+                                                SdlCache.LuLookupTitlesActive = null;
                                             }
                                         }
                                         else
@@ -690,16 +693,16 @@ namespace DorraVan
                 {
                     int lNumOfRows = 0;
                     int lCompletedRows = 0;
-                    // The split below assigns into ItemArray, which returns a copy of the row's
-                    // values. The assignments are not written back to the DataTable.
+                    // The split parts are written back into the row's cells from column 1 on;
+                    // parts beyond the row's last column are dropped.
                     if (System.IO.Path.GetExtension(pFilePath) == ".csv")
                     { //remove the spaces from the bar code (if any)
                         for (int lRow = 0; lRow < dt.Rows.Count; lRow++)
                         {
                             string[] lTemp = dt.Rows[lRow].ItemArray[1].ToString().Split(new char[] { ',' });
-                            for (int i = 0; i < lTemp.Length; i++)
+                            for (int i = 0; i < lTemp.Length && i + 1 < dt.Columns.Count; i++)
                             {
-                                dt.Rows[lRow].ItemArray[i + 1] = lTemp[i].Trim();
+                                dt.Rows[lRow][i + 1] = lTemp[i].Trim();
                             }
                         }
                     }
@@ -867,6 +870,7 @@ namespace DorraVan
             catch (Exception ex)
             {
                 SdlDB.WriteLog(ex, SdlDB.LogType.Error);
+                pErrorMessage += "\n" + ex.Message;
             }
             mWait.kill();
 
@@ -1946,11 +1950,10 @@ namespace DorraVan
         #endregion
         public void addSheet(string pName)
         {
-            // An empty name gets the sheet count with "1" appended as text. With two sheets, the
-            // name is "Sheet21", not "Sheet3".
+            // An empty name gets the next sheet number. With two sheets, the name is "Sheet3".
             if (string.IsNullOrEmpty(pName))
             {
-                pName = "Sheet" + mWorkBook.Worksheets.Count.ToString() + 1.ToString();
+                pName = "Sheet" + (mWorkBook.Worksheets.Count + 1).ToString();
             }
             mWorkSheet = mWorkBook.Worksheets.Add(doReplace(pName));
             // Summary rows of grouped outlines sit above their detail rows. group() and

@@ -42,13 +42,13 @@ namespace DorraVan.Tests
             mServer.ReservationText3s.Add(new SdlReservationTextThree { ReservationText3ID = 4, Name = "Sea view", IsActive = true });
             string lPath = WriteSheet(Row(37, 0, "Title", 1, "First Name", 2, "Last Name", 20, "Room", 31, "Agent First Name"),
                 Row(37, 0, "Dr", 1, "Ann", 2, "Smith", 6, "ann@mail.test", 8, "South Africa", 10, "Cape Town", 11, "1 Main Rd", 13, "Atlantis", 15, "Deep", 16, "2 Side St",
-                    18, "05/03/2024", 19, "08/03/2024", 20, "Room 1", 21, "2", 25, "1", 26, "Leisure", 27, "VIP", 28, "Sea view", 29, "Late", 30, "Mr", 31, "Tom", 32, "Travel"),
-                Row(37, 1, "Bob", 2, "Jones", 18, "06/03/2024", 19, "07/03/2024", 20, "Room 1", 25, "9"));
+                    18, "05/03/2024", 19, "08/03/2024", 20, "Room 1", 21, "2", 25, "1", 26, "Leisure", 27, "VIP", 28, "Sea view", 29, "Late", 31, "Tom", 32, "Travel"),
+                Row(37, 0, "Dr", 1, "Bob", 2, "Jones", 18, "06/03/2024", 19, "07/03/2024", 20, "Room 1", 25, "9"));
 
             List<string> lMessages = Answering(() => mExcel.ImportContacts(lPath));
 
             Assert.Equal(new[] { "Semper: Contacts imported successfully" }, lMessages);
-            Assert.Equal("Dr", TestDatabase.Scalar("SELECT Name FROM SdlTitles WHERE TitleID=10 AND IsActive=1"));
+            Assert.Equal("10:1", TestDatabase.Scalar("SELECT GROUP_CONCAT(TitleID,':',IsActive) FROM SdlTitles WHERE Name='Dr'"));
             Assert.Equal(new[] { "Smith", "Travel", "Jones" }, mServer.Contacts.Select(c => c.Lastname));
             SdlContact lAnn = mServer.Contacts.Single(c => c.Lastname == "Smith");
             Assert.Equal(10, lAnn.TitleID);
@@ -59,7 +59,7 @@ namespace DorraVan.Tests
             Assert.Equal(new[] { "Ann", "Tom" }, lFirst.Contacts.Select(c => c.Firstname));
             Assert.Equal(1, lFirst.Contacts[1].TitleID);
             SdhReservation lSecond = mServer.Reservations.Single(r => r != lFirst);
-            Assert.Equal(new object[] { true, 0, (short)1, 1 }, new object[] { lSecond.IsTempStorage, lSecond.ReservationStatusID, lSecond.Adults, lSecond.Contacts[0].TitleID });
+            Assert.Equal(new object[] { true, 0, (short)1, 10 }, new object[] { lSecond.IsTempStorage, lSecond.ReservationStatusID, lSecond.Adults, lSecond.Contacts[0].TitleID });
             Assert.Equal(new[] { "Bob" }, lSecond.Contacts.Select(c => c.Firstname));
         }
 

@@ -86,7 +86,7 @@ namespace DorraVan.Tests
             string lPath = Directory.GetFiles(lFolder, "Occupancy_*.xlsx").Single(f => File.GetLastWriteTime(f) >= lStart);
             using (XLWorkbook lBook = new XLWorkbook(lPath))
             {
-                Assert.Equal(new[] { "Occupancy", "Sheet11" }, lBook.Worksheets.Select(s => s.Name));
+                Assert.Equal(new[] { "Occupancy", "Sheet2" }, lBook.Worksheets.Select(s => s.Name));
                 Assert.True(lBook.Worksheets.All(s => s.Protection.IsProtected));
                 Assert.Equal("Rooms", lBook.Worksheet(1).Cell(1, 1).GetString());
             }
