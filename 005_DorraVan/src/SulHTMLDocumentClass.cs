@@ -141,11 +141,11 @@ namespace DorraVan
             // Always true here, because the text always holds the html wrapper.
             if (lFileText != string.Empty)
             {
-                // The file name has a resolution of one second, for example 5_3_2024_14_7_9.html;
-                // a second document made in the same second finds the file existing and is neither
-                // written nor shown nor emailed.
+                // The file name holds the time to the second and a unique part, for example
+                // 5_3_2024_14_7_9_<guid>.html, so a second document made in the same second gets a
+                // file of its own.
                 string lFilePath = SdlCache.GetReportPath() + "Temp" + "\\" +
-                                   DateTime.Now.Day + "_" + DateTime.Now.Month + "_" + DateTime.Now.Year + "_" + DateTime.Now.Hour + "_" + DateTime.Now.Minute + "_" + DateTime.Now.Second;
+                                   DateTime.Now.Day + "_" + DateTime.Now.Month + "_" + DateTime.Now.Year + "_" + DateTime.Now.Hour + "_" + DateTime.Now.Minute + "_" + DateTime.Now.Second + "_" + Guid.NewGuid().ToString("N");
                 lFilePath += ".html";
 
                 if (!File.Exists(lFilePath))

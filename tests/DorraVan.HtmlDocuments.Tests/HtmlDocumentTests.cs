@@ -153,6 +153,15 @@ namespace DorraVan.HtmlDocuments.Tests
         }
 
         [Fact]
+        public void TwoDocumentsMadeInOneSecondAreBothWrittenAndShown()
+        {
+            new SulHTMLDocumentClass(DocType.ProForma, -1, mRes, null, mTrans, mContact, null, false, true);
+            new SulHTMLDocumentClass(DocType.ProForma, -1, mRes, null, mTrans, mContact, null, false, true);
+            Assert.Equal(2, Directory.GetFiles(mTemp, "*.html").Length);
+            Assert.Equal(2, shown(2).Length);
+        }
+
+        [Fact]
         public void ABillingAccountAddressesItsContactAndNamesTheGuest()
         {
             Contact lBooker = saved(new Contact { TitleID = 2, Lastname = "Cole", AddressPostalAddress = "" });
