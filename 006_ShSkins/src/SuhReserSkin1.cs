@@ -40,12 +40,13 @@ namespace ShSkins
                             // in any other layout stays in the remarks.
                             remarks = remarks.Replace((SdlCache.DisplayName(mRes.Contacts[i]) + " " + mRes.Contacts[i].Comment), string.Empty);
                             // Each trim removes two characters, on the assumption that a line
-                            // break is the pair "\r\n". Removing the entry can leave that pair at
-                            // the start or end of the text.
+                            // break is the pair "\r\n", except a lone "\n" at the start, which
+                            // removes one. Removing the entry can leave a line break at the start
+                            // or end of the text.
                             if (remarks.StartsWith("\r"))
                                 remarks = remarks.Substring(2);
                             if (remarks.StartsWith("\n"))
-                                remarks = remarks.Substring(2);
+                                remarks = remarks.Substring(1);
                             if (remarks.EndsWith("\n"))
                                 remarks = remarks.Substring(0, remarks.Length - 2);
                             if (remarks.EndsWith("\r"))
