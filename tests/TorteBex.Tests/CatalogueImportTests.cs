@@ -99,6 +99,22 @@ namespace TorteBex.Tests
                 "3|3|1|Cash|1100|Cash on hand|Asset|", "4|4|1|Discount|5000|||", "5|6|3|Food|4000|Food sales|Income|", "6|9|5|Burgers|4010|||" },
                 vCodes.TableData.Select(G => G.GLType + "|" + G.RowFilter + "|" + G.ID + "|" + G.Name + "|" + G.GLAccount + "|" + G.GLAccountDescription + "|" + G.GLAccountType + "|" + G.ProductTypeName));
             Assert.Equal(3, vCodes.TableData.Last().CategoryID);
+            // A sheet of which no row matches keeps the saved codes.
+            Assert.Equal(new[] { "3|Cash|1000", "4|Discount|5000" }, ImportDatabaseActivities.ImportGLCodes(Sheet("gl.xlsx",
+                new[] { "Code", "GL Account", "Description", "Level", "Type" }, new[] { "Nothing", "4000", "", "", "1" })).TableData.Select(G => G.GLType + "|" + G.Name + "|" + G.GLAccount));
+        }
+
+        [Fact]
+        public void ASubCategoryNamedAsOneOfAnotherCategoryIsAddedUnderItsOwn()
+        {
+            TestDatabase.Execute(
+                "INSERT INTO SdlProductTypes (ProductTypeID,Name) VALUES (3,'Food'),(4,'Drinks')",
+                "INSERT INTO SdlSubCategories (SubCategoryID,ProductTypeID,Name) VALUES (5,4,'Specials')");
+
+            ImportDatabaseActivities.ImportProducts(Sheet("products.xlsx", Row(15, 0, "Category", 1, "Sub Category", 2, "Product Name"), Row(15, 0, "Food", 1, "Specials", 2, "Stew")), ImportedDocTypes.Contact, 7);
+
+            Assert.Equal("5|4|Specials / 100|3|Specials", Db("SubCategoryID,ProductTypeID,Name", "SdlSubCategories ORDER BY SubCategoryID"));
+            Assert.Equal("3|100", Db("ProductTypeID,SubCategoryID", "SdlProducts WHERE Name='Stew'"));
         }
     }
 }

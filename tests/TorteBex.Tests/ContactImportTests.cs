@@ -65,6 +65,18 @@ namespace TorteBex.Tests
         }
 
         [Fact]
+        public void PaymentAmountsReadTheSameWhereTheCultureWritesACommaForTheDecimalMark()
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
+
+            Assert.True(ImportDatabaseActivities.PostImportedFile(Sheet("guests.xlsx", Row(83, 2, "Last Name"),
+                Row(83, 1, "Ana", 2, "Lopez", 20, "10/03/2026", 21, "12/03/2026", 22, "Room 1", 35, "Cash", 36, "09/03/2026", 37, "150,50", 38, "Cash", 39, "11/03/2026", 40, "20.5")),
+                ImportedDocTypes.Contact, 7));
+
+            Assert.Equal("150.50 / 20.50", Db("Amount", "SdTransactions ORDER BY TransactionID"));
+        }
+
+        [Fact]
         public void AReservationExportReadBackInGivesTheSameGuestsAndReservation()
         {
             TestDatabase.Execute(

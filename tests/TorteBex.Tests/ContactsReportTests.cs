@@ -67,6 +67,8 @@ namespace TorteBex.Tests
             vParams.ClassID = 7;
             vParams.InstanceID = -1;
             Assert.Equal(new[] { "3" }, Rows(new Contacts().GetContactsReport(DateTime.Today, DateTime.Today, vParams)).Select(r => r.Split('|')[0]));
+            vParams.ClassID = 9;
+            Assert.Empty(Rows(new Contacts().GetContactsReport(DateTime.Today, DateTime.Today, vParams)));
             vParams.ClassID = 0;
             vParams.NationalityID = 2;
             Assert.Equal(new[] { "4" }, Rows(new Contacts().GetContactsReport(DateTime.Today, DateTime.Today, vParams)).Select(r => r.Split('|')[0]));
@@ -77,6 +79,17 @@ namespace TorteBex.Tests
             vParams.ProvinceID = -1;
             vParams.checkBoxBL = true;
             Assert.Equal(new[] { "3" }, Rows(new Contacts().GetContactsReport(DateTime.Today, DateTime.Today, vParams)).Select(r => r.Split('|')[0]));
+        }
+
+        [Fact]
+        public void AReportWithoutDatesAfterADatedOneOnTheSameInstanceListsEveryContact()
+        {
+            Contacts vContacts = new Contacts();
+            Contacts.ContactReportModel vParams = noFilter();
+            vParams.ArrivalRadioButton = true;
+            vContacts.GetContactsReport(new DateTime(2026, 3, 14), new DateTime(2026, 3, 14), vParams);
+
+            Assert.Equal(new[] { "4", "3", "7" }, Rows(vContacts.GetContactsReport(DateTime.Today, DateTime.Today, noFilter())).Select(r => r.Split('|')[0]));
         }
     }
 }

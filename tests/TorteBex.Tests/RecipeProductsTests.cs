@@ -32,7 +32,7 @@ namespace TorteBex.Tests
 
             Assert.Equal(new[] { "", "", "Double rum|Measurement|Cost Price (Excl.)", "Rum tot|50 ml - 2 Units|10.00", "", "|Recipe Cost Price (Excl.):|10.00",
                 "|Recipe Selling Price (Incl.):|0.00", "|Recipe Selling Price (Excl.):|0.00", "|Recipe Gross Profit (Excl.):|-   10.00", "|Recipe Gross Profit % (Excl.):|0.00%", "", "",
-                "Mojito|Measurement|Cost Price (Excl.)", "Rum|50 ml - 0.07 Unit|10.00", "Lime|2 -  Units|4.00", "", "|Recipe Cost Price (Excl.):|14.00",
+                "Mojito|Measurement|Cost Price (Excl.)", "Rum|50 ml - 0.07 Unit|10.00", "Lime|2 - 2 Units|4.00", "", "|Recipe Cost Price (Excl.):|14.00",
                 "|Recipe Selling Price (Incl.):|57.50", "|Recipe Selling Price (Excl.):|50.00", "|Recipe Gross Profit (Excl.):|36.00", "|Recipe Gross Profit % (Excl.):|72.00%" }, Rows(vReport));
             using (XLWorkbook vBook = new XLWorkbook(new MemoryStream(vRecipes.GetBytes())))
             {
@@ -54,6 +54,23 @@ namespace TorteBex.Tests
             Assert.Contains("Rum|50 ml - 0.07 Unit|20.00", vRows);
             Assert.Contains("|Recipe Cost Price (Excl.):|24.00", vRows);
             Assert.Contains("|Recipe Gross Profit % (Excl.):|52.00%", vRows);
+        }
+
+        [Fact]
+        public void RecalculatingCostsASmallProductOfABulkDryMasterPerKgAndKeepsTheStoredCostOfAnIngredientTheCacheLacks()
+        {
+            // A 500 gram sachet of sugar bought by the kg at 20, and mint added after the product cache was loaded.
+            TestDatabase.Execute(
+                "INSERT INTO SdlProducts (ProductID,Name,ProductTypeID,IsSmallProduct,MasterProductID,SalesQuantity,MeasurementTypeID,IsBulkProduct,CostPrice) VALUES " +
+                "(25,'Sugar sachet',3,1,26,500,2,0,0),(26,'Sugar',3,0,NULL,0,2,1,20)",
+                "INSERT INTO SdlRecipeProducts (RecipeID,ProductID,Quantity,CostPrice) VALUES (20,25,500,1)");
+            Assert.NotEmpty(BelraBex.SdlCache.Products);
+            TestDatabase.Execute("INSERT INTO SdlProducts (ProductID,Name,ProductTypeID) VALUES (27,'Mint',3)", "INSERT INTO SdlRecipeProducts (RecipeID,ProductID,Quantity,CostPrice) VALUES (20,27,1,3)");
+
+            string[] vRows = Rows(new RecipeProducts().RecipeProductsReport(true));
+
+            Assert.Contains("Sugar sachet|500 gram - 1 Unit|10.00", vRows);
+            Assert.Contains("|Recipe Cost Price (Excl.):|27.00", vRows);
         }
     }
 }

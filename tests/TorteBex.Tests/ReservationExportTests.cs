@@ -50,6 +50,20 @@ namespace TorteBex.Tests
         }
 
         [Fact]
+        public void AGuestWithoutATitleAndARoomTheProductCacheLacksLeaveTheirCellsEmpty()
+        {
+            TestDatabase.Execute("UPDATE suite_contacts.SdContacts SET TitleID=NULL WHERE ContactID=2", "UPDATE suite_contacts.SdContacts SET TitleID=9 WHERE ContactID=5");
+            Assert.NotEmpty(BelraBex.SdlCache.Products);
+            TestDatabase.Execute("INSERT INTO SdlProducts (ProductID,Name) VALUES (32,'Room 3')", "UPDATE SdReservations SET ProductID=32 WHERE ReservationID=100");
+
+            string vRow = Assert.Single(Rows(new ReservationExport().ReservationExportReport(new DateTime(2026, 3, 10), new DateTime(2026, 3, 10), new ReservationByStruct { Arrival = true })));
+
+            Assert.StartsWith("|John|Smith|", vRow);
+            Assert.Contains("|12/03/2026||2|1|", vRow);
+            Assert.EndsWith("|UT3||Anna|Smith|0827654321|||a@x.com|Namibia|Vegan", vRow);
+        }
+
+        [Fact]
         public void TheDateModeChoosesArrivalsStayOversDeparturesOrCaptures()
         {
             Func<ReservationByStruct, string[]> vGuests = m => Rows(new ReservationExport().ReservationExportReport(new DateTime(2026, 3, 11), new DateTime(2026, 3, 11), m)).Select(r => r.Split('|')[1]).ToArray();

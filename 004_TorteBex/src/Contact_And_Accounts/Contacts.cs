@@ -100,7 +100,8 @@ namespace TorteBex.Contact_And_Accounts
             else //If both radio buttons are not selected.
             {
                 // Without a date filter these values only appear in the report header, because
-                // SetSqlSuffix adds no date condition.
+                // SetSqlSuffix adds no reservation joins or date condition.
+                mDoDates = false; //Clearing the flag an earlier dated report on this instance set.
                 mStartDate = DateTime.Now; //Assigning the current date variable to the mStartDate for use in SQL query.
                 mEndDate = DateTime.Now; //Assigning the current date variable to the mEndDate for use in SQL query.
             } //End of else statement.
@@ -352,10 +353,11 @@ namespace TorteBex.Contact_And_Accounts
         /// <param name="pParams">This 'ContactReportModel' object is a structure holding all the information of the users selections and is used construct the correct SQL statement bacjed on what he selected.</param>
         private void SetSqlSuffix(ContactReportModel pParams)
         {
-            // mWhereStr is rebuilt from scratch on every call, so filters from an earlier run do
-            // not accumulate. Contact 1 and contacts with the last name 'Out of Service' are
-            // always excluded.
-            mWhereStr = " AND " + GarletorCache.GetSharedTableName("SdContacts") + ".ContactID != " + 1.ToString() + " AND " + GarletorCache.GetSharedTableName("SdContacts") + ".Lastname != 'Out of Service'";
+            // mWhereStr and mJoinStr are rebuilt from scratch on every call, so filters and joins
+            // from an earlier run do not accumulate. Contact 1 and contacts with the last name
+            // 'Out of Service' are always excluded.
+            mJoinStr = "";
+            mWhereStr = " AND " + GarletorCache.GetSharedTableName("SdContacts") + ".ContactID != " + 1.ToString() + " AND ISNULL(" + GarletorCache.GetSharedTableName("SdContacts") + ".Lastname, '') != 'Out of Service'";
             if (mDoDates == true) //Again, see if the mDoDate variable has been set to TRUE. This will indicate to the program to use the dates in the query.
             {
                 // The joins restrict the report to contacts with at least one active reservation
@@ -386,7 +388,7 @@ namespace TorteBex.Contact_And_Accounts
                 mWhereStr = mWhereStr + " AND " + GarletorCache.GetSharedTableName("SdContacts") + ".ContactID IN (SELECT ContactID FROM " + GarletorCache.GetSharedTableName("SxContactProfileInstance") + " (NOLOCK) WHERE ";
                 // A positive InstanceID filters on that one profile instance. A negative one means
                 // every instance of the class, joined into an OR chain such as "ProfileInstanceID
-                // = 4 OR ProfileInstanceID = 9".
+                // = 4 OR ProfileInstanceID = 9"; a class with no instances matches no contact (-1).
                 if (pParams.InstanceID > 0)
                 {
                     mWhereStr = mWhereStr + "ProfileInstanceID = " + pParams.InstanceID;
@@ -395,7 +397,7 @@ namespace TorteBex.Contact_And_Accounts
                 {
                     List<BelraBex.GarletorProfiles.profileInstance> lInstances = new List<BelraBex.GarletorProfiles.profileInstance>();
                     BelraBex.GarletorProfiles.LoadInstances(pParams.ClassID, ref lInstances);
-                    mWhereStr = mWhereStr + "ProfileInstanceID = " + lInstances[0].mID;
+                    mWhereStr = mWhereStr + "ProfileInstanceID = " + (lInstances.Count > 0 ? lInstances[0].mID : -1);
                     for (int i = 1; i < lInstances.Count; i++)
                     {
                         mWhereStr = mWhereStr + " OR ProfileInstanceID = " + lInstances[i].mID;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -77,6 +78,7 @@ namespace TorteBex.Database_Imports
                 int TotalRows = mWorkSheet.LastRowUsed().RowNumber();
 
                 DataTable vTbl = import(mWorkSheet.Range(1, 1, TotalRows, 83));
+                mWorkBook.Dispose(); // The table holds the cells, so the workbook is released.
 
                 if (vTbl != null)
                 {
@@ -120,8 +122,7 @@ namespace TorteBex.Database_Imports
                                     if (TitleLookup == null)
                                     {
                                         // An unknown title is inserted with the next sequence
-                                        // value. The cached title list is not refreshed, so the
-                                        // next row with the same title inserts it again.
+                                        // value, and the cached title list is reloaded.
                                         Guest.TitleID = SdlSequence.GetNextValue("SdlTitles");
 
                                         string query = "INSERT INTO SdlTitles (TitleID,Name,IsActive) VALUES (" + Utils.SQLSetIdStr(Guest.TitleID) + ", " + Utils.SQLString(title, false) + ", " +
@@ -139,6 +140,7 @@ namespace TorteBex.Database_Imports
                                                 continue;
                                             }
                                         }
+                                        SdlCache.LuLookupTitles = null; // The next row finds the new title.
                                     }
                                 }
                                 else
@@ -569,6 +571,7 @@ namespace TorteBex.Database_Imports
                                                             continue;
                                                         }
                                                     }
+                                                    SdlCache.LuLookupTitles = null; // The next row finds the new title.
                                                 }
                                             }
                                             else
@@ -645,6 +648,7 @@ namespace TorteBex.Database_Imports
                                                             continue;
                                                         }
                                                     }
+                                                    SdlCache.LuLookupTitles = null; // The next row finds the new title.
                                                 }
                                             }
                                             else
@@ -718,6 +722,7 @@ namespace TorteBex.Database_Imports
                                                             continue;
                                                         }
                                                     }
+                                                    SdlCache.LuLookupTitles = null; // The next row finds the new title.
                                                 }
                                             }
                                             else
@@ -791,6 +796,7 @@ namespace TorteBex.Database_Imports
                                                             continue;
                                                         }
                                                     }
+                                                    SdlCache.LuLookupTitles = null; // The next row finds the new title.
                                                 }
                                             }
                                             else
@@ -840,7 +846,8 @@ namespace TorteBex.Database_Imports
                                             string paymentDate = string.Empty;
                                             // A payment is only written when the type resolves, a
                                             // date is given and the amount is positive. For
-                                            // example, "150,50" is read as 150.50.
+                                            // example, "150,50" is read as 150.50, whatever the
+                                            // machine culture.
                                             decimal amount = -1;
                                             SdlPaymentType type = null;
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[35])))
@@ -864,9 +871,9 @@ namespace TorteBex.Database_Imports
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[37])))
                                             {
                                                 if (getValue(vTbl.Rows[i].ItemArray[37]).Contains(","))
-                                                    amount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]).Replace(",", "."));
+                                                    amount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]).Replace(",", "."), CultureInfo.InvariantCulture);
                                                 else
-                                                    amount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]));
+                                                    amount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]), CultureInfo.InvariantCulture);
                                             }
 
                                             if (type != null && !string.IsNullOrEmpty(paymentDate) && amount > 0)
@@ -896,11 +903,10 @@ namespace TorteBex.Database_Imports
                                                 if (type2 == null)
                                                 {
                                                     SdlPaymentType newType = new SdlPaymentType { Name = paymentType2 };
-                                                    // Payment 2 uses the new type even when its Save
-                                                    // fails, unlike payment 1, which then skips the
-                                                    // payment.
-                                                    newType.Save();
-                                                    type2 = newType;
+                                                    if (newType.Save())
+                                                    {
+                                                        type2 = newType;
+                                                    }
                                                 }
                                             }
 
@@ -910,9 +916,9 @@ namespace TorteBex.Database_Imports
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[40])))
                                             {
                                                 if (getValue(vTbl.Rows[i].ItemArray[40]).Contains(","))
-                                                    amount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]).Replace(",", "."));
+                                                    amount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]).Replace(",", "."), CultureInfo.InvariantCulture);
                                                 else
-                                                    amount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]));
+                                                    amount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]), CultureInfo.InvariantCulture);
                                             }
                                             if (type2 != null && !string.IsNullOrEmpty(paymentDate2) && amount2 > 0)
                                             {
@@ -981,6 +987,7 @@ namespace TorteBex.Database_Imports
                 int TotalRows = mWorkSheet.LastRowUsed().RowNumber();
 
                 DataTable vTbl = import(mWorkSheet.Range(1, 1, TotalRows, 17));
+                mWorkBook.Dispose(); // The table holds the cells, so the workbook is released.
 
                 int TblCnt = vTbl.Rows.Count;
 
@@ -1131,6 +1138,7 @@ namespace TorteBex.Database_Imports
                     int TotalRows = mWorkSheet.LastRowUsed().RowNumber();
 
                     DataTable vTbl = import(mWorkSheet.Range(1, 1, TotalRows, 15));
+                    mWorkBook.Dispose(); // The table holds the cells, so the workbook is released.
 
                     if (vTbl != null)
                     {
@@ -1212,9 +1220,9 @@ namespace TorteBex.Database_Imports
                                                 {
                                                     boolFound = true;
                                                     // A sub-category with the same name under a
-                                                    // different category counts as found but keeps ID
-                                                    // -1. The !boolFound branch then never saves it, so
-                                                    // the product is written with SubCategoryID -1.
+                                                    // different category does not count as found, so
+                                                    // the search goes on and, failing that, the
+                                                    // !boolFound branch saves it under this category.
                                                     if (subCat.ProductTypeID == vProductType.ProductTypeID)
                                                     {
                                                         MySubCategory.SubCategoryID = subCat.SubCategoryID;
@@ -1224,7 +1232,7 @@ namespace TorteBex.Database_Imports
                                                     else
                                                     {
                                                         MySubCategory.SubCategoryID = -1;
-                                                        break;
+                                                        boolFound = false;
                                                     }
                                                         
                                                 }
@@ -1502,6 +1510,7 @@ namespace TorteBex.Database_Imports
                 mWorkSheet = mWorkBook.Worksheets.Worksheet(1);
                 int TotalRows = mWorkSheet.LastRowUsed().RowNumber();
                 DataTable vTbl = import(mWorkSheet.Range(1, 1, TotalRows, 14));
+                mWorkBook.Dispose(); // The table holds the cells, so the workbook is released.
                 if (vTbl != null)
                 {
                     SdlGLCodesWeb.GLCodesTableRow codeInfo;
@@ -1852,9 +1861,9 @@ namespace TorteBex.Database_Imports
                 Utils.WriteLog(e, Utils.LogType.Error);
             }
 
-            // This runs even after an exception. A sheet that fails early therefore leaves
-            // TableData empty rather than unchanged.
-            GlCodesWeb.TableData = AllRows;
+            // A sheet that gave no row, or failed early, leaves TableData unchanged.
+            if (!SdlCache.ListIsNullOrEmpty(AllRows))
+                GlCodesWeb.TableData = AllRows;
 
             return GlCodesWeb;
         }

@@ -75,6 +75,9 @@ namespace TorteBex.POS_And_Stock
                         Decimal tmpCostPrice = 0;
                         SdhProduct tmpProduct = GarletorCache.GetProduct(recipeProductDetail.ProductId);
 
+                        // An ingredient missing from the product cache keeps its stored cost.
+                        if (tmpProduct == null) { productTotalPrice += recipeProductDetail.CostPrice; products.Add(recipeProductDetail); continue; }
+
                         // Nested recipes are costed recursively from tmpRecipes, small products
                         // from their master product, and everything else from the last purchase
                         // price.
@@ -168,7 +171,7 @@ namespace TorteBex.POS_And_Stock
                             default:
                                 // Other measurement types show the raw quantity with no unit of
                                 // measure.
-                                strTmp = tmpQty.ToString("0.##") + " - " + (product.Qty > 1 ? " Units" : " Unit");
+                                strTmp = tmpQty.ToString("0.##") + " - " + product.Units.ToString("0.##") + (product.Qty > 1 ? " Units" : " Unit");
                                 break;
                         }
                     }
@@ -386,9 +389,9 @@ namespace TorteBex.POS_And_Stock
                                 costPrice = ((salesQty / 1000) * volume);
                                 break;
                             case (Int32)MeasurementTypes.Dry:
-                                // For a bulk dry master, the divisor is one million, so 500 units
-                                // cost 0.0005 times the last price.
-                                costPrice = ((salesQty / 1000000) * volume);
+                                // For a bulk dry master, the last price is treated as per kg, so
+                                // 500 gram costs 0.5 times that price.
+                                costPrice = ((salesQty / 1000) * volume);
                                 break;
                         }
                     }

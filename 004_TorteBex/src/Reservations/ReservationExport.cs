@@ -566,9 +566,8 @@ namespace TorteBex.Reservations
                         GarletorContact contact = new GarletorContact(res.ContactID);
 
                         // Find returns null when the contact's title ID has no match in the cache,
-                        // and reading the name would then throw. The catch below wraps any such
-                        // exception for the whole report.
-                        mExcelView.setCellValue(i, j++, GarletorCache.LuLookupTitles.list.Find(T => T.ID == contact.TitleID).name);
+                        // which leaves the title cell empty.
+                        mExcelView.setCellValue(i, j++, GarletorCache.LuLookupTitles.list.Find(T => T.ID == contact.TitleID)?.name);
                         mExcelView.setCellValue(i, j++, contact.Firstname);
                         mExcelView.setCellValue(i, j++, contact.Lastname);
                         mExcelView.setCellValue(i, j++, contact.TelNumberCell);
@@ -591,9 +590,9 @@ namespace TorteBex.Reservations
 
                         mExcelView.setCellValue(i, j++, res.DateArrival);
                         mExcelView.setCellValue(i, j++, res.DateDeparture);
-                        // The room is resolved through the product cache, which gives the same
-                        // null dependency as the title lookup.
-                        mExcelView.setCellValue(i, j++, GarletorCache.Products.Find(P => P.ProductID == res.ProductID).Name);
+                        // The room is resolved through the product cache; like the title, a room
+                        // missing from it leaves the cell empty.
+                        mExcelView.setCellValue(i, j++, GarletorCache.Products.Find(P => P.ProductID == res.ProductID)?.Name);
                         mExcelView.setCellValue(i, j++, res.Adults);
                         mExcelView.setCellValue(i, j++, res.Child1);
                         mExcelView.setCellValue(i, j++, res.Child2);
@@ -670,7 +669,7 @@ namespace TorteBex.Reservations
                                 // already written in the first columns of the row.
                                 if (C.ContactID != res.ContactID)
                                 {
-                                    mExcelView.setCellValue(i, j++, GarletorCache.LuLookupTitles.list.Find(T => T.ID == C.TitleID).name);
+                                    mExcelView.setCellValue(i, j++, GarletorCache.LuLookupTitles.list.Find(T => T.ID == C.TitleID)?.name);
                                     mExcelView.setCellValue(i, j++, C.Firstname);
                                     mExcelView.setCellValue(i, j++, C.Lastname);
                                     // Forces text format on the phone columns before each number
