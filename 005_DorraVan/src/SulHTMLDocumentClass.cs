@@ -226,6 +226,7 @@ namespace DorraVan
                 // Each document overwrites the same Logo.bmp, so all documents share one logo
                 // file in Temp.
                 lBitmap.Save(SdlCache.GetReportPath() + "Temp" + "\\" + "Logo.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
+                lBitmap.Dispose();
             }
 
             lVenueAddStr = mActiveVenue.AddressWorkAddress;

@@ -17,7 +17,12 @@ namespace SdlBase.SemperWCF
 
         public List<LordaliaWCF.SdlReservationStatus> LoadAllReservationStatuses() { return ReservationStatuses.ToList(); }
 
-        public LordaliaWCF.SdlImage LoadImage(int pImageID) { return Images.Find(i => i.ImageID == pImageID); }
+        /// <summary>A new copy of the stored image, as the service sends each caller its own.</summary>
+        public LordaliaWCF.SdlImage LoadImage(int pImageID)
+        {
+            LordaliaWCF.SdlImage lImage = Images.Find(i => i.ImageID == pImageID);
+            return lImage == null ? null : new LordaliaWCF.SdlImage { ImageID = lImage.ImageID, Image = new System.Drawing.Bitmap(lImage.Image) };
+        }
 
         /// <summary>The contact with this id; another id (-1) gives a blank placeholder.</summary>
         public LordaliaWCF.SdlContact LoadContact(int pContactID)
