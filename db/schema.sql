@@ -72,7 +72,7 @@ CREATE TABLE SdlAccountingExports (
     AccountingExportID INT NOT NULL PRIMARY KEY, DateClosed DATETIME, UserID INT, OpenBalance DECIMAL(18,2),
     Sales DECIMAL(18,2), Payments DECIMAL(18,2), Expenses DECIMAL(18,2), CloseBalance DECIMAL(18,2));
 
--- 001_DorraVan: the titles the contact import adds, and the revenue projections it imports.
+-- DorraVan: the titles the contact import adds, and the revenue projections it imports.
 CREATE TABLE SdlTitles (TitleID INT NOT NULL PRIMARY KEY, Name VARCHAR(100), IsActive BOOL NOT NULL DEFAULT 1);
 CREATE TABLE SdlRevenue (
     RevenueID INT NOT NULL PRIMARY KEY, RevenueDate DATETIME,

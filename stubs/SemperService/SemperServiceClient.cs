@@ -2,7 +2,7 @@
 // server is not in the project and cannot be had, so this class answers in-process, as the server
 // would: it keeps the records it is sent in memory (its lists are the server's store), gives a saved
 // record its id, and runs the calls that carry SQL text on the database through DatabaseHandlers.
-// The methods each part of the suite calls are in a file of their own, SemperServiceClient.NNN.cs.
+// The methods each part of the suite calls are in a file of their own, SemperServiceClient.<part>.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;

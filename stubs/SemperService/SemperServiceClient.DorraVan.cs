@@ -1,4 +1,4 @@
-// The service's methods that 001_DorraVan calls (imports, reports, statements and invoices), and
+// The service's methods that DorraVan calls (imports, reports, statements and invoices), and
 // the look-ups SdlCache loads for it. See SemperServiceClient.cs.
 using System;
 using System.Collections.Generic;
