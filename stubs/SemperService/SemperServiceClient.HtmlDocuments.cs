@@ -1,4 +1,4 @@
-// The service's methods that 005_DorraVan calls (guest documents as HTML). They answer with the
+// The service's methods that DorraVan.HtmlDocuments calls (guest documents as HTML). They answer with the
 // fuller LordaliaWCF records, which extend the SemperWCF ones the store holds. See
 // SemperServiceClient.cs.
 using System;
