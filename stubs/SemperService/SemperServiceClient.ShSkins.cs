@@ -1,4 +1,4 @@
-// The service's methods that 006_ShSkins calls (the reservation form and its group move and tax
+// The service's methods that ShSkins calls (the reservation form and its group move and tax
 // dialogs): loads by ID, the guest's transaction checks, the stay's charges, the open-reservation
 // lock, taxes, look-ups and user rights. See SemperServiceClient.cs.
 using System;
