@@ -232,8 +232,8 @@ namespace BelraBex
 
             string vTaxDiscrepancyID = string.Empty;
 
-            string vCallingMethodStrackTrace1 = new StackFrame(1, true).GetMethod().Name;
-            Utils.WriteLog(vCallingMethodStrackTrace1, Utils.LogType.SaveError, false);
+            string vCallingMethodName = new StackFrame(1, true).GetMethod().Name;
+            Utils.WriteLog(vCallingMethodName, Utils.LogType.SaveError, false);
             
             IDatabase vDatabase = DatabaseHandler.GetDatabaseHandler();
             try

@@ -109,24 +109,24 @@ namespace BelraBex
 
                         if (Bilkers != null)
                         {
-                            foreach (GarletorBilkers i in Bilkers)
+                            foreach (GarletorBilkers bilker in Bilkers)
                             {
                                 UndersiablesTable table;
                                 table = new UndersiablesTable();
 
-                                table.Name = i.FirstName;
-                                table.Surname = i.LastName;
-                                table.Alias1 = i.Alias1;
-                                table.Alias2 = i.Alias2;
-                                table.Alias3 = i.Alias3;
-                                table.Alias4 = i.Alias4;
-                                table.Alias5 = i.Alias5;
-                                table.Category = i.Category;
-                                table.Offence = i.Offence;
-                                table.VenueReporting = i.VenueName;
-                                table.DateReported = i.DateCreated.ToShortDateString();
-                                table.CaseNumber = i.CaseNumber;
-                                table.Tag = i.Row_ContactID;
+                                table.Name = bilker.FirstName;
+                                table.Surname = bilker.LastName;
+                                table.Alias1 = bilker.Alias1;
+                                table.Alias2 = bilker.Alias2;
+                                table.Alias3 = bilker.Alias3;
+                                table.Alias4 = bilker.Alias4;
+                                table.Alias5 = bilker.Alias5;
+                                table.Category = bilker.Category;
+                                table.Offence = bilker.Offence;
+                                table.VenueReporting = bilker.VenueName;
+                                table.DateReported = bilker.DateCreated.ToShortDateString();
+                                table.CaseNumber = bilker.CaseNumber;
+                                table.Tag = bilker.Row_ContactID;
                                 table.Response.ErrorMsg = "";
                                 response.Success = true;
                                 table.Response.Success = response.Success;
