@@ -179,12 +179,12 @@ namespace DorraVan
                         }
                         else
                         {
-                            Process proc = Process.Start("iexplore.exe", lFilePath);
+                            Process.Start("iexplore.exe", lFilePath);
                         }
                     }
                     else
                     {
-                        Process proc = Process.Start("iexplore.exe", lFilePath);
+                        Process.Start("iexplore.exe", lFilePath);
                     }
                 }
             }
