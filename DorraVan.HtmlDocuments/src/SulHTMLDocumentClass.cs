@@ -197,10 +197,10 @@ namespace DorraVan
         /// </summary>
         private string getInvoiceText(string docName, SdlContact contact, SdlBase.LordaliaWCF.SdlAccount account)
         {
-            // lFirst and lIsExpense together make sure only one blank separator row goes between
+            // lFirst and lChargesPrinted together make sure only one blank separator row goes between
             // charges and payments, and only when charges were printed.
             bool lFirst = true;
-            bool lIsExpense = false;
+            bool lChargesPrinted = false;
 
             string lColumnWidth1 = "width=10%";
             string lColumnWidth2 = "width=30%";
@@ -770,7 +770,7 @@ namespace DorraVan
                         lTotalTax += record.mTax;
                         lTotalAmount += record.mAmount;
 
-                        lIsExpense = true;
+                        lChargesPrinted = true;
                     }
                 }
 
@@ -781,7 +781,7 @@ namespace DorraVan
                     // never counted in the totals.
                     if (record.mPaymentTypeID > 0 || record.mExpenseTypeID > 0)
                     {
-                        if (lIsExpense)
+                        if (lChargesPrinted)
                         {
                             if (lFirst)
                             {
