@@ -324,7 +324,6 @@ namespace ShSkins
             // Activate all controls.
             recursiveDeactivateControls(this, true);
 
-            string text3;
             //if resvervation is not active disable all controls
             if (mRes.IsActive && mMaySave)
             {
@@ -393,8 +392,7 @@ namespace ShSkins
             buttonDocs.Enabled = mRes.ReservationID > 0;
             AttachmentsButton.Enabled = mRes.ReservationID > 0;
             TransactionButton.Enabled = true;
-            text3 = SdlDB.DBServer.GetSpecialText(mRes.OtherAccID);
-            buttonSpecial.Visible = (text3 != "");
+            buttonSpecial.Visible = (SdlDB.DBServer.GetSpecialText(mRes.OtherAccID) != "");
 
             RoomingListButton.Enabled = GroupButton.Enabled = GroupTransButton.Enabled =
             mRes.GroupReservationFolio > 0 && mRes.IsActive;
