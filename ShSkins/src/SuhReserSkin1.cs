@@ -640,21 +640,21 @@ namespace ShSkins
                             }
                             if (pNewTrans != null)
                             {
-                                bool pH = false;
-                                String pS = "No rate has been defined for the following:\n";
+                                bool pMissingRates = false;
+                                String pMissingRatesText = "No rate has been defined for the following:\n";
                                 for (int i = 0; i < pNewTrans.Count; i++)
                                 {
                                     // A zero amount is treated as a missing rate and listed for
                                     // the user. The transactions are still created.
                                     if (pNewTrans[i].Amount == 0)
                                     {
-                                        pH = true;
-                                        pS += "\n" + pNewTrans[i].DateEffective.ToString("dd MMMM yyyy") + " - " + SdlCache.GetProductName(pNewTrans[i].ProductID) + " - " + SdlCache.GetProductDescription(pNewTrans[i].ProductID);
+                                        pMissingRates = true;
+                                        pMissingRatesText += "\n" + pNewTrans[i].DateEffective.ToString("dd MMMM yyyy") + " - " + SdlCache.GetProductName(pNewTrans[i].ProductID) + " - " + SdlCache.GetProductDescription(pNewTrans[i].ProductID);
                                     }
                                 }
-                                if (pH)
+                                if (pMissingRates)
                                 {
-                                    MessageBox.Show(this, pS, "Rates", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                    MessageBox.Show(this, pMissingRatesText, "Rates", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
                             }
                         }
