@@ -404,9 +404,9 @@ namespace ShSkins
                 DepartDatePicker.Visible = DepartureDateLabel.Visible = EtaLabel.Visible = EtaTimePicker.Visible =
                 EtdLabel.Visible = EtdTimePicker.Visible = NightsLabel.Visible = NightsTextBox.Visible = false;
 
-                AdultsLabel.Location = new Point(ContactIDColumn, 96);
+                AdultsLabel.Location = new Point(5, 96);
                 AdultsTextBox.Location = new Point(100, 96);
-                Child1Label.Location = new Point(ContactIDColumn, 116);
+                Child1Label.Location = new Point(5, 116);
                 Child1TextBox.Location = new Point(100, 116);
                 Child2Label.Location = new Point(185, 96);
                 Child2TextBox.Location = new Point(265, 96);
