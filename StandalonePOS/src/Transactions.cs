@@ -447,7 +447,7 @@ namespace StandalonePOS
                 if (pTipUserID > 0)
                     _tran.Tip_UserID = pTipUserID;
                 else if (pTipAccountID > 0)
-                    _tran.Tip_AccountID = Convert.ToInt32(pTipAccountID);
+                    _tran.Tip_AccountID = pTipAccountID;
             }
             else
                 _tran.Tip_UserID = pPosTabUserID;
@@ -459,7 +459,7 @@ namespace StandalonePOS
             _tran.TransactionID = -1;
             _tran.LevyID = _tran.PaymentTypeID = _tran.ProductID = -1;
             _tran.ExpenseTypeID = (int)ExpenseTypes.Gratuity;
-            _tran.AmountInclLevies = (decimal)0;
+            _tran.AmountInclLevies = 0;
             _tran.Amount = pAmount;
             _tran.Quantity = 1;
             _tran.DateEffective = DateTime.Now;
@@ -1473,7 +1473,7 @@ namespace StandalonePOS
                         using (DbDataReader dr = idb.ExecuteReader())
                         {
                             if (dr.Read())
-                                tran.PromotionalValue = Convert.ToDecimal(idb.SQLGetDecimal(dr, 0));
+                                tran.PromotionalValue = idb.SQLGetDecimal(dr, 0);
                         }
                     }
                 }
