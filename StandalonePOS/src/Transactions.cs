@@ -177,8 +177,7 @@ namespace StandalonePOS
                         tran.ProcessMessage = idb.SQLGetString(dr,20);
                         // ReturnedType is read as a byte and cast straight to the enum, so the
                         // column must be tinyint and must never be NULL, or this read throws.
-                        byte rtype = dr.GetByte(21);
-                        tran.ReturnedType = (ReturnedTypes)(rtype);
+                        tran.ReturnedType = (ReturnedTypes)dr.GetByte(21);
                         tran.PosRateRuleApplied = idb.SQLGetBoolean(dr,22);
 
                         //no need for levy's
@@ -297,8 +296,7 @@ namespace StandalonePOS
                                         POSRemoteResAccount vr = accountList.FirstOrDefault(A => A.AccountNumber == externalAccountID.ToString());
                                         if (!string.IsNullOrWhiteSpace(vr.AccountNumber))
                                         {
-                                            string accName = vr.AccountName;
-                                            allocationString = "Allocated To : "+accName;
+                                            allocationString = "Allocated To : "+vr.AccountName;
                                         }
                                     }
                                 }
@@ -702,8 +700,7 @@ namespace StandalonePOS
         private static decimal getPercentageBalance(decimal pPercentage, int pPosTabID)
         {
             decimal balance = Tables.GetTabBalanceFromDatabase(pPosTabID);
-            decimal val = (balance * pPercentage) / 100;
-            return val;
+            return (balance * pPercentage) / 100;
         }
 
         /// <summary>
@@ -1350,7 +1347,7 @@ namespace StandalonePOS
                     _discountTran.Tax1 = 0;
                     _discountTran.Tax1Perc = 0;
                     
-                    int _chgByID = SetChargedByUserID(ref _discountTran, pPosTabID, pActiveUserID);
+                    SetChargedByUserID(ref _discountTran, pPosTabID, pActiveUserID);
                     
                     rateRuleDisTranList.Add(_discountTran);
                 }
