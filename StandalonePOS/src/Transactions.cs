@@ -2050,9 +2050,9 @@ namespace StandalonePOS
                     divisor = divisor / recipeProduct.SalesQuantity;
                 else if (recipeProduct.IsBulkProduct)
                 {
-                    if (recipeProduct.MeasurementTypeID == 1)
+                    if (recipeProduct.MeasurementTypeID == (int)MeasurementTypes.Liquid)
                         divisor = divisor / 1000;
-                    else if (recipeProduct.MeasurementTypeID == 2)
+                    else if (recipeProduct.MeasurementTypeID == (int)MeasurementTypes.Dry)
                         divisor = divisor / 1000000;
                 }
 
