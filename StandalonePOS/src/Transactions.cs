@@ -291,12 +291,13 @@ namespace StandalonePOS
                                     if (accountList != null && accountList.Count > 0)
                                     {
                                         // FirstOrDefault returns a default struct when nothing
-                                        // matches, so vr is never null; its AccountNumber is then
-                                        // null and the row keeps "Allocated To Remote Account".
-                                        POSRemoteResAccount vr = accountList.FirstOrDefault(A => A.AccountNumber == externalAccountID.ToString());
-                                        if (!string.IsNullOrWhiteSpace(vr.AccountNumber))
+                                        // matches, so remoteAccount is never null; its
+                                        // AccountNumber is then null and the row keeps
+                                        // "Allocated To Remote Account".
+                                        POSRemoteResAccount remoteAccount = accountList.FirstOrDefault(A => A.AccountNumber == externalAccountID.ToString());
+                                        if (!string.IsNullOrWhiteSpace(remoteAccount.AccountNumber))
                                         {
-                                            allocationString = "Allocated To : "+vr.AccountName;
+                                            allocationString = "Allocated To : "+remoteAccount.AccountName;
                                         }
                                     }
                                 }
@@ -472,11 +473,11 @@ namespace StandalonePOS
                     if (i == 0 && taxInfos[i].mIsActive)
                     {
                         _tran.Tax1ID = taxInfos[i].mTaxID;
-                        bool z;
+                        bool isLongStay;
                         string tax_label = _tran.TaxLabel;
-                        _tran.Tax1 = SdlCache.CalculateTax(out  z, _tran.Amount, taxInfos[i].mTaxID, _tran.ProductID, DateTime.Now.Date, ref tax_label, _tran.Quantity, false, -1);
+                        _tran.Tax1 = SdlCache.CalculateTax(out  isLongStay, _tran.Amount, taxInfos[i].mTaxID, _tran.ProductID, DateTime.Now.Date, ref tax_label, _tran.Quantity, false, -1);
                         _tran.Tax1Perc = taxInfos[i].mPercentage;
-                        _tran.IsLongStay = z;
+                        _tran.IsLongStay = isLongStay;
                         _tran.TaxLabel = tax_label;
 
                         //ESD * NON-ESD Gratuity
@@ -526,11 +527,11 @@ namespace StandalonePOS
                         if (i == 0 && taxInfos[i].mIsActive)
                         {
                             tran.Tax1ID = taxInfos[i].mTaxID;
-                            bool z;
+                            bool isLongStay;
                             string tax_label = tran.TaxLabel;
-                            tran.Tax1 = SdlCache.CalculateTax(out  z, tran.Amount, taxInfos[i].mTaxID, tran.ProductID, DateTime.Now.Date, ref tax_label, tran.Quantity, false, tran.RateNameID);
+                            tran.Tax1 = SdlCache.CalculateTax(out  isLongStay, tran.Amount, taxInfos[i].mTaxID, tran.ProductID, DateTime.Now.Date, ref tax_label, tran.Quantity, false, tran.RateNameID);
                             tran.Tax1Perc = taxInfos[i].mPercentage;
-                            tran.IsLongStay = z;
+                            tran.IsLongStay = isLongStay;
                             tran.TaxLabel = tax_label;
                         }
                 }
@@ -750,26 +751,26 @@ namespace StandalonePOS
         /// stock or records a stock loss for printed lines. Returns the result of the last line
         /// processed.
         /// </summary>
-        public static bool EditPOSTransactions(POSEditTransStruct pTendered, bool pUpdateStock, int pActiveUserID)
+        public static bool EditPOSTransactions(POSEditTransStruct pEditTrans, bool pUpdateStock, int pActiveUserID)
         {
             string reason = "";
-            decimal pAmount = 0;
-            decimal pPercentage = 0;
+            decimal amount = 0;
+            decimal newQty = 0;
             bool res = false;
 
             try
             {
-                if (pTendered.TranIDs.Count > 0)
+                if (pEditTrans.TranIDs.Count > 0)
                 {
-                    foreach (int tranID in pTendered.TranIDs)
+                    foreach (int tranID in pEditTrans.TranIDs)
                     {
                         // These values are reset from the request on every pass because the
-                        // returned-line branch negates pAmount.
-                        pAmount = pTendered.Tendered.Amount;
-                        pPercentage = pTendered.Tendered.Percentage;
+                        // returned-line branch negates amount.
+                        amount = pEditTrans.Tendered.Amount;
+                        newQty = pEditTrans.Tendered.Percentage;
 
                         // A doubled item may not have its quantity set to zero or below.
-                        if (pTendered.IsQty && pTendered.NewVal <= 0 && IsPOSDouble(tranID))
+                        if (pEditTrans.IsQty && pEditTrans.NewVal <= 0 && IsPOSDouble(tranID))
                             continue; //cannot set qty to 0 if double
 
                         SdhTransaction tran = new SdhTransaction();
@@ -779,11 +780,11 @@ namespace StandalonePOS
                         {
                             // When both values are negative on a normal line, the loop stops and
                             // the remaining lines are left untouched.
-                            if (pTendered.Tendered.Amount < 0 && pTendered.Tendered.Percentage < 0)
+                            if (pEditTrans.Tendered.Amount < 0 && pEditTrans.Tendered.Percentage < 0)
                                 break; //maybe got turned into negative - discounts
                         }
                         else
-                            pAmount = -pAmount;
+                            amount = -amount;
 
                         int tran_qty = tran.Quantity;
                         // The unit price is taken from the levy-inclusive amount when there is
@@ -794,13 +795,13 @@ namespace StandalonePOS
 
                         bool isCredit = tran_price < 0;
 
-                        if (!pTendered.IsQty)
-                            tran_price = pAmount;
+                        if (!pEditTrans.IsQty)
+                            tran_price = amount;
 
                         // In this path Percentage carries the new quantity, truncated to short.
                         // Zero leaves the quantity unchanged.
-                        if ((short)pPercentage != 0)
-                            tran.Quantity = (short)pPercentage;
+                        if ((short)newQty != 0)
+                            tran.Quantity = (short)newQty;
 
                         // Credit lines keep a negative price and normal lines keep a positive one,
                         // whatever sign was entered. Returned lines keep the sign given.
@@ -818,9 +819,9 @@ namespace StandalonePOS
                         if(tran.ReturnedType == ReturnedTypes.Expire)
                             tran.CostPrice = tran_price * -1;
 
-                        if (pTendered.IsQtyAndPrice)
+                        if (pEditTrans.IsQtyAndPrice)
                             reason = " - Price and Qty changed";
-                        else if (pTendered.IsQty)
+                        else if (pEditTrans.IsQty)
                             reason = " - Qty changed";
                         else
                             reason = " - Price Override";
@@ -829,19 +830,19 @@ namespace StandalonePOS
                         // any stock adjustment.
                         if (!tran.IsPOSPrinted)
                         {
-                            SetChargedByUserID(ref tran, pTendered.PosTabID, pActiveUserID, true);
-                            res = tran.EditTransaction(reason, pActiveUserID, false, pTendered.SupervisorUserID);
+                            SetChargedByUserID(ref tran, pEditTrans.PosTabID, pActiveUserID, true);
+                            res = tran.EditTransaction(reason, pActiveUserID, false, pEditTrans.SupervisorUserID);
                         }
                         else
                         {
-                            SetChargedByUserID(ref tran, pTendered.PosTabID, pActiveUserID, true);
-                            if (tran.EditTransaction(reason, pActiveUserID, false, pTendered.SupervisorUserID))
+                            SetChargedByUserID(ref tran, pEditTrans.PosTabID, pActiveUserID, true);
+                            if (tran.EditTransaction(reason, pActiveUserID, false, pEditTrans.SupervisorUserID))
                             {
                                 res = true;
 
                                 if (tran.IsPOSPrinted)
                                 {
-                                    if (pTendered.IsQtyAndPrice || pTendered.IsQty)
+                                    if (pEditTrans.IsQtyAndPrice || pEditTrans.IsQty)
                                     {
                                         if (tran.ProductID > 0)
                                         {
@@ -857,13 +858,13 @@ namespace StandalonePOS
 
                         if (res)
                         {
-                            if (pTendered.SupervisorUserID > 0)
+                            if (pEditTrans.SupervisorUserID > 0)
                             {
-                                string superUserName = SdlCache.GetUserFirstLastName(pTendered.SupervisorUserID);
-                                ActivityLog.AddPosActivity(reason + " on product " + SdlCache.GetProduct(tran.ProductID).Name + ". Supervisor Override by " + superUserName, pTendered.PosTabID, pActiveUserID);
+                                string superUserName = SdlCache.GetUserFirstLastName(pEditTrans.SupervisorUserID);
+                                ActivityLog.AddPosActivity(reason + " on product " + SdlCache.GetProduct(tran.ProductID).Name + ". Supervisor Override by " + superUserName, pEditTrans.PosTabID, pActiveUserID);
                             }
                             else
-                                ActivityLog.AddPosActivity(reason, pTendered.PosTabID, pActiveUserID);
+                                ActivityLog.AddPosActivity(reason, pEditTrans.PosTabID, pActiveUserID);
                         }
                     }
                 }
@@ -981,15 +982,15 @@ namespace StandalonePOS
         /// ReservationID for the tab. Optionally prepaid lines are left out. A non-positive tab ID
         /// returns an empty list.
         /// </summary>
-        private static List<tranTag> getTranIDs(int pTag, bool ExludePrePaid)
+        private static List<tranTag> getTranIDs(int pPosTabID, bool pExcludePrePaid)
         {
             List<tranTag> tranIDTags = new List<tranTag>();
             try
             {
-                if (pTag > 0)
+                if (pPosTabID > 0)
                 {
-                    string sql = "SELECT TransactionID,Room_ProductID,ReservationID FROM SdTransactions WHERE PosTabID=" + pTag.ToString() + " AND Cancel_TransactionID IS NULL";
-                    if(ExludePrePaid)
+                    string sql = "SELECT TransactionID,Room_ProductID,ReservationID FROM SdTransactions WHERE PosTabID=" + pPosTabID.ToString() + " AND Cancel_TransactionID IS NULL";
+                    if(pExcludePrePaid)
                         sql += " AND IsPrePaid="+DatabaseHandler.SQLBoolean(false);
 
                     using (IDatabase idb = DatabaseHandler.GetDatabaseHandler(""))
@@ -999,11 +1000,11 @@ namespace StandalonePOS
                         {
                             while (dr.Read())
                             {
-                                tranTag z;
-                                z.TranID= idb.SQLGetId(dr, 0);
-                                z.ResID = idb.SQLGetId(dr, 1);
-                                z.AlreadyLinkResID = idb.SQLGetId(dr, 2);
-                                tranIDTags.Add(z);
+                                tranTag tag;
+                                tag.TranID= idb.SQLGetId(dr, 0);
+                                tag.ResID = idb.SQLGetId(dr, 1);
+                                tag.AlreadyLinkResID = idb.SQLGetId(dr, 2);
+                                tranIDTags.Add(tag);
                             }
                         }
                     }
@@ -1501,13 +1502,13 @@ namespace StandalonePOS
                         if (i == 0 && taxInfos[i].mIsActive)
                         {
                             tran.Tax1ID = taxInfos[i].mTaxID;
-                            bool z;
+                            bool isLongStay;
                             string tax_label = tran.TaxLabel;
                             // Tax is worked out on the signed amount, so returned lines carry
                             // negative tax.
-                            tran.Tax1 = SdlCache.CalculateTax(out  z, tran.Amount, taxInfos[i].mTaxID, tran.ProductID, DateTime.Now.Date, ref tax_label, tran.Quantity, false, tran.RateNameID);
+                            tran.Tax1 = SdlCache.CalculateTax(out  isLongStay, tran.Amount, taxInfos[i].mTaxID, tran.ProductID, DateTime.Now.Date, ref tax_label, tran.Quantity, false, tran.RateNameID);
                             tran.Tax1Perc = taxInfos[i].mPercentage;
-                            tran.IsLongStay = z;
+                            tran.IsLongStay = isLongStay;
                             tran.TaxLabel = tax_label;
                         }
                 }
@@ -2079,7 +2080,7 @@ namespace StandalonePOS
                     List<int> appendProductIDList = new List<int>();
                     appendProductIDList.AddRange(productIDs);
 
-                    int moveUpList = i;
+                    int insertIndex = i;
 
                     foreach (int recID in newProductIDList)
                     {
@@ -2087,11 +2088,11 @@ namespace StandalonePOS
                         // already in the list, and each is recorded with its parent recipe.
                         if (!productIDs.Contains(recID))
                         {
-                            moveUpList = moveUpList + 1;
+                            insertIndex = insertIndex + 1;
                             RecipeProductStockStruct refStruct;
                             refStruct.RecipeID = recipeProduct.ProductID;
                             refStruct.ProductID = recID;
-                            appendProductIDList.Insert(moveUpList, recID);
+                            appendProductIDList.Insert(insertIndex, recID);
                             populatedRecipes.Add(refStruct);
                         }
                     }
@@ -2156,7 +2157,7 @@ namespace StandalonePOS
                 }
                 else
                 {
-                        string error = string.Empty;
+                        string cc_ref = string.Empty;
                         if (SdlCache.SocketConnections != null && SdlCache.SocketConnections.Count > 0)
                         {
                             for (int s = 0; s < SdlCache.SocketConnections.Count && !res; s++)
@@ -2169,12 +2170,12 @@ namespace StandalonePOS
 
                                         //call the method to charge the credit card by sending out a transaction
                                         decimal pay_amount, grat_amount;
-                                        if (paybay.startTransaction(PayBayTransactionType.Sale, pTran, out error, out pay_amount, out grat_amount))
+                                        if (paybay.startTransaction(PayBayTransactionType.Sale, pTran, out cc_ref, out pay_amount, out grat_amount))
                                         {
                                             // The device reports the amount actually paid, and
                                             // that amount replaces the requested one.
                                             pTran.Amount = pay_amount;
-                                            pTran.CreditCardReference = error;
+                                            pTran.CreditCardReference = cc_ref;
 
                                             //then we save the transaction
                                             res = pTran.SaveNew(pAccountID, pResID, pProductID, pPaymentID, pIsCashSale, pActiveUserID);
