@@ -1135,7 +1135,7 @@ namespace StandalonePOS
             {
                 string where = "WHERE PosTabID=" + pPosTabID.ToString() + " AND Cancel_TransactionID IS NULL AND Room_ProductID IS NULL";
                 // True when no uncancelled line on the tab lacks a Room_ProductID.
-                return Utils.CountRows("SdTransactions", where) > 0 ? false : true;
+                return Utils.CountRows("SdTransactions", where) <= 0;
             }
             catch (Exception ex)
             {
@@ -1876,7 +1876,7 @@ namespace StandalonePOS
 
         private static bool isRecipeExclusionCreditTran(int pTransactionID)
         {
-            return Utils.CountRows("SdTransactions","WHERE RecipeCredit_TransactionID="+pTransactionID.ToString()) > 0 ? true :  false;
+            return Utils.CountRows("SdTransactions","WHERE RecipeCredit_TransactionID="+pTransactionID.ToString()) > 0;
         }
         /// <summary>
         /// Cancels each line and its modifiers, restores stock or logs a stock loss for product
