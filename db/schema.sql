@@ -82,7 +82,7 @@ CREATE TABLE SdlRevenue (
     ProvisionalAmount1 DECIMAL(18,2), ProvisionalAmount2 DECIMAL(18,2), ProvisionalAmount3 DECIMAL(18,2), ProvisionalAmount4 DECIMAL(18,2),
     ProvisionalAmount5 DECIMAL(18,2), ProvisionalAmount6 DECIMAL(18,2), ProvisionalAmount7 DECIMAL(18,2), ProvisionalAmount8 DECIMAL(18,2),
     ProvisionalAmount9 DECIMAL(18,2), ProvisionalAmount10 DECIMAL(18,2), ProvisionalAmount11 DECIMAL(18,2), ProvisionalAmount12 DECIMAL(18,2));
--- 007 StandalonePOS: tabs, products and their types, rates, taxes of product and expense types,
+-- StandalonePOS: tabs, products and their types, rates, taxes of product and expense types,
 -- payment types and devices, users, stock, recipes, terminals and the POS logs.
 CREATE TABLE SdPosTabs (
     PosTabID INT NOT NULL PRIMARY KEY, Name VARCHAR(200), UserID INT, ExternalAccountID INT, ExternalReservationID INT,
