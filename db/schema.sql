@@ -141,7 +141,7 @@ CREATE TABLE SdContacts (ContactID INT NOT NULL PRIMARY KEY, Firstname VARCHAR(1
     UserID INT);
 USE suite;
 
--- 004 TorteBex: the contacts report, promotional loss, recipe products and the reservation export.
+-- TorteBex: the contacts report, promotional loss, recipe products and the reservation export.
 -- A reservation's guests in the order they were added; the Garletor names are the Sdl tables
 -- under the names the reports use.
 CREATE TABLE SxReservationContacts (ReservationContactID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ReservationID INT, ContactID INT);
@@ -152,7 +152,7 @@ CREATE TABLE SdlReservationTextThrees (ReservationText3ID INT NOT NULL PRIMARY K
 CREATE VIEW GarletorProducts AS SELECT * FROM SdlProducts;
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
 CREATE VIEW GarletorTaxes AS SELECT * FROM SdlTaxes;
--- 004 part 2, the imports: custom rates, sub-categories, the measures products are sold in, the
+-- TorteBex's imports: custom rates, sub-categories, the measures products are sold in, the
 -- products of each rate name, levies, the GL code mappings, the POS revenue IDs and the goods
 -- received lines that make a product purchased.
 CREATE TABLE SdCustomRates (CustomRateID INT NOT NULL PRIMARY KEY, RateType INT, Adultpp DECIMAL(18,2));
