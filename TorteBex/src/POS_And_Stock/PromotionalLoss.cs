@@ -69,7 +69,7 @@ namespace TorteBex.POS_And_Stock
             // data rows exist.
             this.excelView.setColAlignment(this.mCol, HorizontalAlignment.Right); this.excelView.setColFormat(this.mCol, "@"); this.excelView.setColWidth(this.mCol, 15); this.mCol++;
 
-            List<DBParam> is1 = new List<DBParam>();
+            List<DBParam> parameters = new List<DBParam>();
             // Only transactions with a rate rule that were never cancelled count, and both ends of
             // the date range are inclusive. ReplaceValue2 falls back to 1 when no rate rule row
             // matches.
@@ -102,11 +102,11 @@ namespace TorteBex.POS_And_Stock
 
             query += " ORDER BY T.PosRuleCategoryID DESC,T.DateEffective,POSTerminalIDs,T.PromotionalValue,ReplaceValue2,T.Amount";
             
-            is1 = new List<DBParam>();
-            is1.Add(new DBParam() { Name = "@StartDate", DBType = DbType.DateTime, Value = pStartDate });
-            is1.Add(new DBParam() { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate });
+            parameters = new List<DBParam>();
+            parameters.Add(new DBParam() { Name = "@StartDate", DBType = DbType.DateTime, Value = pStartDate });
+            parameters.Add(new DBParam() { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate });
 
-            DataSet ds = HelperClass.GetDataSet2(query, is1);
+            DataSet ds = HelperClass.GetDataSet2(query, parameters);
             Decimal gTotal = new Decimal();
             Decimal lTotal = new Decimal();
 
@@ -141,14 +141,14 @@ namespace TorteBex.POS_And_Stock
                         this.excelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetString(row[3]));
                         this.excelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetString(row[4]));
 
-                        Decimal tmp7Int = 0;
+                        Decimal quantity = 0;
 
                         // Quantity is read only for product rows. General-discount rows leave the
                         // Quantity cell blank and keep a multiplier of zero.
                         if (i == 0)
                         {
-                            tmp7Int = Utils.SQLObjectGetDecimal(row[8]);
-                            this.excelView.setCellValue(this.mRow, this.mCol++, tmp7Int);
+                            quantity = Utils.SQLObjectGetDecimal(row[8]);
+                            this.excelView.setCellValue(this.mRow, this.mCol++, quantity);
                         }
                         else
                         {
@@ -158,7 +158,7 @@ namespace TorteBex.POS_And_Stock
                         // The loss is quantity times promotional value when quantity is positive,
                         // otherwise the promotional value alone. For example, a quantity of 3 at
                         // 2.50 gives 7.50, while a general-discount row gives 2.50.
-                        Decimal tmpTotal = (tmp7Int > 0 ? (tmp7Int * Utils.SQLObjectGetDecimal(row[7])) : Utils.SQLObjectGetDecimal(row[7]));
+                        Decimal tmpTotal = (quantity > 0 ? (quantity * Utils.SQLObjectGetDecimal(row[7])) : Utils.SQLObjectGetDecimal(row[7]));
 
                         // This resets the currency format on the whole column for every row, which
                         // also covers the subtotal and grand total cells written later into column
