@@ -102,7 +102,6 @@ namespace TorteBex.POS_And_Stock
 
             query += " ORDER BY T.PosRuleCategoryID DESC,T.DateEffective,POSTerminalIDs,T.PromotionalValue,ReplaceValue2,T.Amount";
             
-            parameters = new List<DBParam>();
             parameters.Add(new DBParam() { Name = "@StartDate", DBType = DbType.DateTime, Value = pStartDate });
             parameters.Add(new DBParam() { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate });
 
