@@ -22,7 +22,7 @@ namespace TorteBex.POS_And_Stock
         private int row = 1;
         private int col = 1;
         
-        private List<RecipeStruct> tmpRecipes; 
+        private List<RecipeStruct> loadedRecipes; 
 
         public Report RecipeProductsReport(Boolean pRecalculate, Boolean pPrintHeader = false)
         {
@@ -50,19 +50,19 @@ namespace TorteBex.POS_And_Stock
             Int32 tmpRow;
 
             List<RecipeStruct> allRecipes = Recipes.LoadAll(true, DateTime.Now);
-            this.tmpRecipes = allRecipes;
+            this.loadedRecipes = allRecipes;
 
 
             // Recalculating replaces the stored cost of each ingredient with its current last cost
             // times its units. The recipe cost becomes the sum of these.
             if (pRecalculate)
             {
-                List<RecipeStruct> tmp1 = new List<RecipeStruct>();
+                List<RecipeStruct> recalculatedRecipes = new List<RecipeStruct>();
 
                 foreach (RecipeStruct recipe in allRecipes)
                 {
                     // RecipeStruct is copied into a local so the changed copy can be stored in a
-                    // new list, leaving tmpRecipes with the loaded values.
+                    // new list, leaving loadedRecipes with the loaded values.
                     RecipeStruct tmpRecipe = recipe;
                     Decimal productTotalPrice = 0;
 
@@ -78,7 +78,7 @@ namespace TorteBex.POS_And_Stock
                         // An ingredient missing from the product cache keeps its stored cost.
                         if (tmpProduct == null) { productTotalPrice += recipeProductDetail.CostPrice; products.Add(recipeProductDetail); continue; }
 
-                        // Nested recipes are costed recursively from tmpRecipes, small products
+                        // Nested recipes are costed recursively from loadedRecipes, small products
                         // from their master product, and everything else from the last purchase
                         // price.
                         if (tmpProduct.IsRecipe)
@@ -101,10 +101,10 @@ namespace TorteBex.POS_And_Stock
 
                     tmpRecipe.CostPrice = productTotalPrice;
                     tmpRecipe.Products = products;
-                    tmp1.Add(tmpRecipe);
+                    recalculatedRecipes.Add(tmpRecipe);
                 }
 
-                allRecipes = tmp1;
+                allRecipes = recalculatedRecipes;
             }
 
             foreach (RecipeStruct recipe in allRecipes)
@@ -134,7 +134,7 @@ namespace TorteBex.POS_And_Stock
                     // appear in the listing, although their cost still counts in the recipe total.
                     if (tmpProduct == null) { continue; }
 
-                    String strTmp = "";
+                    String measurementText = "";
                     String measure = "";
                     Decimal tmpQty = product.Qty;
 
@@ -155,7 +155,7 @@ namespace TorteBex.POS_And_Stock
                                 {
                                     tmpQty = (product.Qty / 1000); measure = "litre";
                                 }
-                                strTmp = tmpQty.ToString("0.##") + " " + measure + " - " + product.Units.ToString("0.##") + ((product.Qty / tmpProduct.SalesQuantity) > 1 ? " Units" : " Unit");
+                                measurementText = tmpQty.ToString("0.##") + " " + measure + " - " + product.Units.ToString("0.##") + ((product.Qty / tmpProduct.SalesQuantity) > 1 ? " Units" : " Unit");
                                 break;
                             case MeasurementTypes.Dry:
                                 if (tmpQty < 1000)
@@ -166,12 +166,12 @@ namespace TorteBex.POS_And_Stock
                                 {
                                     tmpQty = (product.Qty / 1000); measure = "kg";
                                 }
-                                strTmp = tmpQty.ToString("0.##") + " " + measure + " - " + product.Units.ToString("0.##") + ((product.Qty / tmpProduct.SalesQuantity) > 1 ? " Units" : " Unit");
+                                measurementText = tmpQty.ToString("0.##") + " " + measure + " - " + product.Units.ToString("0.##") + ((product.Qty / tmpProduct.SalesQuantity) > 1 ? " Units" : " Unit");
                                 break;
                             default:
                                 // Other measurement types show the raw quantity with no unit of
                                 // measure.
-                                strTmp = tmpQty.ToString("0.##") + " - " + product.Units.ToString("0.##") + (product.Qty > 1 ? " Units" : " Unit");
+                                measurementText = tmpQty.ToString("0.##") + " - " + product.Units.ToString("0.##") + (product.Qty > 1 ? " Units" : " Unit");
                                 break;
                         }
                     }
@@ -179,7 +179,7 @@ namespace TorteBex.POS_And_Stock
 
                     this.excelView.setCellValue(this.row, this.col++, tmpProduct.Name);
                     this.excelView.setCellAlignment(this.row, this.col, HorizontalAlignment.Left);
-                    this.excelView.setCellValue(this.row, this.col++, strTmp);
+                    this.excelView.setCellValue(this.row, this.col++, measurementText);
                     this.excelView.setCellAlignment(this.row, this.col, HorizontalAlignment.Right);
                     this.excelView.setCellFormat(this.row, this.col, this.excelView.getCurrencyFormat());
                     this.excelView.setCellValue(this.row, this.col++, product.CostPrice);
@@ -196,7 +196,7 @@ namespace TorteBex.POS_And_Stock
                     // The selling price comes from this month's active rate row for the venue's
                     // default rate name. TOP 1 and the break mean only the first matching row is
                     // used.
-                    foreach (DataRow row in HelperClass.GetDataSetTable(HelperClass.GetDataSet1(
+                    foreach (DataRow rateRow in HelperClass.GetDataSetTable(HelperClass.GetDataSet1(
                                 "SELECT TOP 1 SdMonthRates.Unit, GarletorProducts.IsTaxable  FROM SdMonthRates " +
                                 " LEFT JOIN GarletorProducts GarletorProducts ON SdMonthRates.ProductID=GarletorProducts.ProductID " +
                                 " WHERE SdMonthRates.ProductID=" + recipe.RecipeID.ToString() + " AND SdMonthRates.MonthVal=" + DateTime.Now.Month.ToString() + " AND SdMonthRates.YearVal=" + DateTime.Now.Year.ToString() +
@@ -205,8 +205,8 @@ namespace TorteBex.POS_And_Stock
                         // Unit holds comma-separated daily prices, and today's is taken by day of
                         // month minus one. For example, on the 5th, index 4 is read. When no row
                         // is found, the selling price stays at zero.
-                        tmpPrice = Convert.ToDecimal(Utils.SQLObjectGetString(row[0]).Split(Convert.ToChar(","))[DateTime.Now.Day-1]);
-                        isTaxable = Utils.SQLGetObjectBoolean(row[1]);
+                        tmpPrice = Convert.ToDecimal(Utils.SQLObjectGetString(rateRow[0]).Split(Convert.ToChar(","))[DateTime.Now.Day-1]);
+                        isTaxable = Utils.SQLGetObjectBoolean(rateRow[1]);
                         break;
                     }
 
@@ -221,7 +221,7 @@ namespace TorteBex.POS_And_Stock
                         GarletorCache.CalculationType calcType = GarletorCache.CalculateAmountsFromPriceIncl(tmpPrice, recipeTotalPrice, getTaxPercent(recipe.ProductTypeID), isTaxable);
 
                         this.col = 2; this.excelView.setRowFontBold(this.row);
-                        // These alignment calls use the DataRow variable named row, not this.row.
+                        // These alignment calls read the row and col fields without this.
                         this.excelView.setCellAlignment(row, col, HorizontalAlignment.Right);
                         this.excelView.setCellValue(this.row, this.col++, "Recipe Cost Price (Excl.): ");
 
@@ -286,17 +286,17 @@ namespace TorteBex.POS_And_Stock
         /// </summary>
         private decimal recipeTotalCostPrice(RecipeStruct pRecipe)
         {
-            Decimal tmp = new Decimal();
+            Decimal total = new Decimal();
 
             if (pRecipe.Products.Count > 0)
             {
                 foreach (RecipeProductDetails product in pRecipe.Products)
                 {
-                    tmp = tmp + Convert.ToDecimal(product.CostPrice);
+                    total = total + Convert.ToDecimal(product.CostPrice);
                 }
             }
 
-            return Convert.ToDecimal(tmp.ToString("0.00"));
+            return Convert.ToDecimal(total.ToString("0.00"));
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace TorteBex.POS_And_Stock
         {
             Decimal tmpCostPrice = 0;
 
-            foreach (RecipeStruct recipe in this.tmpRecipes)
+            foreach (RecipeStruct recipe in this.loadedRecipes)
             {
                 if (pRecipeID == recipe.RecipeID)
                 {
@@ -336,22 +336,22 @@ namespace TorteBex.POS_And_Stock
                         foreach (RecipeProductDetails product in recipe.Products)
                         {
                             SdhProduct tmpProduct = SdhProducts.GetProduct(product.ProductId);
-                            Decimal pCostPrice = 0;
+                            Decimal productCostPrice = 0;
 
                             if (tmpProduct.IsRecipe)
                             {
-                                pCostPrice = getRecipeCostPrice(tmpProduct.ProductID);
+                                productCostPrice = getRecipeCostPrice(tmpProduct.ProductID);
                             }
                             else if (tmpProduct.IsSmallProduct)
                             {
-                                pCostPrice = getSmallerUnitLastCostPrice(tmpProduct);
+                                productCostPrice = getSmallerUnitLastCostPrice(tmpProduct);
                             }
                             else
                             {
-                                pCostPrice = SdhProduct.GetProductLastPrice(tmpProduct.ProductID);
+                                productCostPrice = SdhProduct.GetProductLastPrice(tmpProduct.ProductID);
                             }
 
-                            tmpCostPrice = tmpCostPrice + (pCostPrice * product.Units);
+                            tmpCostPrice = tmpCostPrice + (productCostPrice * product.Units);
                         }
                     }
                 }
@@ -367,42 +367,42 @@ namespace TorteBex.POS_And_Stock
         private Decimal getSmallerUnitLastCostPrice(SdhProduct pSmallerProduct)
         {
             Decimal costPrice = new Decimal();
-            Decimal volume = new Decimal();
+            Decimal masterLastPrice = new Decimal();
 
             if (pSmallerProduct.MasterProductID > 0)
             {
-                SdhProduct tmp = SdhProducts.GetProduct(pSmallerProduct.MasterProductID);
+                SdhProduct masterProduct = SdhProducts.GetProduct(pSmallerProduct.MasterProductID);
 
-                volume = SdhProduct.GetProductLastPrice(tmp.ProductID);
+                masterLastPrice = SdhProduct.GetProductLastPrice(masterProduct.ProductID);
                 Decimal salesQty = pSmallerProduct.SalesQuantity;
 
                 if (salesQty > 0)
                 {
-                    if (tmp.IsBulkProduct)
+                    if (masterProduct.IsBulkProduct)
                     {
-                        switch (tmp.MeasurementTypeID)
+                        switch (masterProduct.MeasurementTypeID)
                         {
                             // A bulk master of any other measurement type leaves the cost at 0.
                             case (Int32)MeasurementTypes.Liquid:
                                 // For a bulk liquid master, the last price is treated as per
                                 // litre, so 330 ml costs 0.33 times that price.
-                                costPrice = ((salesQty / 1000) * volume);
+                                costPrice = ((salesQty / 1000) * masterLastPrice);
                                 break;
                             case (Int32)MeasurementTypes.Dry:
                                 // For a bulk dry master, the last price is treated as per kg, so
                                 // 500 gram costs 0.5 times that price.
-                                costPrice = ((salesQty / 1000) * volume);
+                                costPrice = ((salesQty / 1000) * masterLastPrice);
                                 break;
                         }
                     }
                     else
                     {
-                        if (tmp.SalesQuantity > 0)
+                        if (masterProduct.SalesQuantity > 0)
                         {
                             // For a non-bulk master, the cost is split by the ratio of the sales
                             // quantities. For example, 250 of a 1000-quantity master costs a
                             // quarter of its last price.
-                            costPrice = ((salesQty / tmp.SalesQuantity) * volume);
+                            costPrice = ((salesQty / masterProduct.SalesQuantity) * masterLastPrice);
                         }
                     }
                 }
