@@ -882,7 +882,7 @@ namespace TorteBex.Database_Imports
                                                 {
                                                     PaymentTypeID = type.PaymentTypeID,
                                                     DateCreated = DateTime.Parse(paymentDate),
-                                                    Amount = Convert.ToDecimal(amount),
+                                                    Amount = amount,
                                                     ReservationID = res.ReservationID,
                                                     AccountID = res.AgentID > 0 ? res.AgentID : -1,
                                                 };
@@ -926,7 +926,7 @@ namespace TorteBex.Database_Imports
                                                 {
                                                     PaymentTypeID = type2.PaymentTypeID,
                                                     DateCreated = DateTime.Parse(paymentDate2),
-                                                    Amount = Convert.ToDecimal(amount2),
+                                                    Amount = amount2,
                                                     ReservationID = res.ReservationID,
                                                     AccountID = res.AgentID > 0 ? res.AgentID : -1,
                                                 };

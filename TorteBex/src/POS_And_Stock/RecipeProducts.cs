@@ -205,7 +205,7 @@ namespace TorteBex.POS_And_Stock
                         // Unit holds comma-separated daily prices, and today's is taken by day of
                         // month minus one. For example, on the 5th, index 4 is read. When no row
                         // is found, the selling price stays at zero.
-                        tmpPrice = Convert.ToDecimal(Utils.SQLObjectGetString(rateRow[0]).Split(Convert.ToChar(","))[DateTime.Now.Day-1]);
+                        tmpPrice = Convert.ToDecimal(Utils.SQLObjectGetString(rateRow[0]).Split(',')[DateTime.Now.Day-1]);
                         isTaxable = Utils.SQLGetObjectBoolean(rateRow[1]);
                         break;
                     }
@@ -292,7 +292,7 @@ namespace TorteBex.POS_And_Stock
             {
                 foreach (RecipeProductDetails product in pRecipe.Products)
                 {
-                    total = total + Convert.ToDecimal(product.CostPrice);
+                    total = total + product.CostPrice;
                 }
             }
 

@@ -553,7 +553,7 @@ namespace TorteBex.Reservations
 
                 // If the helper returns no table, the result is a workbook with only the header
                 // row.
-                DataTable report = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(sql.ToString(), pms));
+                DataTable report = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(sql, pms));
                 if (report != null)
                 {
                     foreach (DataRow row in report.Rows)
