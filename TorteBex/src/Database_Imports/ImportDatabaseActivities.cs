@@ -335,8 +335,8 @@ namespace TorteBex.Database_Imports
                                                 // BookedByContact is still null here, so the new
                                                 // account's contact list holds a single null entry.
                                                 SdlAccount Acc = new SdlAccount { accountTypeID = 3, name = getValue(vTbl.Rows[i].ItemArray[27]), AccountContacts = new List<SdlContact> { BookedByContact } };
-                                                object objmsg;
-                                                if (Acc.Save(SdlCache.ActiveVenue.InterfaceUserID,out objmsg))
+                                                object message;
+                                                if (Acc.Save(SdlCache.ActiveVenue.InterfaceUserID,out message))
                                                 {
                                                     res.OtherAccID = Acc.accountID;
                                                 }
@@ -396,25 +396,25 @@ namespace TorteBex.Database_Imports
                                         #region Agent
                                         if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[32])))
                                         {
-                                            var paccount = SdlCache.GetAccount(getValue(vTbl.Rows[i].ItemArray[32]));
+                                            var paymentAccount = SdlCache.GetAccount(getValue(vTbl.Rows[i].ItemArray[32]));
                                             SdlContact PaymentContact = new SdlContact();
 
                                             string paymentFirstname = getValue(vTbl.Rows[i].ItemArray[33]);
                                             string paymentLastname = getValue(vTbl.Rows[i].ItemArray[34]);
-                                            if (paccount.mAccountID > 0)
+                                            if (paymentAccount.mAccountID > 0)
                                             {
                                                 if (!string.IsNullOrEmpty(paymentFirstname) && !string.IsNullOrEmpty(paymentLastname))
                                                     PaymentContact = SdlContact.GuestExists(-1, paymentFirstname, paymentLastname, "", "");
 
-                                                res.AgentID = paccount.mAccountID;
+                                                res.AgentID = paymentAccount.mAccountID;
 
-                                                if (PaymentContact != null && PaymentContact.ContactID > 0 && PaymentContact.accountID == paccount.mAccountID)
+                                                if (PaymentContact != null && PaymentContact.ContactID > 0 && PaymentContact.accountID == paymentAccount.mAccountID)
                                                 {
                                                     res.PaymentContactID = PaymentContact.ContactID;
                                                 }
                                                 else if (!string.IsNullOrEmpty(paymentFirstname) && !string.IsNullOrEmpty(paymentLastname))
                                                 {
-                                                    PaymentContact = new SdlContact { Firstname = paymentFirstname, Lastname = paymentLastname, accountID = paccount.mAccountID, VenueID = SdlCache.ActiveVenue.VenueID, ContactTypeID = 3 };
+                                                    PaymentContact = new SdlContact { Firstname = paymentFirstname, Lastname = paymentLastname, accountID = paymentAccount.mAccountID, VenueID = SdlCache.ActiveVenue.VenueID, ContactTypeID = 3 };
                                                     PaymentContact.Save(SdlCache.ActiveVenue.InterfaceUserID);
                                                     res.PaymentContactID = PaymentContact.ContactID;
                                                 }
@@ -422,8 +422,8 @@ namespace TorteBex.Database_Imports
                                             else
                                             {
                                                 SdlAccount Agent = new SdlAccount { accountTypeID = 3, name = getValue(vTbl.Rows[i].ItemArray[32]), AccountContacts = new List<SdlContact>() };
-                                                object objmsg;
-                                                Agent.Save(SdlCache.ActiveVenue.InterfaceUserID,out objmsg);
+                                                object message;
+                                                Agent.Save(SdlCache.ActiveVenue.InterfaceUserID,out message);
                                                 res.AgentID = Agent.accountID;
 
                                                 if (!string.IsNullOrEmpty(paymentFirstname) && !string.IsNullOrEmpty(paymentLastname))
@@ -842,25 +842,25 @@ namespace TorteBex.Database_Imports
                                         if (res.Save(pActiveUserID))
                                         {
                                             #region Payment 1
-                                            string paymentType = string.Empty;
+                                            string paymentTypeName = string.Empty;
                                             string paymentDate = string.Empty;
                                             // A payment is only written when the type resolves, a
                                             // date is given and the amount is positive. For
                                             // example, "150,50" is read as 150.50, whatever the
                                             // machine culture.
-                                            decimal amount = -1;
-                                            SdlPaymentType type = null;
+                                            decimal paymentAmount = -1;
+                                            SdlPaymentType paymentType = null;
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[35])))
                                             {
-                                                paymentType = getValue(vTbl.Rows[i].ItemArray[35]);
+                                                paymentTypeName = getValue(vTbl.Rows[i].ItemArray[35]);
 
-                                                type = SdlCache.PaymentTypes.Find(pt => pt.Name == paymentType);
-                                                if (type == null)
+                                                paymentType = SdlCache.PaymentTypes.Find(pt => pt.Name == paymentTypeName);
+                                                if (paymentType == null)
                                                 {
-                                                    SdlPaymentType newType = new SdlPaymentType { Name = paymentType };
+                                                    SdlPaymentType newType = new SdlPaymentType { Name = paymentTypeName };
                                                     if (newType.Save())
                                                     {
-                                                        type = newType;
+                                                        paymentType = newType;
                                                     }
                                                 }
                                             }
@@ -871,18 +871,18 @@ namespace TorteBex.Database_Imports
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[37])))
                                             {
                                                 if (getValue(vTbl.Rows[i].ItemArray[37]).Contains(","))
-                                                    amount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]).Replace(",", "."), CultureInfo.InvariantCulture);
+                                                    paymentAmount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]).Replace(",", "."), CultureInfo.InvariantCulture);
                                                 else
-                                                    amount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]), CultureInfo.InvariantCulture);
+                                                    paymentAmount = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[37]), CultureInfo.InvariantCulture);
                                             }
 
-                                            if (type != null && !string.IsNullOrEmpty(paymentDate) && amount > 0)
+                                            if (paymentType != null && !string.IsNullOrEmpty(paymentDate) && paymentAmount > 0)
                                             {
                                                 SdhTransaction trans = new SdhTransaction
                                                 {
-                                                    PaymentTypeID = type.PaymentTypeID,
+                                                    PaymentTypeID = paymentType.PaymentTypeID,
                                                     DateCreated = DateTime.Parse(paymentDate),
-                                                    Amount = amount,
+                                                    Amount = paymentAmount,
                                                     ReservationID = res.ReservationID,
                                                     AccountID = res.AgentID > 0 ? res.AgentID : -1,
                                                 };
@@ -891,21 +891,21 @@ namespace TorteBex.Database_Imports
                                             #endregion
 
                                             #region Payment 2
-                                            string paymentType2 = string.Empty;
+                                            string paymentTypeName2 = string.Empty;
                                             string paymentDate2 = string.Empty;
-                                            decimal amount2 = 0;
-                                            SdlPaymentType type2 = null;
+                                            decimal paymentAmount2 = 0;
+                                            SdlPaymentType paymentType2 = null;
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[38])))
                                             {
-                                                paymentType2 = getValue(vTbl.Rows[i].ItemArray[38]);
+                                                paymentTypeName2 = getValue(vTbl.Rows[i].ItemArray[38]);
 
-                                                type2 = SdlCache.PaymentTypes.Find(pt => pt.Name == paymentType2);
-                                                if (type2 == null)
+                                                paymentType2 = SdlCache.PaymentTypes.Find(pt => pt.Name == paymentTypeName2);
+                                                if (paymentType2 == null)
                                                 {
-                                                    SdlPaymentType newType = new SdlPaymentType { Name = paymentType2 };
+                                                    SdlPaymentType newType = new SdlPaymentType { Name = paymentTypeName2 };
                                                     if (newType.Save())
                                                     {
-                                                        type2 = newType;
+                                                        paymentType2 = newType;
                                                     }
                                                 }
                                             }
@@ -916,17 +916,17 @@ namespace TorteBex.Database_Imports
                                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[40])))
                                             {
                                                 if (getValue(vTbl.Rows[i].ItemArray[40]).Contains(","))
-                                                    amount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]).Replace(",", "."), CultureInfo.InvariantCulture);
+                                                    paymentAmount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]).Replace(",", "."), CultureInfo.InvariantCulture);
                                                 else
-                                                    amount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]), CultureInfo.InvariantCulture);
+                                                    paymentAmount2 = decimal.Parse(getValue(vTbl.Rows[i].ItemArray[40]), CultureInfo.InvariantCulture);
                                             }
-                                            if (type2 != null && !string.IsNullOrEmpty(paymentDate2) && amount2 > 0)
+                                            if (paymentType2 != null && !string.IsNullOrEmpty(paymentDate2) && paymentAmount2 > 0)
                                             {
                                                 SdhTransaction trans = new SdhTransaction
                                                 {
-                                                    PaymentTypeID = type2.PaymentTypeID,
+                                                    PaymentTypeID = paymentType2.PaymentTypeID,
                                                     DateCreated = DateTime.Parse(paymentDate2),
-                                                    Amount = amount2,
+                                                    Amount = paymentAmount2,
                                                     ReservationID = res.ReservationID,
                                                     AccountID = res.AgentID > 0 ? res.AgentID : -1,
                                                 };
@@ -1085,8 +1085,8 @@ namespace TorteBex.Database_Imports
                             if (!string.IsNullOrEmpty(getValue(vTbl.Rows[i].ItemArray[16])))
                                 acc.AddressWorkCode = getValue(vTbl.Rows[i].ItemArray[16]);
 
-                            object objmsg;
-                            if (acc.Save(pActiveUserID,out objmsg))
+                            object message;
+                            if (acc.Save(pActiveUserID,out message))
                             {
                                 CompaniesInserted++;
                             }
@@ -1919,24 +1919,24 @@ namespace TorteBex.Database_Imports
             if (pObject == null)
                 return DateTime.MinValue;
 
-            string mValue = pObject.ToString();
+            string vValue = pObject.ToString();
 
             // Only a "dd/mm/yyyy" or "dd-mm-yyyy" shape is split by hand, so "03/04/2021" becomes
             // 3 April 2021 whatever the machine culture. Any other text goes to DateTime.Parse
             // under the current culture. A string shorter than three characters throws from
             // Substring, and a day-first string shorter than ten characters throws when the year
             // is read.
-            if (mValue.Substring(2, 1) == "/" || mValue.Substring(2, 1) == "-")
+            if (vValue.Substring(2, 1) == "/" || vValue.Substring(2, 1) == "-")
             {
-                int DD = Convert.ToInt32(mValue.Substring(0, 2));
-                int MM = Convert.ToInt32(mValue.Substring(3, 2));
-                int YYYY = Convert.ToInt32(mValue.Substring(6, 4));
+                int DD = Convert.ToInt32(vValue.Substring(0, 2));
+                int MM = Convert.ToInt32(vValue.Substring(3, 2));
+                int YYYY = Convert.ToInt32(vValue.Substring(6, 4));
 
                 return new DateTime(YYYY, MM, DD);
 
             }
 
-            return DateTime.Parse(mValue);
+            return DateTime.Parse(vValue);
         }
 
         private struct RevenueStruct
