@@ -1678,9 +1678,6 @@ namespace TorteBex.Database_Imports
                                 #endregion
                                 case 4: //Expense Types
                                     #region ExpenseTypes
-                                    // The name is copied before the lookup. The expense case does
-                                    // not change val, so both hold the same text.
-                                    string valu = val;
                                     SdlExpenseType ExpenseType = ExpenseTypes.Find(E => E.Name == val && (E.IsActive || E.TransExist));
 
                                     if (ExpenseType == null || ExpenseType.ExpenseTypeID <= 0)
@@ -1695,7 +1692,7 @@ namespace TorteBex.Database_Imports
                                         codeInfo.GLAccount = account;
                                         codeInfo.GLAccountDescription = desc;
                                         codeInfo.GLAccountType = level;
-                                        codeInfo.Name = valu;
+                                        codeInfo.Name = val;
                                         codeInfo.GLType = rowFilter;
                                         codeInfo.ID = ExpenseType.ExpenseTypeID;
                                         codeInfo.RowFilter = 4;
