@@ -1369,7 +1369,7 @@ namespace TorteBex.Database_Imports
                                                 // measurement fields keep their defaults.
                                                 if (volUnit.Contains("V"))
                                                 {
-                                                    measureType = 1;
+                                                    measureType = (int)MeasurementTypes.Liquid;
 
                                                     foreach (ProductVolume vol in SdlCache.ProductVolumes)
                                                     {
@@ -1401,7 +1401,7 @@ namespace TorteBex.Database_Imports
                                                 }
                                                 else if (volUnit.Contains("W"))
                                                 {
-                                                    measureType = 2;
+                                                    measureType = (int)MeasurementTypes.Dry;
 
                                                     foreach (ProductWeight wei in SdlCache.ProductWeights)
                                                     {
