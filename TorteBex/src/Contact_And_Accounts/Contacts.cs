@@ -338,10 +338,10 @@ namespace TorteBex.Contact_And_Accounts
                 DataSet lDs = HelperClass.GetDataSet2(lSql, lParams); //Executing the SQL statement in order to gather data.
                 lTable = HelperClass.GetDataSetTable(lDs); // Returning the data into a datatable to be used by the 'LoadData()' function parent function.
             } //End of try statement.
-            catch (Exception l)
+            catch (Exception lException)
             {
                 // The original exception is kept as InnerException, so its stack trace survives.
-                throw new Exception(l.Message, l); //Throws Exception if an Exception is thrown during query execution.
+                throw new Exception(lException.Message, lException); //Throws Exception if an Exception is thrown during query execution.
             } //End of Catch Statment.
             return lTable; //Return results in a datatable.
         } //End of 'GetSQLData()' function.
