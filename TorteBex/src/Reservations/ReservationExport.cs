@@ -553,10 +553,10 @@ namespace TorteBex.Reservations
 
                 // If the helper returns no table, the result is a workbook with only the header
                 // row.
-                DataTable report = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(sql, pms));
-                if (report != null)
+                DataTable reservationIds = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(sql, pms));
+                if (reservationIds != null)
                 {
-                    foreach (DataRow row in report.Rows)
+                    foreach (DataRow row in reservationIds.Rows)
                     {
                         j = 1;
                         // Each reservation and its main contact are loaded separately, so the
