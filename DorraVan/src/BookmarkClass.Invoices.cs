@@ -18,15 +18,14 @@ namespace DorraVan
         /// </summary>
         public Microsoft.Office.Interop.Word.Application LoadWordInvoiceBookMarks(Microsoft.Office.Interop.Word.Application pWordApp, List<SdlBase.SemperWCF.SdhTransaction.sTransDispInfo> pTrans, List<SdlBase.SemperWCF.SdhReservation> pReses)
         {
-            // These three are handed to Selection.MoveRight by position, and its parameters are
-            // (Unit, Count, Extend). So Extend supplies the unit (wdCell), Unit supplies the count
-            // (1), and count supplies the movement type (wdMove). Each call therefore moves one
-            // cell to the right without extending the selection. Renaming or reordering these
-            // arguments changes which value Word reads as which.
-            object Unit, Extend, count;
-            Unit = 1;
-            Extend = Word.WdUnits.wdCell;
-            count = Word.WdMovementType.wdMove;
+            // These three are handed to Selection.MoveRight by position, as its (Unit, Count,
+            // Extend): the unit (wdCell), the count (1) and the movement type (wdMove). Each call
+            // therefore moves one cell to the right without extending the selection. Reordering
+            // these arguments changes which value Word reads as which.
+            object count, unit, extend;
+            count = 1;
+            unit = Word.WdUnits.wdCell;
+            extend = Word.WdMovementType.wdMove;
 
             string strGuestName = String.Empty;
 
@@ -588,7 +587,7 @@ namespace DorraVan
                             // accumulated only within this case.
                             decimal Pays, Levys, Tax, Total, Net, TaxTotal;
                             Pays = Levys = Tax = Total = Net = TaxTotal = 0;
-                            Unit = 1;
+                            count = 1;
                             bool bAddRow = false;
                             _bookMark.Select();
                             if (pTrans != null)
@@ -627,31 +626,31 @@ namespace DorraVan
                                         // table row. The selection must already be inside the
                                         // table, which is why this bookmark has to sit in the
                                         // first cell of a row.
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mDescription);
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         // An empty format string gives the default text of the
                                         // quantity, for example "3".
                                         pWordApp.Selection.InsertAfter(obj.mQuantity.ToString(""));
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         // In a custom numeric format the currency symbol is
                                         // emitted as literal text ahead of the number. For
                                         // example, with symbol "$", 1234.5 gives "$1,234.50" and 7
                                         // gives "$7.00".
                                         pWordApp.Selection.InsertAfter(obj.mUnitPrice.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         // After the last column is filled, a new row is added
                                         // below the current one. The MoveRight that follows leaves
                                         // the last cell, wraps into the first cell of the new row,
                                         // and so is ready for the next transaction.
-                                        pWordApp.Selection.InsertRowsBelow(ref Unit);
+                                        pWordApp.Selection.InsertRowsBelow(ref count);
                                         // Moving right from the last cell of a row wraps to the
                                         // first cell of the next row. This relies on the row just
                                         // inserted.
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         bAddRow = true;
                                     }
                                 }
@@ -668,8 +667,8 @@ namespace DorraVan
                                         // the row that holds the bookmark.
                                         if (bAddRow)
                                         {
-                                            pWordApp.Selection.InsertRowsBelow(ref Unit);
-                                            pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                            pWordApp.Selection.InsertRowsBelow(ref count);
+                                            pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         }
                                         // Payments are dated by their bank date, while expenses
                                         // keep their effective date.
@@ -681,15 +680,15 @@ namespace DorraVan
                                         {
                                             pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
                                         }
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mDescription);
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mQuantity.ToString(""));
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mUnitPrice.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
-                                        pWordApp.Selection.MoveRight(ref Extend, ref Unit, ref count);
+                                        pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         // Unlike the first pass, no row is added after this one.
                                         // The next payment or expense adds its own row at line
