@@ -164,7 +164,7 @@ namespace DorraVan
                         pWordApp.Selection.InsertAfter("Quantity");
                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                         // Only the v5 layout has a tax column. The TR_001v5 rows add the matching
-                        // tax field at line 169, so the header and rows must be changed together.
+                        // tax field in their case below, so the header and rows must be changed together.
                         if (_bookMark.Name == "TR_Hdv5")
                         {
                             pWordApp.Selection.InsertAfter(SdlCache.GetDefaultTaxName());
@@ -691,8 +691,8 @@ namespace DorraVan
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         // Unlike the first pass, no row is added after this one.
-                                        // The next payment or expense adds its own row at line
-                                        // 560, so the table ends on the last filled row.
+                                        // The next payment or expense adds its own row before it
+                                        // is written, so the table ends on the last filled row.
                                         bAddRow = true;
                                     }
                                 }
