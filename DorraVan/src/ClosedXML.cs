@@ -373,10 +373,10 @@ namespace DorraVan
                             bool lFound = false;
                             if (!string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[8])))
                             {
-                                SdlCountry Lcountry = SdlCache.Countries.Find(delegate (SdlCountry C) { return C.Name == getValue(dt.Rows[i].ItemArray[8]);  });
-                                if (Lcountry != null && Lcountry.ID != 0)
+                                SdlCountry lCountry = SdlCache.Countries.Find(delegate (SdlCountry C) { return C.Name == getValue(dt.Rows[i].ItemArray[8]);  });
+                                if (lCountry != null && lCountry.ID != 0)
                                 {
-                                    lContact.AddressPostalCntryID = Lcountry.ID;
+                                    lContact.AddressPostalCntryID = lCountry.ID;
                                     lFound = true;
                                 }
                             }
@@ -398,10 +398,10 @@ namespace DorraVan
                             bool lFound2 = false;
                             if (!string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[13])))
                             {
-                                SdlCountry Lcountry = SdlCache.Countries.Find(delegate (SdlCountry C) { return C.Name == getValue(dt.Rows[i].ItemArray[13]); });
-                                if (Lcountry != null && Lcountry.ID != 0)
+                                SdlCountry lCountry = SdlCache.Countries.Find(delegate (SdlCountry C) { return C.Name == getValue(dt.Rows[i].ItemArray[13]); });
+                                if (lCountry != null && lCountry.ID != 0)
                                 {
-                                    lContact.AddressHomeCntryID = Lcountry.ID;
+                                    lContact.AddressHomeCntryID = lCountry.ID;
                                     lFound2 = true;
                                 }
                             }
@@ -559,10 +559,10 @@ namespace DorraVan
 
                                         if (!string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[28])))
                                         {
-                                            SdlReservationTextThree lres = SdlDB.DBServer.LoadAllReservationText3s().Where(R => R.IsActive == true).ToList().Find(delegate (SdlReservationTextThree C) { return C.Name == getValue(dt.Rows[i].ItemArray[28]); });
-                                            if (lres != null)
+                                            SdlReservationTextThree lText3 = SdlDB.DBServer.LoadAllReservationText3s().Where(R => R.IsActive == true).ToList().Find(delegate (SdlReservationTextThree C) { return C.Name == getValue(dt.Rows[i].ItemArray[28]); });
+                                            if (lText3 != null)
                                             {
-                                                lReservation.ReservationText3ID = lres.ReservationText3ID;
+                                                lReservation.ReservationText3ID = lText3.ReservationText3ID;
                                             }
                                             else
                                             {
@@ -1597,9 +1597,9 @@ namespace DorraVan
 
             // value must be an IXLRow, as returned by getRow. The row is copied to column 1 of
             // pRow, then the source row is deleted if requested.
-            IXLRow RangeCol = (IXLRow)value;
-            mWorkSheet.Cell(pRow, 1).Value = RangeCol.AsRange();
-            if (pDeleteExisting) { DeleteRow(RangeCol.RowNumber()); }
+            IXLRow lRow = (IXLRow)value;
+            mWorkSheet.Cell(pRow, 1).Value = lRow.AsRange();
+            if (pDeleteExisting) { DeleteRow(lRow.RowNumber()); }
         }
 
         public string getCellValue(int pRow, int pCol)
@@ -1995,15 +1995,15 @@ namespace DorraVan
             string ret = string.Empty;
             if (pRow > 0 && pCol > 0)
             {
-                int num = pCol;
-                while (0 < num)
+                int lCol = pCol;
+                while (0 < lCol)
                 {
                     // Subtracting 1 maps the range 1..26 to 0..25, so 'A' (65) stands for 1 and
-                    // 'Z' stands for 26. Removing num2 before dividing carries the value to the
+                    // 'Z' stands for 26. Removing lLetter before dividing carries the value to the
                     // next letter: 28 gives 'B', then 27 / 26 = 1 gives 'A'.
-                    int num2 = (num - 1) % 26;
-                    ret = System.Convert.ToChar(65 + num2).ToString() + ret;
-                    num = (num - num2) / 26;
+                    int lLetter = (lCol - 1) % 26;
+                    ret = System.Convert.ToChar(65 + lLetter).ToString() + ret;
+                    lCol = (lCol - lLetter) / 26;
                 }
             }
             return ret + pRow.ToString();
@@ -2207,8 +2207,8 @@ namespace DorraVan
         {//to try make e excel process to open and then close it causes an exception, so I added this check to see if the row has some value set (else no colour exists to check)
             // Only a cell whose current fill matches this value is recoloured. A cell coloured
             // earlier keeps its colour.
-            Int32 num = (Int32)mWorkSheet.Cell(pRow, pCol).Style.Fill.BackgroundColor.Color.ToArgb();
-            if (num == 16777215)
+            Int32 lArgb = (Int32)mWorkSheet.Cell(pRow, pCol).Style.Fill.BackgroundColor.Color.ToArgb();
+            if (lArgb == 16777215)
             {
                 mWorkSheet.Cell(pRow, pCol).Style.Fill.BackgroundColor = XLColor.FromArgb(pColor.A, pColor.R, pColor.G, pColor.B);
             }
