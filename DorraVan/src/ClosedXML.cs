@@ -2207,7 +2207,7 @@ namespace DorraVan
         {//to try make e excel process to open and then close it causes an exception, so I added this check to see if the row has some value set (else no colour exists to check)
             // Only a cell whose current fill matches this value is recoloured. A cell coloured
             // earlier keeps its colour.
-            Int32 lArgb = (Int32)mWorkSheet.Cell(pRow, pCol).Style.Fill.BackgroundColor.Color.ToArgb();
+            Int32 lArgb = mWorkSheet.Cell(pRow, pCol).Style.Fill.BackgroundColor.Color.ToArgb();
             if (lArgb == 16777215)
             {
                 mWorkSheet.Cell(pRow, pCol).Style.Fill.BackgroundColor = XLColor.FromArgb(pColor.A, pColor.R, pColor.G, pColor.B);
