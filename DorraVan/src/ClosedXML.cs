@@ -1963,8 +1963,7 @@ namespace DorraVan
 
         public void setCellValue(int pRow, string pColName, object value)
         {
-            int mTemp = getColNum(pColName);
-            setCellValue(pRow, mTemp, value);
+            setCellValue(pRow, getColNum(pColName), value);
         }
 
         public void setCellValue(int pRow, int pCol, object value)
