@@ -1059,16 +1059,16 @@ namespace DorraVan
                                     lFound = false;
                                     if (SdlCache.SubCategories != null)
                                     {
-                                        foreach (SubCategory lCompType in SdlCache.SubCategories)
+                                        foreach (SubCategory lCompSubCategory in SdlCache.SubCategories)
                                         {
-                                            if (0 == string.Compare(lCompType.Name.Trim(), lSubCategory.Name.Trim(), true))
+                                            if (0 == string.Compare(lCompSubCategory.Name.Trim(), lSubCategory.Name.Trim(), true))
                                             {
                                                 lFound = true;
                                                 // A sub-category with this name under a different
                                                 // product type gives ID -1.
-                                                if (lCompType.ProductTypeID == lType.ProductTypeID)
+                                                if (lCompSubCategory.ProductTypeID == lType.ProductTypeID)
                                                 {
-                                                    lSubCategory.SubCategoryID = lCompType.SubCategoryID;
+                                                    lSubCategory.SubCategoryID = lCompSubCategory.SubCategoryID;
                                                 }
                                                 else
                                                 {
