@@ -212,7 +212,7 @@ namespace DorraVan
                             {
                                 if (pDebtor.DebtorPayments != null)
                                 {
-                                    foreach (DebtorTrans pPayments in pDebtor.DebtorPayments)
+                                    foreach (DebtorTrans payment in pDebtor.DebtorPayments)
                                     {
                                         // balance is reused as a scratch total for each payment.
                                         // It holds the sum of all allocations made from this
@@ -222,7 +222,7 @@ namespace DorraVan
                                         {
                                             for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
                                             {
-                                                if (pDebtor.PaymentAllocations[i].mTransactionID == pPayments.mTransactionID)
+                                                if (pDebtor.PaymentAllocations[i].mTransactionID == payment.mTransactionID)
                                                 {
                                                     balance += pDebtor.PaymentAllocations[i].mAmount;
                                                 }
@@ -233,9 +233,9 @@ namespace DorraVan
                                         // allocation. Only the remainder is printed and added to
                                         // the totals. Example: a payment of -300.00 with -100.00
                                         // allocated shows -200.00.
-                                        if (!(balance == pPayments.mAmount))
+                                        if (!(balance == payment.mAmount))
                                         {
-                                            if (!mayNotShow(pPayments.mDate, pStartDate, pEndDate, false, pStatementType))
+                                            if (!mayNotShow(payment.mDate, pStartDate, pEndDate, false, pStatementType))
                                             {
                                                 if (!(mDisplayDetails))
                                                 {
@@ -244,8 +244,8 @@ namespace DorraVan
                                                     pWordApp.Selection.InsertAfter("Unallocated Payments");
                                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 }
-                                                cBalance += (pPayments.mAmount - balance);
-                                                pWordApp.Selection.InsertAfter(pPayments.mDate != SqlDateTime.MinValue.Value ? pPayments.mDate.ToString("dd MMMM yy") : "");
+                                                cBalance += (payment.mAmount - balance);
+                                                pWordApp.Selection.InsertAfter(payment.mDate != SqlDateTime.MinValue.Value ? payment.mDate.ToString("dd MMMM yy") : "");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter("");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
@@ -254,17 +254,17 @@ namespace DorraVan
                                                 // is used for the expense, allocation and commission
                                                 // rows.
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter(pPayments.mDescription);
+                                                pWordApp.Selection.InsertAfter(payment.mDescription);
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter((pPayments.mAmount - balance).ToString("0.00"));
+                                                pWordApp.Selection.InsertAfter((payment.mAmount - balance).ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(cBalance.ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 // Adding the amount plus the negated allocated sum
                                                 // gives the same remainder shown in the Amount
                                                 // column.
-                                                pBalance += pPayments.mAmount + (balance * -1);
-                                                pUnAllocated += pPayments.mAmount + (balance * -1);
+                                                pBalance += payment.mAmount + (balance * -1);
+                                                pUnAllocated += payment.mAmount + (balance * -1);
                                             }
                                         }
                                     }
@@ -274,14 +274,14 @@ namespace DorraVan
 
                                 if (pDebtor.DebtorExpenses != null)
                                 {
-                                    foreach (DebtorTrans expenses in pDebtor.DebtorExpenses)
+                                    foreach (DebtorTrans expense in pDebtor.DebtorExpenses)
                                     {
                                         balance = 0;
                                         if (pDebtor.PaymentAllocations != null)
                                         {
                                             for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
                                             {
-                                                if (pDebtor.PaymentAllocations[i].mTransactionID == expenses.mTransactionID)
+                                                if (pDebtor.PaymentAllocations[i].mTransactionID == expense.mTransactionID)
                                                 {
                                                     balance += pDebtor.PaymentAllocations[i].mAmount;
                                                 }
@@ -290,9 +290,9 @@ namespace DorraVan
                                         // Expenses that are fully allocated are left out. Any
                                         // expense with a remainder is listed, and mCreditNotePaid
                                         // is passed into the visibility test only for expenses.
-                                        if (!(balance == expenses.mAmount))
+                                        if (!(balance == expense.mAmount))
                                         {
-                                            if (!mayNotShow(expenses.mDate, pStartDate, pEndDate, expenses.mCreditNotePaid, pStatementType))
+                                            if (!mayNotShow(expense.mDate, pStartDate, pEndDate, expense.mCreditNotePaid, pStatementType))
                                             {
                                                 if (!(mDisplayDetails))
                                                 {
@@ -301,23 +301,23 @@ namespace DorraVan
                                                     pWordApp.Selection.InsertAfter("Uninvoiced Expenses");
                                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 }
-                                                cBalance += (expenses.mAmount - balance);
-                                                pWordApp.Selection.InsertAfter(expenses.mDate != SqlDateTime.MinValue.Value ? expenses.mDate.ToString("dd MMMM yy") : "");
+                                                cBalance += (expense.mAmount - balance);
+                                                pWordApp.Selection.InsertAfter(expense.mDate != SqlDateTime.MinValue.Value ? expense.mDate.ToString("dd MMMM yy") : "");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter("");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter(expenses.mDescription);
+                                                pWordApp.Selection.InsertAfter(expense.mDescription);
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter((expenses.mAmount - balance).ToString("0.00"));
+                                                pWordApp.Selection.InsertAfter((expense.mAmount - balance).ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(cBalance.ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 // pBalance and pUnAllocated take only the remainder
                                                 // (amount minus allocated), the same as the Amount
                                                 // column.
-                                                pBalance += expenses.mAmount + (balance * -1);
-                                                pUnAllocated += expenses.mAmount + (balance * -1);
+                                                pBalance += expense.mAmount + (balance * -1);
+                                                pUnAllocated += expense.mAmount + (balance * -1);
                                             }
                                         }
                                     }
@@ -344,7 +344,7 @@ namespace DorraVan
                                         bool mDisplayInvoice = false;
                                         if (pDebtor.DebtorPayments != null)
                                         {
-                                            foreach (DebtorTrans pPayments in pDebtor.DebtorPayments)
+                                            foreach (DebtorTrans payment in pDebtor.DebtorPayments)
                                             {
                                                 // Here balance is the sum allocated from this one
                                                 // payment to this one invoice. A payment with
@@ -354,7 +354,7 @@ namespace DorraVan
                                                 {
                                                     for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
                                                     {
-                                                        if (pDebtor.PaymentAllocations[i].mTransactionID == pPayments.mTransactionID)
+                                                        if (pDebtor.PaymentAllocations[i].mTransactionID == payment.mTransactionID)
                                                         {
                                                             if (inv.mInvoiceID == pDebtor.PaymentAllocations[i].mInvoiceID)
                                                             {
@@ -367,7 +367,7 @@ namespace DorraVan
                                                 {
                                                     // The date filter uses the payment date, not the
                                                     // invoice date.
-                                                    if (!mayNotShow(pPayments.mDate, pStartDate, pEndDate, false, pStatementType))
+                                                    if (!mayNotShow(payment.mDate, pStartDate, pEndDate, false, pStatementType))
                                                     {
                                                         if (!(mDisplayDetails))
                                                         {
@@ -394,17 +394,17 @@ namespace DorraVan
                                                             pWordApp.Selection.InsertAfter("");
                                                             pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                         }
-                                                        pWordApp.Selection.InsertAfter(pPayments.mDate != SqlDateTime.MinValue.Value ? pPayments.mDate.ToString("dd MMMM yy") : "");
+                                                        pWordApp.Selection.InsertAfter(payment.mDate != SqlDateTime.MinValue.Value ? payment.mDate.ToString("dd MMMM yy") : "");
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         pWordApp.Selection.InsertAfter("");
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                        pWordApp.Selection.InsertAfter(pPayments.mDescription);
+                                                        pWordApp.Selection.InsertAfter(payment.mDescription);
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         // The full payment amount is shown here, not the
                                                         // part allocated to this invoice. The rows that
                                                         // follow break it down.
-                                                        pWordApp.Selection.InsertAfter(pPayments.mAmount.ToString("0.00"));
+                                                        pWordApp.Selection.InsertAfter(payment.mAmount.ToString("0.00"));
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         pWordApp.Selection.InsertAfter("");
                                                          
@@ -417,7 +417,7 @@ namespace DorraVan
                                                             // as 100.00.
                                                             foreach (DebtorTrans pa in pDebtor.PaymentAllocations)
                                                             {
-                                                                if (pa.mTransactionID == pPayments.mTransactionID)
+                                                                if (pa.mTransactionID == payment.mTransactionID)
                                                                 {
                                                                     if (inv.mInvoiceID == pa.mInvoiceID)
                                                                     {
@@ -446,14 +446,14 @@ namespace DorraVan
                                         // then its expenses.
                                         if (pDebtor.DebtorExpenses != null)
                                         {
-                                            foreach (DebtorTrans expenses in pDebtor.DebtorExpenses)
+                                            foreach (DebtorTrans expense in pDebtor.DebtorExpenses)
                                             {
                                                 balance = 0;
                                                 if (pDebtor.PaymentAllocations != null)
                                                 {
                                                     for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
                                                     {
-                                                        if (pDebtor.PaymentAllocations[i].mTransactionID == expenses.mTransactionID)
+                                                        if (pDebtor.PaymentAllocations[i].mTransactionID == expense.mTransactionID)
                                                         {
                                                             if (inv.mInvoiceID == pDebtor.PaymentAllocations[i].mInvoiceID)
                                                             {
@@ -466,7 +466,7 @@ namespace DorraVan
                                                 {
                                                     // As in the uninvoiced section, expenses pass
                                                     // mCreditNotePaid into the visibility test.
-                                                    if (!mayNotShow(expenses.mDate, pStartDate, pEndDate, expenses.mCreditNotePaid, pStatementType))
+                                                    if (!mayNotShow(expense.mDate, pStartDate, pEndDate, expense.mCreditNotePaid, pStatementType))
                                                     {
                                                         if (!(mDisplayDetails))
                                                         {
@@ -493,14 +493,14 @@ namespace DorraVan
                                                             pWordApp.Selection.InsertAfter("");
                                                             pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                         }
-                                                        pWordApp.Selection.InsertAfter(expenses.mDate != SqlDateTime.MinValue.Value ? expenses.mDate.ToString("dd MMMM yy") : "");
+                                                        pWordApp.Selection.InsertAfter(expense.mDate != SqlDateTime.MinValue.Value ? expense.mDate.ToString("dd MMMM yy") : "");
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         pWordApp.Selection.InsertAfter("");
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                        pWordApp.Selection.InsertAfter(expenses.mDescription);
+                                                        pWordApp.Selection.InsertAfter(expense.mDescription);
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                        pWordApp.Selection.InsertAfter(expenses.mAmount.ToString("0.00"));
+                                                        pWordApp.Selection.InsertAfter(expense.mAmount.ToString("0.00"));
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                         pWordApp.Selection.InsertAfter("");
                                                         pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
@@ -508,7 +508,7 @@ namespace DorraVan
                                                         {
                                                             foreach (DebtorTrans pa in pDebtor.PaymentAllocations)
                                                             {
-                                                                if (pa.mTransactionID == expenses.mTransactionID)
+                                                                if (pa.mTransactionID == expense.mTransactionID)
                                                                 {
                                                                     if (inv.mInvoiceID == pa.mInvoiceID)
                                                                     {
