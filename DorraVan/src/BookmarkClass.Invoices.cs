@@ -57,36 +57,36 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
                                 // Charges are lines with a product or a levy. Lines with no
                                 // product, levy, expense or payment ID are also listed here by the
                                 // else branch, so they are neither dropped nor shown among the
                                 // payments.
-                                if (obj.mProductID > 0 || obj.mLevyID > 0)
+                                if (trans.mProductID > 0 || trans.mLevyID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     // Character 13 is a paragraph mark, so each transaction
                                     // becomes its own paragraph.
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
-                                else if (obj.mProductID <= 0 && obj.mLevyID <= 0 && obj.mExpenseTypeID <= 0 && obj.mPaymentTypeID <= 0)
+                                else if (trans.mProductID <= 0 && trans.mLevyID <= 0 && trans.mExpenseTypeID <= 0 && trans.mPaymentTypeID <= 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -108,20 +108,20 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
                                 // Payments and expenses appear here and never in TR_001, because
                                 // TR_001 skips any line that has either ID.
-                                if (obj.mPaymentTypeID > 0 || obj.mExpenseTypeID > 0)
+                                if (trans.mPaymentTypeID > 0 || trans.mExpenseTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -131,21 +131,21 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
                                 // Lists every line whose product is not accommodation. This
                                 // includes lines without a product, such as payments and levies,
                                 // depending on what IsAccommodation returns for those IDs.
-                                if (!SdlCache.IsAccommodation(obj.mProductID))
+                                if (!SdlCache.IsAccommodation(trans.mProductID))
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -179,52 +179,52 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
                                 // Same selection rule as TR_001: charges, plus lines with no
                                 // product, levy, expense or payment ID.
-                                if (obj.mProductID > 0 || obj.mLevyID > 0)
+                                if (trans.mProductID > 0 || trans.mLevyID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     // The description is cut to at most 43 characters so that it
                                     // fits its column. A 50-character description keeps its first
                                     // 43 characters, and a shorter one is written whole.
-                                    pWordApp.Selection.InsertAfter(obj.mDescription.Substring(0, obj.mDescription.Length > 43 ? 43 : obj.mDescription.Length));
+                                    pWordApp.Selection.InsertAfter(trans.mDescription.Substring(0, trans.mDescription.Length > 43 ? 43 : trans.mDescription.Length));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     // When the line was moved from another reservation, the
                                     // original reservation is shown. Otherwise the line's own
                                     // reservation is shown. This runs one guest-name lookup per
                                     // charge line.
-                                    if (obj.mOriginalReservationID > 0)
-                                    { strGuestName = obj.mOriginalReservationID + " - " + SdlDB.DBServer.GetGuestName(obj.mOriginalReservationID); }
+                                    if (trans.mOriginalReservationID > 0)
+                                    { strGuestName = trans.mOriginalReservationID + " - " + SdlDB.DBServer.GetGuestName(trans.mOriginalReservationID); }
                                     else
-                                    { strGuestName = obj.mReservationID + " - " + SdlDB.DBServer.GetGuestName(obj.mReservationID); }
+                                    { strGuestName = trans.mReservationID + " - " + SdlDB.DBServer.GetGuestName(trans.mReservationID); }
                                     // The guest name is cut to 30 characters, the reservation
                                     // number included. For example, "1234 - " uses 7 of them,
                                     // leaving 23 for the name.
                                     pWordApp.Selection.InsertAfter(strGuestName.Substring(0, strGuestName.Length > 30 ? 30 : strGuestName.Length));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mQuantity.ToString());
+                                    pWordApp.Selection.InsertAfter(trans.mQuantity.ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     if (_bookMark.Name == "TR_001v5")
                                     {
-                                        pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mTax.ToString("0.00"));
                                         pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     }
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
-                                else if (obj.mProductID <= 0 && obj.mLevyID <= 0 && obj.mExpenseTypeID <= 0 && obj.mPaymentTypeID <= 0)
+                                else if (trans.mProductID <= 0 && trans.mLevyID <= 0 && trans.mExpenseTypeID <= 0 && trans.mPaymentTypeID <= 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    if (_bookMark.Name == "TR_001v5") { pWordApp.Selection.InsertAfter(obj.mTax.ToString("0.00") + Convert.ToChar(9)); }
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    if (_bookMark.Name == "TR_001v5") { pWordApp.Selection.InsertAfter(trans.mTax.ToString("0.00") + Convert.ToChar(9)); }
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -247,17 +247,17 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mPaymentTypeID > 0 || obj.mExpenseTypeID > 0)
+                                if (trans.mPaymentTypeID > 0 || trans.mExpenseTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -267,17 +267,17 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (!SdlCache.IsAccommodation(obj.mProductID))
+                                if (!SdlCache.IsAccommodation(trans.mProductID))
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -299,28 +299,28 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
                                 // Payments and expenses are written identically. The branches are
                                 // separate only so that each is tested in turn.
-                                if (obj.mPaymentTypeID > 0)
+                                if (trans.mPaymentTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
-                                else if (obj.mExpenseTypeID > 0)
+                                else if (trans.mExpenseTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -330,17 +330,17 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (!SdlCache.IsAccommodation(obj.mProductID))
+                                if (!SdlCache.IsAccommodation(trans.mProductID))
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString("0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString("0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -362,33 +362,33 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mProductID > 0 || obj.mLevyID > 0)
+                                if (trans.mProductID > 0 || trans.mLevyID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     // The v4 layout prefixes tax and amount with the venue
                                     // currency symbol, unlike the plain "0.00" of the other
                                     // layouts.
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
-                                else if (obj.mProductID <= 0 && obj.mLevyID <= 0 && obj.mExpenseTypeID <= 0 && obj.mPaymentTypeID <= 0)
+                                else if (trans.mProductID <= 0 && trans.mLevyID <= 0 && trans.mExpenseTypeID <= 0 && trans.mPaymentTypeID <= 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -410,18 +410,18 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pTrans != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mPaymentTypeID > 0 || obj.mExpenseTypeID > 0)
+                                if (trans.mPaymentTypeID > 0 || trans.mExpenseTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -444,22 +444,22 @@ namespace DorraVan
                         _bookMark.Select();
                         if (pReses != null)
                         {
-                            foreach (SdlBase.SemperWCF.SdhReservation obj in pReses)
+                            foreach (SdlBase.SemperWCF.SdhReservation res in pReses)
                             {
                                 // One line per reservation, giving the product name and
                                 // description, the contact's title and surname, and the adult
                                 // count.
-                                pWordApp.Selection.InsertAfter(SdlCache.GetProductName(obj.ProductID));
+                                pWordApp.Selection.InsertAfter(SdlCache.GetProductName(res.ProductID));
                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                pWordApp.Selection.InsertAfter(SdlCache.GetProductDescription(obj.ProductID));
+                                pWordApp.Selection.InsertAfter(SdlCache.GetProductDescription(res.ProductID));
                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                pWordApp.Selection.InsertAfter(SdlDB.DBServer.GetContactTitleSurname(obj.ContactID));
+                                pWordApp.Selection.InsertAfter(SdlDB.DBServer.GetContactTitleSurname(res.ContactID));
                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                pWordApp.Selection.InsertAfter(obj.Adults.ToString());
+                                pWordApp.Selection.InsertAfter(res.Adults.ToString());
                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                 // Children is the sum of the three child counts. For example, 1 +
                                 // 2 + 0 shows "3".
-                                pWordApp.Selection.InsertAfter((obj.Child1 + obj.Child2 + obj.Child3).ToString());
+                                pWordApp.Selection.InsertAfter((res.Child1 + res.Child2 + res.Child3).ToString());
                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                 // The row ends with a trailing tab before the paragraph mark,
                                 // mirroring the trailing tab at the end of the GR_Hd header.
@@ -491,91 +491,91 @@ namespace DorraVan
                             // levies, then expenses, then payments, regardless of the list order.
                             // A transaction carrying more than one of these IDs is written once in
                             // each pass that matches it.
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mProductID > 0)
+                                if (trans.mProductID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mReceipt);
+                                    pWordApp.Selection.InsertAfter(trans.mReceipt);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mQuantity.ToString());
+                                    pWordApp.Selection.InsertAfter(trans.mQuantity.ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     // Only accommodation lines show a per-night price, which is
                                     // the amount divided by the quantity. For example, 300.00 over
                                     // 3 nights gives "100.00" after the currency symbol. Other
                                     // products leave the column empty but still keep its tab, so
                                     // the columns stay aligned.
-                                    if (SdlCache.IsAccommodation(obj.mProductID))
+                                    if (SdlCache.IsAccommodation(trans.mProductID))
                                     {
                                         // The result is formatted to two decimals, so 100.00
                                         // divided by 3 shows as "33.33".
-                                        pWordApp.Selection.InsertAfter((obj.mAmount / obj.mQuantity).ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                        pWordApp.Selection.InsertAfter((trans.mAmount / trans.mQuantity).ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     }
                                     else
                                     {
                                         pWordApp.Selection.InsertAfter("");
                                     }
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mLevyID > 0)
+                                if (trans.mLevyID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mReceipt);
+                                    pWordApp.Selection.InsertAfter(trans.mReceipt);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mQuantity.ToString());
+                                    pWordApp.Selection.InsertAfter(trans.mQuantity.ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     // Levy, expense and payment lines have no per-night price. An
                                     // empty field plus its tab keeps Total in the sixth column.
                                     pWordApp.Selection.InsertAfter("");
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mExpenseTypeID > 0)
+                                if (trans.mExpenseTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mReceipt);
+                                    pWordApp.Selection.InsertAfter(trans.mReceipt);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mQuantity.ToString());
+                                    pWordApp.Selection.InsertAfter(trans.mQuantity.ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter("");
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
-                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                            foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                             {
-                                if (obj.mPaymentTypeID > 0)
+                                if (trans.mPaymentTypeID > 0)
                                 {
-                                    pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                    pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mDescription);
+                                    pWordApp.Selection.InsertAfter(trans.mDescription);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mReceipt);
+                                    pWordApp.Selection.InsertAfter(trans.mReceipt);
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mQuantity.ToString());
+                                    pWordApp.Selection.InsertAfter(trans.mQuantity.ToString());
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                     pWordApp.Selection.InsertAfter("");
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                    pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
+                                    pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "0.00"));
                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                 }
                             }
@@ -592,56 +592,56 @@ namespace DorraVan
                             _bookMark.Select();
                             if (pTrans != null)
                             {
-                                foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                                foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                                 {
                                     // A transaction with a payment or expense ID is counted here
                                     // and never in the product branch, even if it also has a
                                     // product ID. Only payments add to Pays. Expenses add only to
                                     // Tax and Total.
-                                    if (obj.mPaymentTypeID > 0 || obj.mExpenseTypeID > 0)
+                                    if (trans.mPaymentTypeID > 0 || trans.mExpenseTypeID > 0)
                                     {
-                                        Tax += obj.mTax;
-                                        Total += obj.mAmount;
-                                        if (obj.mPaymentTypeID > 0)
-                                            Pays += obj.mAmount;
+                                        Tax += trans.mTax;
+                                        Total += trans.mAmount;
+                                        if (trans.mPaymentTypeID > 0)
+                                            Pays += trans.mAmount;
                                     }
-                                    else if (obj.mProductID > 0)
+                                    else if (trans.mProductID > 0)
                                     {
-                                        Levys += obj.mLevies;
-                                        Tax += obj.mTax;
-                                        Total += obj.mAmount;
+                                        Levys += trans.mLevies;
+                                        Tax += trans.mTax;
+                                        Total += trans.mAmount;
                                         // Net is the amount less its tax. For example, an amount
                                         // of 115.00 with tax of 15.00 adds 100.00.
-                                        Net += (obj.mAmount - obj.mTax);
-                                        TaxTotal += obj.mTax;
+                                        Net += (trans.mAmount - trans.mTax);
+                                        TaxTotal += trans.mTax;
                                     }
                                     // Row output is decided separately from the totals above. A
                                     // transaction with both a product and a payment ID is totalled
                                     // as a payment, and it is also written in this pass and again
                                     // in the second pass.
-                                    if (obj.mProductID > 0 || obj.mLevyID > 0)
+                                    if (trans.mProductID > 0 || trans.mLevyID > 0)
                                     {
-                                        pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                        pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                         // Moves one cell right, to the next column of the same
                                         // table row. The selection must already be inside the
                                         // table, which is why this bookmark has to sit in the
                                         // first cell of a row.
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mDescription);
+                                        pWordApp.Selection.InsertAfter(trans.mDescription);
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         // An empty format string gives the default text of the
                                         // quantity, for example "3".
-                                        pWordApp.Selection.InsertAfter(obj.mQuantity.ToString(""));
+                                        pWordApp.Selection.InsertAfter(trans.mQuantity.ToString(""));
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
                                         // In a custom numeric format the currency symbol is
                                         // emitted as literal text ahead of the number. For
                                         // example, with symbol "$", 1234.5 gives "$1,234.50" and 7
                                         // gives "$7.00".
-                                        pWordApp.Selection.InsertAfter(obj.mUnitPrice.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mUnitPrice.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         // After the last column is filled, a new row is added
                                         // below the current one. The MoveRight that follows leaves
                                         // the last cell, wraps into the first cell of the new row,
@@ -657,9 +657,9 @@ namespace DorraVan
                                 // A second pass over the same list, so payment and expense rows
                                 // always come after all product and levy rows, whatever order
                                 // pTrans is in.
-                                foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo obj in pTrans)
+                                foreach (SdlBase.SemperWCF.SdhTransaction.sTransDispInfo trans in pTrans)
                                 {
-                                    if (obj.mPaymentTypeID > 0 || obj.mExpenseTypeID > 0)
+                                    if (trans.mPaymentTypeID > 0 || trans.mExpenseTypeID > 0)
                                     {
                                         // Adds a fresh row before writing only once some row has
                                         // already been written, by either pass. When no row has
@@ -672,24 +672,24 @@ namespace DorraVan
                                         }
                                         // Payments are dated by their bank date, while expenses
                                         // keep their effective date.
-                                        if (obj.mPaymentTypeID > 0)
+                                        if (trans.mPaymentTypeID > 0)
                                         {
-                                            pWordApp.Selection.InsertAfter(obj.mBankDateShort);
+                                            pWordApp.Selection.InsertAfter(trans.mBankDateShort);
                                         }
                                         else
                                         {
-                                            pWordApp.Selection.InsertAfter(obj.mDateEffectiveShort);
+                                            pWordApp.Selection.InsertAfter(trans.mDateEffectiveShort);
                                         }
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mDescription);
+                                        pWordApp.Selection.InsertAfter(trans.mDescription);
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mQuantity.ToString(""));
+                                        pWordApp.Selection.InsertAfter(trans.mQuantity.ToString(""));
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mUnitPrice.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mUnitPrice.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mTax.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         pWordApp.Selection.MoveRight(ref unit, ref count, ref extend);
-                                        pWordApp.Selection.InsertAfter(obj.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
+                                        pWordApp.Selection.InsertAfter(trans.mAmount.ToString(SdlCache.ActiveVenueCurrencySymbol + "##,###0.00"));
                                         // Unlike the first pass, no row is added after this one.
                                         // The next payment or expense adds its own row before it
                                         // is written, so the table ends on the last filled row.
