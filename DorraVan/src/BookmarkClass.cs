@@ -47,8 +47,8 @@ namespace DorraVan
             // summed below, but no caller can see it because it is a by-value parameter.
             pBalance = 0;
             pUnAllocated = 0;
-            decimal balance;
-            balance = 0;
+            decimal allocated;
+            allocated = 0;
             // Only the bookmarks named "Heading" and "Details" are filled. Any other bookmark in
             // the template is left untouched, and a template without these two names gets only the
             // hyperlinks.
@@ -214,17 +214,17 @@ namespace DorraVan
                                 {
                                     foreach (DebtorTrans payment in pDebtor.DebtorPayments)
                                     {
-                                        // balance is reused as a scratch total for each payment.
+                                        // allocated is reused as a scratch total for each payment.
                                         // It holds the sum of all allocations made from this
                                         // payment across every invoice.
-                                        balance = 0;
+                                        allocated = 0;
                                         if (pDebtor.PaymentAllocations != null)
                                         {
                                             for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
                                             {
                                                 if (pDebtor.PaymentAllocations[i].mTransactionID == payment.mTransactionID)
                                                 {
-                                                    balance += pDebtor.PaymentAllocations[i].mAmount;
+                                                    allocated += pDebtor.PaymentAllocations[i].mAmount;
                                                 }
                                             }
                                         }
@@ -233,7 +233,7 @@ namespace DorraVan
                                         // allocation. Only the remainder is printed and added to
                                         // the totals. Example: a payment of -300.00 with -100.00
                                         // allocated shows -200.00.
-                                        if (!(balance == payment.mAmount))
+                                        if (!(allocated == payment.mAmount))
                                         {
                                             if (!mayNotShow(payment.mDate, pStartDate, pEndDate, false, pStatementType))
                                             {
@@ -244,7 +244,7 @@ namespace DorraVan
                                                     pWordApp.Selection.InsertAfter("Unallocated Payments");
                                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 }
-                                                cBalance += (payment.mAmount - balance);
+                                                cBalance += (payment.mAmount - allocated);
                                                 pWordApp.Selection.InsertAfter(payment.mDate != SqlDateTime.MinValue.Value ? payment.mDate.ToString("dd MMMM yy") : "");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter("");
@@ -256,15 +256,15 @@ namespace DorraVan
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(payment.mDescription);
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter((payment.mAmount - balance).ToString("0.00"));
+                                                pWordApp.Selection.InsertAfter((payment.mAmount - allocated).ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(cBalance.ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 // Adding the amount plus the negated allocated sum
                                                 // gives the same remainder shown in the Amount
                                                 // column.
-                                                pBalance += payment.mAmount + (balance * -1);
-                                                pUnAllocated += payment.mAmount + (balance * -1);
+                                                pBalance += payment.mAmount + (allocated * -1);
+                                                pUnAllocated += payment.mAmount + (allocated * -1);
                                             }
                                         }
                                     }
@@ -276,21 +276,21 @@ namespace DorraVan
                                 {
                                     foreach (DebtorTrans expense in pDebtor.DebtorExpenses)
                                     {
-                                        balance = 0;
+                                        allocated = 0;
                                         if (pDebtor.PaymentAllocations != null)
                                         {
                                             for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
                                             {
                                                 if (pDebtor.PaymentAllocations[i].mTransactionID == expense.mTransactionID)
                                                 {
-                                                    balance += pDebtor.PaymentAllocations[i].mAmount;
+                                                    allocated += pDebtor.PaymentAllocations[i].mAmount;
                                                 }
                                             }
                                         }
                                         // Expenses that are fully allocated are left out. Any
                                         // expense with a remainder is listed, and mCreditNotePaid
                                         // is passed into the visibility test only for expenses.
-                                        if (!(balance == expense.mAmount))
+                                        if (!(allocated == expense.mAmount))
                                         {
                                             if (!mayNotShow(expense.mDate, pStartDate, pEndDate, expense.mCreditNotePaid, pStatementType))
                                             {
@@ -301,7 +301,7 @@ namespace DorraVan
                                                     pWordApp.Selection.InsertAfter("Uninvoiced Expenses");
                                                     pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 }
-                                                cBalance += (expense.mAmount - balance);
+                                                cBalance += (expense.mAmount - allocated);
                                                 pWordApp.Selection.InsertAfter(expense.mDate != SqlDateTime.MinValue.Value ? expense.mDate.ToString("dd MMMM yy") : "");
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter("");
@@ -309,15 +309,15 @@ namespace DorraVan
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(expense.mDescription);
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
-                                                pWordApp.Selection.InsertAfter((expense.mAmount - balance).ToString("0.00"));
+                                                pWordApp.Selection.InsertAfter((expense.mAmount - allocated).ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(9).ToString());
                                                 pWordApp.Selection.InsertAfter(cBalance.ToString("0.00"));
                                                 pWordApp.Selection.InsertAfter(Convert.ToChar(13).ToString());
                                                 // pBalance and pUnAllocated take only the remainder
                                                 // (amount minus allocated), the same as the Amount
                                                 // column.
-                                                pBalance += expense.mAmount + (balance * -1);
-                                                pUnAllocated += expense.mAmount + (balance * -1);
+                                                pBalance += expense.mAmount + (allocated * -1);
+                                                pUnAllocated += expense.mAmount + (allocated * -1);
                                             }
                                         }
                                     }
@@ -346,10 +346,10 @@ namespace DorraVan
                                         {
                                             foreach (DebtorTrans payment in pDebtor.DebtorPayments)
                                             {
-                                                // Here balance is the sum allocated from this one
+                                                // Here allocated is the sum allocated from this one
                                                 // payment to this one invoice. A payment with
                                                 // nothing on this invoice adds no row.
-                                                balance = 0;
+                                                allocated = 0;
                                                 if (pDebtor.PaymentAllocations != null)
                                                 {
                                                     for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
@@ -358,12 +358,12 @@ namespace DorraVan
                                                         {
                                                             if (inv.mInvoiceID == pDebtor.PaymentAllocations[i].mInvoiceID)
                                                             {
-                                                                balance += pDebtor.PaymentAllocations[i].mAmount;
+                                                                allocated += pDebtor.PaymentAllocations[i].mAmount;
                                                             }
                                                         }
                                                     }
                                                 }
-                                                if (!(balance == 0))
+                                                if (!(allocated == 0))
                                                 {
                                                     // The date filter uses the payment date, not the
                                                     // invoice date.
@@ -448,7 +448,7 @@ namespace DorraVan
                                         {
                                             foreach (DebtorTrans expense in pDebtor.DebtorExpenses)
                                             {
-                                                balance = 0;
+                                                allocated = 0;
                                                 if (pDebtor.PaymentAllocations != null)
                                                 {
                                                     for (int i = 0; i < pDebtor.PaymentAllocations.Count; i++)
@@ -457,12 +457,12 @@ namespace DorraVan
                                                         {
                                                             if (inv.mInvoiceID == pDebtor.PaymentAllocations[i].mInvoiceID)
                                                             {
-                                                                balance += pDebtor.PaymentAllocations[i].mAmount;
+                                                                allocated += pDebtor.PaymentAllocations[i].mAmount;
                                                             }
                                                         }
                                                     }
                                                 }
-                                                if (!(balance == 0))
+                                                if (!(allocated == 0))
                                                 {
                                                     // As in the uninvoiced section, expenses pass
                                                     // mCreditNotePaid into the visibility test.
