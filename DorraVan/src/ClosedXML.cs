@@ -1439,7 +1439,6 @@ namespace DorraVan
                         lDBParam.Value = lRev.ConfirmedAmounts[11];
                         lParams.Add(lDBParam);
                         lDBParam = new DBParam();
-                        lDBParam = new DBParam();
                         lDBParam.Name = "@ProvisionalAmount1";
                         lDBParam.DBType = System.Data.DbType.Decimal;
                         lDBParam.Value = lRev.ProvisionalAmounts[0];
