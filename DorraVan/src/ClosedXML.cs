@@ -1002,7 +1002,7 @@ namespace DorraVan
                 if (dt != null)
                 {
                     SubCategory lSubCategory;
-                    SdhProduct lLiquor;
+                    SdhProduct lProduct;
                     SdhProductType lType;
 
                     for (int i = 0; i < dt.Rows.Count; i++)
@@ -1015,7 +1015,7 @@ namespace DorraVan
                             if (string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[2]))) { continue; }
 
                             lSubCategory = SdlDB.DBServer.LoadSubCategory();
-                            lLiquor = SdlDB.DBServer.LoadProduct2();
+                            lProduct = SdlDB.DBServer.LoadProduct2();
 
                             lType = SdlDB.DBServer.LoadProductType();
                             if (!string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[0])))
@@ -1086,23 +1086,23 @@ namespace DorraVan
                                         SdlCache.SubCategories = SdlDB.DBServer.LoadAllSubCategories();
                                     }
                                 }
-                                lLiquor.SubCategoryID = lSubCategory.SubCategoryID;
-                                lLiquor.ProductTypeID = lType.ProductTypeID;
+                                lProduct.SubCategoryID = lSubCategory.SubCategoryID;
+                                lProduct.ProductTypeID = lType.ProductTypeID;
                                 if (!string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[2])))
                                 {
-                                    lLiquor.Name = getValue(dt.Rows[i].ItemArray[2]);
-                                    if (string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[3]))) { lLiquor.Description = lLiquor.Name; } else { lLiquor.Description = getValue(dt.Rows[i].ItemArray[3]); }
+                                    lProduct.Name = getValue(dt.Rows[i].ItemArray[2]);
+                                    if (string.IsNullOrEmpty(getValue(dt.Rows[i].ItemArray[3]))) { lProduct.Description = lProduct.Name; } else { lProduct.Description = getValue(dt.Rows[i].ItemArray[3]); }
 
                                     lFound = false;
                                     if (SdlCache.Products != null)
                                     {
-                                        foreach (SdhProduct lCompLiquor in SdlCache.Products)
+                                        foreach (SdhProduct lCompProduct in SdlCache.Products)
                                         {
                                             // Products are matched by trimmed, case-insensitive
                                             // name against all cached products. An existing
                                             // product is only listed in ExistingProducts and is
                                             // never updated.
-                                            if (0 == string.Compare(lCompLiquor.Name.Trim(), lLiquor.Name.Trim(), true))
+                                            if (0 == string.Compare(lCompProduct.Name.Trim(), lProduct.Name.Trim(), true))
                                             {
                                                 lFound = true;
                                                 break;
@@ -1140,26 +1140,26 @@ namespace DorraVan
                                         lMeasurementVolumeName = getValue(dt.Rows[i].ItemArray[13]).Trim();
                                         lBarcode = getValue(dt.Rows[i].ItemArray[14]);
 
-                                        lLiquor.NeverSold = !lIsSale;
-                                        if (lIsSale) { lLiquor.Price = lPrice; }
+                                        lProduct.NeverSold = !lIsSale;
+                                        if (lIsSale) { lProduct.Price = lPrice; }
                                         if (lIsPurchase)
                                         {
-                                            lLiquor.CanBePurchased = true;
-                                            lLiquor.CostPrice = lCost;
+                                            lProduct.CanBePurchased = true;
+                                            lProduct.CostPrice = lCost;
                                         }
                                         if (lIsOut)
                                         {
-                                            lLiquor.NeverIssued = false;
+                                            lProduct.NeverIssued = false;
                                         }
                                         // Stock item takes priority over recipe. The recipe branch
                                         // runs only when the row is not marked as a stock item.
-                                        if (lIsStockItem) { lLiquor.IsStockItem = true; lLiquor.ReOrderLevel = 0; lLiquor.IsRecipe = false; }
+                                        if (lIsStockItem) { lProduct.IsStockItem = true; lProduct.ReOrderLevel = 0; lProduct.IsRecipe = false; }
                                         if (lIsRecipe && !lIsStockItem)
                                         {
-                                            lLiquor.IsRecipe = true;
-                                            lLiquor.IsStockItem = false;
-                                            lLiquor.CanBePurchased = false;
-                                            lLiquor.IsBulkProduct = false;
+                                            lProduct.IsRecipe = true;
+                                            lProduct.IsStockItem = false;
+                                            lProduct.CanBePurchased = false;
+                                            lProduct.IsBulkProduct = false;
                                         }
 
                                         // A row marked for issue, with a measurement, and neither
@@ -1168,10 +1168,10 @@ namespace DorraVan
                                         // item.
                                         if (lIsIssue && !string.IsNullOrEmpty(lMeasurement) && !lIsSale && !lIsRecipe)
                                         {
-                                            lLiquor.IsBulkProduct = true;
-                                            lLiquor.CanBePurchased = true;
-                                            lLiquor.NeverSold = true;
-                                            lLiquor.NeverIssued = (lIsStockItem ? false : true);
+                                            lProduct.IsBulkProduct = true;
+                                            lProduct.CanBePurchased = true;
+                                            lProduct.NeverSold = true;
+                                            lProduct.NeverIssued = (lIsStockItem ? false : true);
                                         }
 
                                         if (!string.IsNullOrEmpty(lMeasurement))
@@ -1246,22 +1246,22 @@ namespace DorraVan
                                             // keeps the values it was loaded with.
                                             if (lMeasurementTypeID > 0 && lMeasurementID > 0)
                                             {
-                                                lLiquor.SalesQuantity = lMlOrG;
-                                                lLiquor.MeasurementTypeID = lMeasurementTypeID;
-                                                lLiquor.MeasurementID = lMeasurementID;
+                                                lProduct.SalesQuantity = lMlOrG;
+                                                lProduct.MeasurementTypeID = lMeasurementTypeID;
+                                                lProduct.MeasurementID = lMeasurementID;
                                             }
                                         }
 
                                         if (!string.IsNullOrEmpty(lBarcode))
                                         {
-                                            lLiquor.BarCode = lBarcode;
+                                            lProduct.BarCode = lBarcode;
                                         }
 
-                                        if (SdlDB.DBServer.SaveProduct(ref lLiquor))
+                                        if (SdlDB.DBServer.SaveProduct(ref lProduct))
                                         {
-                                            if (lLiquor.ProductID > 0)
+                                            if (lProduct.ProductID > 0)
                                             {
-                                                if (!lLiquor.NeverSold)
+                                                if (!lProduct.NeverSold)
                                                 {
                                                     if (SdlCache.RateNames != null)
                                                     {
@@ -1270,16 +1270,16 @@ namespace DorraVan
                                                         // default is not found. Its price is then set over
                                                         // 12 months on that rate name.
                                                         SdhRateName lDefaultRateName = SdlCache.RateNames.Find(a => a.RateNameID == SdlCache.ActiveVenueDefaultRateNameID) ?? SdlCache.RateNames.First();
-                                                        if (!lDefaultRateName.ProductIDs.Contains(lLiquor.ProductID))
+                                                        if (!lDefaultRateName.ProductIDs.Contains(lProduct.ProductID))
                                                         {
-                                                            lDefaultRateName.ProductIDs.Add(lLiquor.ProductID);
+                                                            lDefaultRateName.ProductIDs.Add(lProduct.ProductID);
                                                             SdlDB.DBServer.SaveRateName(ref lDefaultRateName);
                                                         }
-                                                        SdlDB.DBServer.UpdateProductMonthRate(lLiquor.ProductID, -1, lDefaultRateName.RateNameID, 12, lLiquor.Price);
+                                                        SdlDB.DBServer.UpdateProductMonthRate(lProduct.ProductID, -1, lDefaultRateName.RateNameID, 12, lProduct.Price);
                                                     }
                                                 }
                                                 SdlCache.Products = SdlDB.DBServer.LoadAllProducts();
-                                                this.AddedProducts.Add(lLiquor);
+                                                this.AddedProducts.Add(lProduct);
                                             }
                                         }
                                     }
@@ -1287,7 +1287,7 @@ namespace DorraVan
                                     {
                                         // The row object is added here, not the cached product
                                         // with the same name.
-                                        this.ExistingProducts.Add(lLiquor);
+                                        this.ExistingProducts.Add(lProduct);
                                     }
                                 }
                             }
