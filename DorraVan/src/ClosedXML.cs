@@ -43,7 +43,7 @@ namespace DorraVan
         public ClosedXML(string pReportName)
         {
             // Only '/' is replaced, because it would be read as a folder separator in the file
-            // path. The sheet name is cleaned separately by doreplace.
+            // path. The sheet name is cleaned separately by doReplace.
             if (pReportName.Contains("/"))
             {
                 pReportName = pReportName.Replace('/', '-');
